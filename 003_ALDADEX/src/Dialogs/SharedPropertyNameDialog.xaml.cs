@@ -1,0 +1,69 @@
+using System.Windows;
+using WELLERO.Canvas;
+using WELLERO.VectorSubElements;
+using WELLERO.Visuals.DisplayOnly;
+using ALDADEX.HED;
+using System.IO;
+using ALDADEX.Views;
+
+namespace ALDADEX.Dialogs
+{
+	public partial class SharedPropertyNameDialog : Window
+	{
+        private readonly string iSaveDirPath;
+
+        /// <summary>
+        /// saveDirPath is the folder checked for an existing "&lt;name&gt;.xml".
+        /// </summary>
+        public SharedPropertyNameDialog(string propertyTypeName, string saveDirPath)
+		{
+			this.InitializeComponent();
+            iSaveDirPath = saveDirPath;
+            tbMessage.Text = "Enter shared " + propertyTypeName + " name:";
+            tbError.Text = "Shared " + propertyTypeName + " With Such Name Already Exists!";
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            // OK is already disabled for empty text. This repeats the guard.
+            if (SharedPropertyName.Length > 0)
+                this.Close();
+        }
+
+        public string SharedPropertyName
+        {
+            get { return this.txtBoxSharedPropertyName.Text; }
+        }
+
+        /// <summary>
+        /// Closing is cancelled while the name is empty. The title-bar close cannot dismiss the
+        /// dialog without a name.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (SharedPropertyName.Length == 0)
+            {
+                e.Cancel = true;
+            }
+        }
+
+        private void txtBoxSharedPropertyName_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        {
+            // Typing "Steel" checks for Steel.xml in iSaveDirPath. The check runs on every
+            // keystroke.
+            string filename = SharedPropertyName + ".xml";
+
+            if (File.Exists(Path.Combine(iSaveDirPath, filename)))
+            {
+                this.tbError.Visibility = System.Windows.Visibility.Visible;
+                this.btnOk.IsEnabled = false;
+            }
+            else
+            {
+                this.tbError.Visibility = System.Windows.Visibility.Hidden;
+                // OK is enabled only for a non-empty name with no matching file.
+                this.btnOk.IsEnabled = SharedPropertyName.Length > 0;
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using WELLERO;
+using WELLERO.Model;
+using log4net;
+using System.Reflection;
+using WELLERO.Lib;
+using WELLERO.VEHelpers;
+
+namespace VelviBex.ViewModel.Dialogs
+{
+    public class PresetSelectorViewModel : ViewModelBase
+    {
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog AppFlowLog = LogManager.GetLogger("CurrentAppFlowLog");
+
+        public VEInVDProperties VE { get; set; }
+        public HomeDrawingViewModel HDVM { get; set; }
+
+        public PresetSelectorViewModel (HomeDrawingViewModel homeDrawingViewModel, VEInVDProperties ve)
+        {
+            if (ve == null)
+                throw new ArgumentNullException ("ve");
+            if (homeDrawingViewModel == null)
+                throw new ArgumentNullException ("homeDrawingViewModel");
+
+            this.VE = ve;
+            this.HDVM = homeDrawingViewModel;
+        }
+    }
+}
