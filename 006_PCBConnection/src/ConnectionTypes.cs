@@ -9,6 +9,12 @@ namespace PCBConnection
 		CP210x_USB,
 		Tcp, 			//Telnet compatible
 		TcpOverSSH,
-		Emulation		//Emulation connection
+		Emulation,		//Emulation connection
+		// The names VelviBex uses for the same links.
+		RS232 = SerialPort,
+		USB = CP210x_USB,
+		LAN = Tcp,
+		LAN_SSH = TcpOverSSH,
+		Emulator = Emulation
 	}
 }

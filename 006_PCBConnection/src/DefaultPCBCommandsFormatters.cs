@@ -6,6 +6,8 @@ namespace PCBConnection
 	public enum DefaultPCBCommandsFormatters
 	{
 		ExtendedAddressing_8BitsCount,
-		ExtendedAddressing_16BitsCount
+		ExtendedAddressing_16BitsCount,
+		// VelviBex's name: 16 bits, since file-system blocks carry more than 255 bytes.
+		DefaultFormatter = ExtendedAddressing_16BitsCount
 	}
 }

@@ -32,6 +32,7 @@ namespace PCBConnection
 		public static List<XPortDescriptor> AutoLocateXPortDevices() 
 		{
 			AutoLocateThreadRunning = true;
+			StopLocateThread = false;
 
 			var t = new Thread(LocateThread);
 			SocketExceptionThrownByAutoLocateThread = null;
@@ -43,7 +44,9 @@ namespace PCBConnection
 			{
 				// The receive loop blocks until 256 datagrams arrive, so after the wait the thread
 				// is normally still running and aborted here.
-				t.Abort();
+				// Thread.Abort throws on .NET: the thread is asked to stop and waited for instead.
+				StopLocateThread = true;
+				t.Join();
 			}				
 			
 			// Sent after the locate thread is stopped and before the sockets are closed, because
@@ -131,6 +134,11 @@ namespace PCBConnection
 				IPEndPoint endpoint = new IPEndPoint(new IPAddress(0), 0);
 				
 				// Block if not datagram awaits receipt
+				while (UdpSender28672.Available == 0)
+				{
+					if (StopLocateThread) return;
+					Thread.Sleep(10);
+				}
 				byte[] receivedBytes = UdpSender28672.Receive(ref endpoint);
 
 				// check if datagram isn't corrupted (30 byte expected)
@@ -201,6 +209,8 @@ namespace PCBConnection
 		static UdpClient UdpSender43282, UdpSender28672;
 
 		public static bool AutoLocateThreadRunning { get; private set; }
+
+		private static volatile bool StopLocateThread;
 
 		private static SocketException SocketExceptionThrownByAutoLocateThread;
 
