@@ -30,6 +30,18 @@ namespace Utils.IO
         /// Lookup only for embedded resource (without real file system lookup)
         /// </summary>
         RelativeResourceOnly,
+
+        /// <summary>
+        /// Lookup only for readable file at RootDir, RootResourcePrefix and Path combined; a
+        /// relative result is taken from the installation directory (beside the program)
+        /// </summary>
+        File,
+
+        /// <summary>
+        /// Lookup only for readable file at Path under RootDir, a relative RootDir being taken
+        /// from the installation directory
+        /// </summary>
+        INSTALLATION_ROOT_REL,
     }
 
     /// <summary>
@@ -54,6 +66,14 @@ namespace Utils.IO
             AssemblyWithResources   = assembly;
             LookupType              = lookupType;
             FilesBeforeResources    = filesBeforeResources;
+        }
+
+        /// <summary>
+        /// File lookup under rootDir, with no resource prefix and no assembly.
+        /// </summary>
+        public ResourceDescriptor(string path, ResourceLookupType lookupType, string rootDir)
+            : this(path, lookupType, rootDir, null, null, false)
+        {
         }
 
         /// <summary>
@@ -82,6 +102,9 @@ namespace Utils.IO
                     return GetStreamForRelativeFileOnly(true);
                 case ResourceLookupType.RelativeResourceOnly:
                     return GetStreamForRelativeResourceOnly(true);
+                case ResourceLookupType.File:
+                case ResourceLookupType.INSTALLATION_ROOT_REL:
+                    return GetStreamForInstallationFile();
                 default:
                     throw new Exception("ResourceDescriptor.GetStream: invalid LookupType!");
             }
@@ -188,6 +211,25 @@ namespace Utils.IO
 
             FileStream st = new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.Read);
             return st;
+        }
+
+        /// <summary>
+        /// RootDir, RootResourcePrefix (File only) and Path under the installation directory; an
+        /// absolute RootDir replaces the installation directory. The stored backslashes are turned
+        /// into this system's separator.
+        /// </summary>
+        private Stream GetStreamForInstallationFile()
+        {
+            string prefix = LookupType == ResourceLookupType.File ? RootResourcePrefix ?? "" : "";
+            string path = System.IO.Path.Combine(AppContext.BaseDirectory, RootDir ?? "", prefix, Path)
+                .Replace('\\', System.IO.Path.DirectorySeparatorChar);
+            if (!File.Exists(path))
+            {
+                string err = string.Format("ResourceDescriptor.GetStreamForInstallationFile: Unable to find '{0}' file!", path);
+                throw new Exception(err);
+            }
+
+            return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
         private Stream GetStreamForRelativeFileOnly(bool withExceptionIfNotFound)

@@ -4,7 +4,6 @@ using System.Windows.Automation.Peers;
 using Utils.IO;
 using WELLERO.VectorSubElements;
 using WELLERO.Visuals.DisplayOnly;
-using WELLERO.Canvas;
 
 namespace ALDADEX.Canvas
 {

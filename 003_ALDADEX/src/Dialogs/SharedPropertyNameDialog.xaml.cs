@@ -1,10 +1,8 @@
 using System.Windows;
-using WELLERO.Canvas;
 using WELLERO.VectorSubElements;
 using WELLERO.Visuals.DisplayOnly;
 using ALDADEX.HED;
 using System.IO;
-using ALDADEX.Views;
 
 namespace ALDADEX.Dialogs
 {

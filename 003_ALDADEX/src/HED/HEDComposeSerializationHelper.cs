@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Xml.Serialization;
 using ALDADEX.Canvas;
-using ALDADEX.Helpers;
 using Utils.Localisation;
 using WpfPropertyGrid;
 using HEL;
@@ -22,7 +21,6 @@ using WELLERO.Visuals.DisplayOnly;
 using ALDADEX.MyEditors;
 using System.Windows.Documents;
 using Utils;
-using ALDADEX.General.Serialization;
 
 namespace ALDADEX.HED
 {

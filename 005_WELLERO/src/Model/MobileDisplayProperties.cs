@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Media;
 using HConvLib;
 using System.Collections.Generic;
-using HConvLib.RomCellVerifications;
 using System.Windows;
 using System.Linq;
 using Utils;

@@ -159,7 +159,9 @@ namespace WELLERO.Model
 		Text				= 9,
 		ConstText			= 10,
 		ConstIntegerValue	= 11,
-		TextBlock			= 12
+		TextBlock			= 12,
+		EnumCellController	= 13,
+		EnumDisplay			= 14
 	}
 
 	public enum SetterTarget
@@ -188,7 +190,17 @@ namespace WELLERO.Model
 		TCP		= 6,
 		HTTP	= 7,
 		ZWIR	= 8,
-		EnOcean	= 9
+		EnOcean	= 9,
+		BACnet	= 10,
+		Modbus	= 11,
+		Snvt	= 12,
+		Zigbee	= 13,
+		Wcan	= 14,
+		Sway	= 15,
+		IR		= 16,
+		RF		= 17,
+		MH20_Serial	= 18,
+		Mobile	= 19
 	}
 
 	public enum VEStructuralCategory
@@ -213,7 +225,13 @@ namespace WELLERO.Model
 		Messaging			= 17,
 		System				= 18,
 		Others				= 19,
-		Lan					= 20
+		Lan					= 20,
+		NO_ROM_PROGRAMMABLE_VE	= 21,
+		PLC					= 22,
+		Firewall			= 23,
+		Controller			= 24,
+		CSV					= 25,
+		Repeater			= 26
 	}
 
 	public enum VisualRepresentationState

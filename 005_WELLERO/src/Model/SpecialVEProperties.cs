@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Xml.Serialization;
-using HConvLib.RomCellVerifications;
 using WELLERO.Visuals.DisplayOnly;
 using Utils;
 

@@ -23,7 +23,10 @@ namespace WELLERO.Visuals
 			Room							= 0x00000200,
 			ProjectViewSpecificVSE			= 0x00000400,
 			VectorElementDisplay			= 0x00000800,
-			AlwaysVisible					= 0x00001000
+			AlwaysVisible					= 0x00001000,
+			ProblemIcon						= 0x00002000,
+			HighestLevel					= 0x00004000,
+			All								= 0x00007FFF
 		}
 	}
 }

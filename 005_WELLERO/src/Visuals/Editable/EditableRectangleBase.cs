@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using WELLERO.Helpers;
 using WELLERO.PropertiesOfVisuals;
-using WELLERO.UserCommands;
 using WELLERO.Visuals.Transformable;
 
 namespace WELLERO.Visuals.Editable

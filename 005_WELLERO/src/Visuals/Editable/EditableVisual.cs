@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using WELLERO.UserCommands;
 using WELLERO.PropertiesOfVisuals;
 using WELLERO.Visuals.Transformable;
 
