@@ -409,13 +409,14 @@ namespace WELLERO.PropertiesOfVisuals
 		}
 
 		/// <summary>
-		/// Multiplies the pen thickness by factor, for a shape resized by that factor.
+		/// Multiplies the pen thickness by factor, for a shape resized by that factor. The pen is
+		/// replaced by a copy, since the same pen object may be shared with other properties.
 		/// </summary>
 		public void ScalePenThickness(double factor)
 		{
 			if (fPen == null)
 				return;
-			Pen pen = fPen.IsFrozen ? fPen.CloneCurrentValue() : fPen;
+			Pen pen = fPen.CloneCurrentValue();
 			pen.Thickness = pen.Thickness * factor;
 			Pen = pen;
 		}
