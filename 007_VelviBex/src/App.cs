@@ -17,6 +17,7 @@ using System.Windows.Markup;
 using Utils.Localisation;
 using System.ServiceProcess;
 using VelviBex.Utils;
+using MessageBoxButton = System.Windows.MessageBoxButton;
 
 namespace VelviBex
 {

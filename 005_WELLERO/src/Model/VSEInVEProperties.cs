@@ -97,6 +97,7 @@ namespace WELLERO.Model
         public XmlLocalString ToolTip { get; set; }
         public VectorSubElementType Type { get; set; }
         public int? MemCellId { get; set; }
+        public VectorSubElementAlignment Alignment { get; set; }
 
 
         public bool IsBinarySerialized

@@ -3,7 +3,6 @@ using System.Linq;
 using Divelements.SandRibbon;
 using WELLERO.Helpers;
 using WELLERO.Model;
-using HWMU.Models;
 using VelviBex.AddModule.DataObjects;
 using VelviBex.Attributes;
 using ZWIRModules.Model;
@@ -41,7 +40,7 @@ namespace VelviBex.AddModule
         {
             switch (protocol)
             {
-                case VEProtocol.ModbusRTU:
+                case VEProtocol.Modbus:
                     return 752;
                 case VEProtocol.ZWIR:
                     return 11;

@@ -23,6 +23,7 @@ using WELLERO.Visuals.Transformable;
 using WELLERO.PropertiesOfVisuals;
 using VelviBex.AddModule;
 using System.ComponentModel;
+using Math = System.Math;
 
 namespace VelviBex.Canvas
 {
@@ -417,7 +418,7 @@ namespace VelviBex.Canvas
                 {
                     switch (change.VisualRepresentationState)
                     {
-                        case VisualRepresentationState.Added:
+                        case VisualRepresentationState.AddedToCurrentFloor:
                             // A memory-cell connection can have visuals on several floors, so it
                             // is spread across floor dictionaries instead of going only to the
                             // current floor.
@@ -437,15 +438,15 @@ namespace VelviBex.Canvas
                         case VisualRepresentationState.Deleted:
                             ProcessDeletedIVisualRepresentation(floorVisuals, change);
                             break;
-                        case VisualRepresentationState.Hide:
+                        case VisualRepresentationState.Hidden:
                             ProcessHideIVisualRepresentation(floorVisuals, change);
                             break;
-                        case VisualRepresentationState.Show:
+                        case VisualRepresentationState.Shown:
                             ProcessShowIVisualRepresentation(floorVisuals, change);
                             break;
                         // A generic change is handled as delete plus add. Its visuals are rebuilt
                         // from scratch and reinserted at their z-order position.
-                        case VisualRepresentationState.SomethingChanged:
+                        case VisualRepresentationState.Refresh:
                             ProcessDeletedIVisualRepresentation(floorVisuals, change);
                             ProcessAddedToCurrentFloor(floorVisuals, change);
                             break;
@@ -600,7 +601,7 @@ namespace VelviBex.Canvas
             // visible again.
             iAllVisuals.Clear();
             iDOVSE.Clear();
-            RolesHidden = VisualRole.Role_None;
+            RolesHidden = VisualRole.None;
         }
 
         private void vm_SnapToGuidelines(object sender, HomeDrawingViewModel.EventBroker.SnapToGuidelinesEventArgs e)
@@ -1998,7 +1999,7 @@ namespace VelviBex.Canvas
         {
             // Visuals whose role includes the always-visible flag stay drawn even when their
             // element is hidden.
-            if ((visual.VisualRole & VisualRole.Role_AlwaysVisible_IVisalRepresentation) != VisualRole.Role_AlwaysVisible_IVisalRepresentation)
+            if ((visual.VisualRole & VisualRole.AlwaysVisible) != VisualRole.AlwaysVisible)
                 visual.SetClipping(new RectangleGeometry(new Rect(0, 0, 0, 0)));
         }
 

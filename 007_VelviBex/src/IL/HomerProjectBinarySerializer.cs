@@ -7,7 +7,6 @@ using VelviBex.Model;
 using VelviBex.ViewModel.Dialogs;
 using WELLERO.Helpers;
 using WELLERO.Model;
-using WELLERO.Model.VectorElements;
 using WELLERO.VectorSubElements;
 using Utils;
 using Utils.Localisation;
@@ -1522,13 +1521,13 @@ namespace VelviBex.IL
             offset = SerializeCell(
               "ColumnCount",
               "Number of columns.",
-              MEMCellSize.mcsByte,
+              MEMCellSize.Byte,
               BitConverter.GetBytes((short)Convert.ToByte(mobileGridDTO.ColumnCount)), offset);
 
             offset = SerializeCell(
             "RowCount",
             "Number of rows.",
-            MEMCellSize.mcsByte,
+            MEMCellSize.Byte,
               BitConverter.GetBytes((short)Convert.ToByte(mobileGridDTO.RowCount)), offset);
 
             // With a null description the name cell is left out. The returned byte count from the
@@ -1538,7 +1537,7 @@ namespace VelviBex.IL
                 offset = SerializeCell(
              "DescriptionText",
              "Name of grid",
-             MEMCellSize.mcsString,
+             MEMCellSize.Array8,
                   Encoding.Unicode.GetBytes(mobileGridDTO.DescriptionText), offset);
             }
             #endregion
@@ -1563,7 +1562,6 @@ namespace VelviBex.IL
             MEMCellData faultCellData = new MEMCellData()
             {
                 CellSize = size,
-                Description = new XmlLocalString { DefaultPhrase = description },
                 Value = value,
                 Name = new XmlLocalString { DefaultPhrase = name }
             };
@@ -1615,7 +1613,7 @@ namespace VelviBex.IL
 
                 // This selects the input sub-elements whose MemCellId equals this ROM cell's id.
                 // Any match means the cell is fed by a connection.
-                var conx = from vse in veSource.VE.VectorSubElements where vse.Type == VectorSubElementType.VSE_INPUT && vse.MemCellId.HasValue == true && vse.MemCellId.Equals(realMemCell.Id) select vse;
+                var conx = from vse in veSource.VE.VectorSubElements where vse.Type == VectorSubElementType.Input && vse.MemCellId.HasValue == true && vse.MemCellId.Equals(realMemCell.Id) select vse;
                 
                 string cellValue = cellDTO.CellValue;
 

@@ -7,7 +7,6 @@ using System.Reflection;
 using VelviBex.Model;
 using VelviBex.Model.ILMappers;
 using VelviBex.Model.ObjectIdGenerators;
-using VelviBex.Utilities;
 using WELLERO.Model;
 using WELLERO.VectorSubElements;
 using System.Collections;
@@ -92,10 +91,10 @@ namespace VelviBex.IL
         bool IsElementToBeRemovedByConverterTo22(HomerRomElementDTOBase element)
         {
             //statistics
-            if (element.StandardRomObjectPropertiesDTO.Class == 989 && element.StandardRomObjectPropertiesDTO.Protocol == VEProtocol.Bac)
+            if (element.StandardRomObjectPropertiesDTO.Class == 989 && element.StandardRomObjectPropertiesDTO.Protocol == VEProtocol.BACnet)
             { return true; }
             //VS2006
-            if (element.StandardRomObjectPropertiesDTO.Class == 701 && element.StandardRomObjectPropertiesDTO.Protocol == VEProtocol.Bac)
+            if (element.StandardRomObjectPropertiesDTO.Class == 701 && element.StandardRomObjectPropertiesDTO.Protocol == VEProtocol.BACnet)
             { return true; }
             //Changed VisualSensor to XVisualSensor
             if (element.StandardRomObjectPropertiesDTO.Class == 512 && element.StandardRomObjectPropertiesDTO.Protocol == VEProtocol.BACnet)
@@ -270,7 +269,7 @@ namespace VelviBex.IL
                     }
                     if (isProjectToBeConvertedTo23)
                     {
-                        if (element.StandardRomObjectPropertiesDTO.Protocol == VEProtocol.Bac
+                        if (element.StandardRomObjectPropertiesDTO.Protocol == VEProtocol.BACnet
                             && element.StandardRomObjectPropertiesDTO.Class == 837)
                         {
                             // Class 837 is left out of the invalid element check in
@@ -314,7 +313,7 @@ namespace VelviBex.IL
         HomerVectorElementDTO GetNOP(int objectId, HomerVectorElementDTO element, int offsetX, int offsetY)
         {
             VEInVDProperties nopV = new VEInVDProperties();
-            VectorElementsManager.Key k = new VectorElementsManager.Key(804, VEProtocol.Bac);
+            VectorElementsManager.Key k = new VectorElementsManager.Key(804, VEProtocol.BACnet);
             nopV.AttachVEProperties(VectorElementsManager.GetVEPropertiesCloneForTypeNumber(k));
             nopV.VERelativePath = VectorElementsManager.GetResourceDescriptorForTypeNumber(k).Path;
             nopV.TranslateX = element.StandardRomObjectPropertiesDTO.PosX + 500 * offsetX;
@@ -337,7 +336,7 @@ namespace VelviBex.IL
                 StandardRomObjectPropertiesDTO =
                     {
                         Class = 260,
-                        Protocol = VEProtocol.Bac,
+                        Protocol = VEProtocol.BACnet,
                         PosX = element.StandardRomObjectPropertiesDTO.PosX,
                         PosY = element.StandardRomObjectPropertiesDTO.PosY,
                         ParentId =     element.StandardRomObjectPropertiesDTO.ObjectId,
@@ -630,7 +629,7 @@ namespace VelviBex.IL
                         // that is bound to an input VSE gets its value reset to "0".
                         var realMemCell = realVe.GetROMCell(memCell.CellName);
                         var quest = from vse in realVe.VectorSubElements
-                                    where vse.Type == VectorSubElementType.InputVse
+                                    where vse.Type == VectorSubElementType.Input
                                        && vse.MemCellId.HasValue && vse.MemCellId.Value == realMemCell.Id
                                     select vse;
                         if (quest.Count() > 0)
@@ -671,8 +670,8 @@ namespace VelviBex.IL
                                 // Each end must map to exactly one VSE of the right type that is
                                 // visible in the element's preset. Having none, or more than one,
                                 // drops the connection.
-                                if (!HasExactlyOneMatchingVSE(sourceVE, VectorSubElementType.InputVse, sourceMemCell.Id, element.StandardRomObjectPropertiesDTO.Preset)
-                                    || !HasExactlyOneMatchingVSE(targetVE, VectorSubElementType.OutputVse, targetMemCell.Id, targetElement.StandardRomObjectPropertiesDTO.Preset))
+                                if (!HasExactlyOneMatchingVSE(sourceVE, VectorSubElementType.Input, sourceMemCell.Id, element.StandardRomObjectPropertiesDTO.Preset)
+                                    || !HasExactlyOneMatchingVSE(targetVE, VectorSubElementType.Output, targetMemCell.Id, targetElement.StandardRomObjectPropertiesDTO.Preset))
                                 {
                                     element.Connections.RemoveAt(i);
                                 }

@@ -65,12 +65,12 @@ namespace VelviBex.IL
         public static int GetMobileGridRealByteCount(HomerMobileDisplayDTO homerMobileDisplayDTO)
         {
             int size = GetStandardRomObjectPropertiesByteCount(2);
-            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize._2_bytes);  //st status page 
-            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize._2_bytes);  //num of items in list 
-            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize._1_byte);   //display start index
-            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize._1_byte);   //disable for user
+            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize.Word);  //st status page 
+            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize.Word);  //num of items in list 
+            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize.Byte);   //display start index
+            size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize.Byte);   //disable for user
             if (homerMobileDisplayDTO.DescriptionText != null)
-                size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize._8_bytes);   //description text;
+                size = size + MemCellHelper.CalcMemCellSizeInBytes(MEMCellSize.Array8);   //description text;
             if ((size % 4) != 0)
             {
                 size = size + (4 - (size % 4));

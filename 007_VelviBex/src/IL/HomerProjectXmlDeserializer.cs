@@ -6,7 +6,6 @@ using System.Xml.XPath;
 using System.Windows;
 using Wintellect.PowerCollections;
 using System.Globalization;
-using HomerFirmware.Model;
 using WELLERO.Model;
 
 namespace VelviBex.IL {

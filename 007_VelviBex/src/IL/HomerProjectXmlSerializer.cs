@@ -1,4 +1,3 @@
-using VelviBex.DTO;
 using HomerVersioning;
 using System;
 using System.Collections.Generic;

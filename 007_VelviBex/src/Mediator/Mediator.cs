@@ -27,7 +27,7 @@ namespace VelviBex.Mediator
         /// </summary>
         /// <param name="colleague">The colleague to register</param>
         /// <param name="messages">Enumerates the messages that the colleague wants to receive</param>
-        static public void Register(IColleague colleague, IEnumerable<string> messages)
+        static public void Register(IColleague colleague, params string[] messages)
         {
             lock (internalList)
             {

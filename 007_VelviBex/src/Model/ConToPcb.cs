@@ -974,32 +974,32 @@ namespace VelviBex.Model
             SendRequest("ComToBL", COM, CMD_ENTER_BL);
         }
 
-        public void SendFirmwareProgrammingStart(int proc, byte[] data)
+        public void SendFirmwareProgrammingStart(int processorIndex, byte[] message)
         {
             // The flag is cleared before sending, so only a start reply that arrives after this
             // call is seen.
             iFWProgrammingStarted = false;
-            SendRequest("SendFirmwareProgrammingStart", proc, CMD_FLASH_FW_START_PROGRAM, data);
+            SendRequest("SendFirmwareProgrammingStart", processorIndex, CMD_FLASH_FW_START_PROGRAM, message);
         }
 
-        public void SendFirmwareProgrammingBlock(int proc, byte[] data)
+        public void SendFirmwareProgrammingBlock(int processorIndex, byte[] message)
         {
             iFWBlockProgrammed = false;
-            SendRequest("SendFirmwareProgrammingBlock", proc, CMD_FLASH_FW_BLOCK_WRITE, data);
+            SendRequest("SendFirmwareProgrammingBlock", processorIndex, CMD_FLASH_FW_BLOCK_WRITE, message);
         }
 
         /// <summary>
         /// The finish command has no confirmation flag. Callers cannot wait on it through
         /// WaitForEvent.
         /// </summary>
-        public void SendFirmwareProgrammingFinish(int proc, byte[] data)
+        public void SendFirmwareProgrammingFinish(int processorIndex, byte[] message)
         {
-            SendRequest("SendFirmwareProgrammingFinish", proc, CMD_FLASH_FW_FINISH_PROGRAM, data);
+            SendRequest("SendFirmwareProgrammingFinish", processorIndex, CMD_FLASH_FW_FINISH_PROGRAM, message);
         }
 
-        public void SendProcReset(int proc)
+        public void SendProcReset(int processorIndex)
         {
-            SendRequest("SendProcReset", proc, CMD_RESET);
+            SendRequest("SendProcReset", processorIndex, CMD_RESET);
         }
 
         public void SendFlashProgrammingStart()

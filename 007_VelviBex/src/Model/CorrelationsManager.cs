@@ -216,7 +216,7 @@ namespace VelviBex.Model
 				if (!RomHelper.VEIsFromStandardRange(obj))
                     throw new Exception(CorrelationsManager_Res.Exception_TypeNumberVectorElementuMusiByćZZakresu);
 
-				if ((obj.StandardROMObjectProperties.Protocol == VEProtocol.WELLERO_VE_POINTER_RF.ToString()) && RomHelper.VEIsRFM(obj))
+				if ((obj.StandardROMObjectProperties.Protocol == VEProtocol.RF.ToString()) && RomHelper.VEIsRFM(obj))
 				{
 					result = this.GetRFMObjectIdGenerator();
 				}
@@ -792,7 +792,7 @@ namespace VelviBex.Model
 			
 			// An INPUT may only pair with an OUTPUT, and the other way round. The exception is
 			// thrown before anything is stored.
-			if ((sourceType == VectorSubElementType.INPUT && targetType != VectorSubElementType.OUTPUT) || (sourceType == VectorSubElementType.OUTPUT && targetType != VectorSubElementType.INPUT))
+			if ((sourceType == VectorSubElementType.Input && targetType != VectorSubElementType.Output) || (sourceType == VectorSubElementType.Output && targetType != VectorSubElementType.Input))
 				throw new Exception (CorrelationsManager_Res.Exception_InputCanBeConnectedWithOutputOrViceVersa);
 
             // Źródło
@@ -804,7 +804,7 @@ namespace VelviBex.Model
 			
 			switch (sourceType)
             {
-                case VectorSubElementType.INPUT:
+                case VectorSubElementType.Input:
                     //sprawdzenie, czy ten iov jest już gdzieś podpięty
 
                     //jeśli tak - informacja o tym i exit
@@ -821,7 +821,7 @@ namespace VelviBex.Model
 
                     leftCD.InputToOutputConnections.Add(mcc);
                     break;
-                case VectorSubElementType.OUTPUT:
+                case VectorSubElementType.Output:
                     leftCD.OutputToInputConnections.Add(mcc);
                     break;
             }
@@ -835,7 +835,7 @@ namespace VelviBex.Model
 
 			switch (targetType)
             {
-                case VectorSubElementType.INPUT:
+                case VectorSubElementType.Input:
 
                     //sprawdzenie, czy ten iov jest już gdzieś podpięty
 
@@ -856,7 +856,7 @@ namespace VelviBex.Model
                     
                     rightCD.InputToOutputConnections.Add (backwardsConnection);
 					break;
-				case VectorSubElementType.OUTPUT:
+				case VectorSubElementType.Output:
 					rightCD.OutputToInputConnections.Add (backwardsConnection);
 					break;
 			}

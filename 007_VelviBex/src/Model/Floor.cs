@@ -58,7 +58,7 @@ namespace VelviBex.Model
             VectorDrawing = new VDProperties();
             SchematicImage = new SchematicImage(this);
             // Class 256 and no protocol mark this object as a floor in the controller ROM data.
-            StandardROMObjectProperties = new StandardROMObjectProperties() { Class = 256, Protocol = VEProtocol.None.ToString() };
+            StandardROMObjectProperties = new StandardROMObjectProperties() { Class = 256, Protocol = VEProtocol.Main.ToString() };
             FloorAdditionalRAM = new FloorRAM();
             Visible = true;
         }
@@ -338,7 +338,7 @@ namespace VelviBex.Model
         {
             // Called for every visual before Paint or CreateVisual, so each painting round starts
             // from NotYetGenerated.
-            VisualRepresentationState = VisualRepresentationState.NotYetGenerated;
+            VisualRepresentationState = VisualRepresentationState.Unchanged;
         }
         /// <summary>
         /// Builds one polyline visual per room from a clone of its walls, so setting the scale does

@@ -1,8 +1,6 @@
 using WELLERO.Visuals.DisplayOnly;
 using System.Collections.Generic;
-using ALDADEX.Services.DrawingPresets;
 using VelviBex.Utils;
-using VelviBex.Utils.ConnectionHelpers;
 using WELLERO.Model;
 using log4net;
 using System.Reflection;

@@ -6,14 +6,9 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using WELLERO;
-using WELLERO.Exceptions;
-using WELLERO.IO;
 using WELLERO.Model;
 using WELLERO.PropertiesOfVisuals;
 using WELLERO.Visuals.DisplayOnly;
-using HEL.Exceptions;
-using HEL.GuidSupport;
-using HEL.Xml.Serialization;
 using LEL;
 
 namespace VelviBex.Model
@@ -70,7 +65,7 @@ namespace VelviBex.Model
 			// Fixed class and protocol values identify this object as a room. Clear() on the
 			// properties may reset them.
 			StandardROMObjectProperties.Class = 257;
-			StandardROMObjectProperties.Protocol = VEProtocol.None.ToString();
+			StandardROMObjectProperties.Protocol = VEProtocol.Main.ToString();
 
 			DisplayZOrderPriority = 6;
 
@@ -273,7 +268,7 @@ namespace VelviBex.Model
 
 		public void ResetRepresentationState()
 		{
-			VisualRepresentationState = VisualRepresentationState.Ok;
+			VisualRepresentationState = VisualRepresentationState.Unchanged;
 		}
 
 		public IList<DisplayOnlyVisual> CreateVisuals(double scale)
@@ -286,7 +281,7 @@ namespace VelviBex.Model
 
 			DisplayOnlyVisual curVisual = wallsPropflr.CreateVisual<DisplayOnlyVisual>();
 			curVisual.DisplayZOrderPriority = DisplayZOrderPriority;
-			curVisual.VisualRole = VisualRole.MemoryImage;
+			curVisual.VisualRole = VisualRole.Room;
 
 			result.Add(curVisual);
 
@@ -296,7 +291,7 @@ namespace VelviBex.Model
 				nameProperties.Scale = scale;
 				curVisual = nameProperties.CreateVisual<DisplayOnlyVisual>();
 				curVisual.DisplayZOrderPriority = DisplayZOrderPriority;
-				curVisual.VisualRole = VisualRole.MemoryImage;
+				curVisual.VisualRole = VisualRole.Room;
 
 				result.Add(curVisual);
 			}

@@ -38,7 +38,7 @@ namespace VelviBex.Model
 	    public int DisplayZOrderPriority { get { return 100; } set { throw new NotSupportedException(); } }
 	    public void ResetRepresentationState()
 		{
-			VisualRepresentationState = VisualRepresentationState.Ok;
+			VisualRepresentationState = VisualRepresentationState.Unchanged;
 		}
 
 		public IList<DisplayOnlyVisual> CreateVisuals(double scale)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Threading;
 using HEL;
 using WELLERO.Model;
-using WiHomeConfigurator.Model;
 using Utils.IO;
 
 

@@ -8,7 +8,6 @@ using WELLERO.Model;
 using WELLERO.PropertiesOfVisuals;
 using WELLERO.Visuals;
 using WELLERO.Visuals.DisplayOnly;
-using WELLERO.Visuals.MetafileVisual;
 
 namespace VelviBex.Utils
 {
@@ -45,7 +44,7 @@ namespace VelviBex.Utils
                 y1 -= ve.TranslateY;
             }
 
-            PropertiesOfDisplayOnlyVisual backFdPOV = new PropertiesOfImageSource(new Pen(Brushes.Black, 1),
+            PropertiesOfVisual backFdPOV = new PropertiesOfImageSource(new Pen(Brushes.Black, 1),
                 imageSource, x1, y1, x1 + 128, y1 + 128, 0) { Scale = scale };
 
             DisplayOnlyVisual backFd = backFdPOV.CreateVisual<DisplayOnlyVisual>();

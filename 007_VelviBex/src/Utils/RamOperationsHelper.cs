@@ -57,7 +57,7 @@ namespace VelviBex.Utils
                 if (memCell.Value.Length != changedCell.Value.Length)
                 {
                     Array.Clear(memCell.Value, 0, memCell.Value.Length);
-                    int sizeToCopy = Math.Min(memCell.Value.Length, changedCell.Value.Length);
+                    int sizeToCopy = System.Math.Min(memCell.Value.Length, changedCell.Value.Length);
                     Array.Copy(changedCell.Value, memCell.Value, sizeToCopy);
                 }
                 else

@@ -85,7 +85,7 @@ namespace VelviBex.ViewModel
         
         public void ResetRepresentationState()
         {
-            VisualRepresentationState = VisualRepresentationState.NoChange;
+            VisualRepresentationState = VisualRepresentationState.Unchanged;
         }
         
         
@@ -233,7 +233,7 @@ namespace VelviBex.ViewModel
             // All three flags are set together so one event reports this representation as
             // deleted, added and refreshed. Clear and the Attach methods each suggest a single
             // change instead.
-            VisualRepresentationState = VisualRepresentationState.Added | VisualRepresentationState.Deleted | VisualRepresentationState.Refresh;
+            VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor | VisualRepresentationState.Deleted | VisualRepresentationState.Refresh;
             sie.AddVisualRepresentation(this);
 
             ParentHomeDrawingViewModel.Events.SuggestInvalidate(sie);

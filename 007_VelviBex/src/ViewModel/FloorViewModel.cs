@@ -9,9 +9,10 @@ namespace VelviBex.ViewModel
     using System.Windows.Media;
     using VelviBex.Mediator;
     using VelviBex.Model;
-    using VelviBex.Model.NotificationMessages;
+    using static VelviBex.Model.NotificationMessages;
     using VelviBex.View.Dialogs;
     using VelviBex.ViewModel.Dialogs;
+    using ObjectIdGenerators = VelviBex.Model.ObjectIdGenerators;
     using WELLERO.Model;
     using WELLERO.PropertiesOfVisuals;
     using log4net;
@@ -100,7 +101,7 @@ namespace VelviBex.ViewModel
         /// </summary>
         public IRomObject GetElementFromPoint(Point point, bool visible)
         {
-            var e = ParentHomeDrawingViewModel.GetMobileFromPoint(point);
+            IRomObject e = ParentHomeDrawingViewModel.GetMobileFromPoint(point);
             if (e == null)
                 foreach (var r in FloorModel.Rooms)
                 {
@@ -291,7 +292,7 @@ namespace VelviBex.ViewModel
                 childVe.TranslateX += dx;
                 childVe.TranslateY += dy;
                 childVe.FixBoundingRect();
-                childVe.VisualRepresentationState = VisualRepresentationState.TranslationState;
+                childVe.VisualRepresentationState = VisualRepresentationState.Moved;
                 invalidateSpec.AddVisualRepresentation(childVe);
                 ParentHomeDrawingViewModel.RedrawAllConnectionsAndSpecialVesFor(childVe);
             }
@@ -312,7 +313,7 @@ namespace VelviBex.ViewModel
         {
             point = ParentHomeDrawingViewModel.DTP.TransformByRealInversedScale(point);
             //preset
-            ComposePreset preset = ComposePreset.None;
+            ComposePreset preset = ComposePreset.Default;
             PresetSelectorViewModel psvm = null;
             if (veInVD.VE.ActivePresets.Count() > 1)
             {
@@ -406,9 +407,9 @@ namespace VelviBex.ViewModel
         public void MarkMobileGridCellIfPointIsOverOne(Point displayPoint, bool transform, string protocol, out bool allowDrop)
         {
             // Drop into a cell is allowed only for a non-blank protocol equal to
-            // VEProtocol.HomerOrNone. Further down it is also narrowed by whether the hovered cell
+            // VEProtocol.Homer. Further down it is also narrowed by whether the hovered cell
             // is empty.
-            allowDrop = !string.IsNullOrWhiteSpace(protocol) && protocol == VEProtocol.HomerOrNone.ToString();
+            allowDrop = !string.IsNullOrWhiteSpace(protocol) && protocol == VEProtocol.Homer.ToString();
             Point p = displayPoint;
             if (transform)
             {

@@ -165,14 +165,14 @@ namespace VelviBex.ViewModel
                 foreach (MemCellsConnection memCellsConnection in currentlyEdited.InputToOutputConnections)
                 {
                     connection = memCellsConnection;
-                    connection.VisualRepresentationState = VisualRepresentationState.AddedToView;
+                    connection.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
                     args.AddVisualRepresentation(connection);
                     UpdateCellsOnDifferentFloors(dictOfMovedCellsToCorrespondingCells, currentlyEdited, connection, false);
                 }
                 foreach (MemCellsConnection memCellsConnection in currentlyEdited.OutputToInputConnections)
                 {
                     connection = memCellsConnection;
-                    connection.VisualRepresentationState = VisualRepresentationState.AddedToView;
+                    connection.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
                     args.AddVisualRepresentation(connection);
                     // The output-to-input connections of the moved element are looked up in the
                     // input-to-output lists of other descriptors (inputs = true). This is the same
@@ -196,7 +196,7 @@ namespace VelviBex.ViewModel
             var args = new EventBroker.SuggestedInvalidateEventArgs();
             foreach (var specialVe in vectorElement.AllAttachedSpecialVEProperties)
             {
-                specialVe.VisualRepresentationState = VisualRepresentationState.AddedToView;
+                specialVe.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
                 args.AddVisualRepresentation(specialVe);
             }
             // Changes may be null or empty when no special displays are attached; in that case no
@@ -339,7 +339,7 @@ namespace VelviBex.ViewModel
             EventBroker.SuggestedInvalidateEventArgs args =
                 new EventBroker.SuggestedInvalidateEventArgs();
 
-            ve.VisualRepresentationState = VisualRepresentationState.RemovedFromView;
+            ve.VisualRepresentationState = VisualRepresentationState.Deleted;
             args.AddVisualRepresentation(ve);
             var veObjectId = ve.StandardROMObjectProperties.ObjectId;
             // Connections are looked up by the element's object id before RemoveObjectById runs,
@@ -351,20 +351,20 @@ namespace VelviBex.ViewModel
 
                 foreach (var memCellsConnection in inputToOutputConnections)
                 {
-                    memCellsConnection.VisualRepresentationState = VisualRepresentationState.RemovedFromView;
+                    memCellsConnection.VisualRepresentationState = VisualRepresentationState.Deleted;
                     args.AddVisualRepresentation(memCellsConnection);
                 }
 
                 foreach (var memCellsConnection in outputToInputConnections)
                 {
-                    memCellsConnection.VisualRepresentationState = VisualRepresentationState.RemovedFromView;
+                    memCellsConnection.VisualRepresentationState = VisualRepresentationState.Deleted;
                     args.AddVisualRepresentation(memCellsConnection);
                 }
             }
 
             foreach (var specialVe in ve.AllAttachedSpecialVEProperties)
             {
-                specialVe.VisualRepresentationState = VisualRepresentationState.RemovedFromView;
+                specialVe.VisualRepresentationState = VisualRepresentationState.Deleted;
                 args.AddVisualRepresentation(specialVe);
             }
 
@@ -753,11 +753,11 @@ namespace VelviBex.ViewModel
                 var vseName = vse.Name;
                 // A name sub-element carries an input connection, and a results sub-element
                 // carries output connections.
-                if (vse.Type == VectorSubElementType.name)
+                if (vse.Type == VectorSubElementType.Input)
                 {
                     RemoveInputConnection(veID, vseName);
                 }
-                if (vse.Type == VectorSubElementType.results)
+                if (vse.Type == VectorSubElementType.Output)
                 {
                     // Each output connection is invalidated before the whole set is removed from
                     // Correlations.

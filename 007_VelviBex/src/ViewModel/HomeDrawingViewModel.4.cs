@@ -99,7 +99,7 @@ namespace VelviBex.ViewModel
             public void SuggestInvalidateForAdded(IVisualRepresentation vr)
             {
                 SuggestedInvalidateEventArgs singleAdd = new SuggestedInvalidateEventArgs();
-                vr.VisualRepresentationState = VisualRepresentationState.Added;
+                vr.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
                 singleAdd.AddVisualRepresentation(vr);
                 SuggestInvalidate(singleAdd);
             }
@@ -139,7 +139,7 @@ namespace VelviBex.ViewModel
             public void SuggestInvalidateForRefresh(IVisualRepresentation vr)
             {
                 SuggestedInvalidateEventArgs singleRefresh = new SuggestedInvalidateEventArgs();
-                vr.VisualRepresentationState = VisualRepresentationState.Refreshed;
+                vr.VisualRepresentationState = VisualRepresentationState.Refresh;
                 singleRefresh.AddVisualRepresentation(vr);
                 SuggestInvalidate(singleRefresh);
             }
@@ -205,7 +205,7 @@ namespace VelviBex.ViewModel
 
           
             // set full opacity for user view
-            this.Events.FireVisualsOpacityChangeRequest(VisualRole.SlidingArea, 1);
+            this.Events.FireVisualsOpacityChangeRequest(VisualRole.Room, 1);
         }
 
         #endregion // User Restart Command
@@ -465,7 +465,7 @@ namespace VelviBex.ViewModel
             // Rooms and classifications
             if (!this.IsShowRooms)
             {
-                filter |= VisualRole.SlidingArea;                
+                filter |= VisualRole.Room;                
                 this.HideRooms();
             }
             else
@@ -476,7 +476,7 @@ namespace VelviBex.ViewModel
             // Named shapes
             if (IsShowShapes == false)
             {
-                filter |= VisualRole.NamedShape;
+                filter |= VisualRole.VectorElementShape;
                 HideShapes();
             }
             else
@@ -486,7 +486,7 @@ namespace VelviBex.ViewModel
             // Displays that can use memory cells from other objects
             if (!IsShowDisplays)
             {
-                filter |= VisualRole.Display;
+                filter |= VisualRole.VectorElementDisplay;
                 HideDisplays();
             }
             else
@@ -496,7 +496,7 @@ namespace VelviBex.ViewModel
             // Simple memory cell source objects (No filters, no actions)
             if (!IsShowDrivers)
             {
-                filter |= VisualRole.MemoryCellSource;
+                filter |= VisualRole.VectorElementDriver;
                 HideDrivers();
             }
             else
@@ -506,7 +506,7 @@ namespace VelviBex.ViewModel
             // Memory cell consumer, and its derivatives like effectors and repeaters and switches.
             if (!IsShowRFUnits)
             {
-                filter |= VisualRole.MemoryCellConsumer;
+                filter |= VisualRole.VectorElementRFUnit;
                 HideRFUnits();
             }
             else
@@ -531,7 +531,7 @@ namespace VelviBex.ViewModel
             // sets AreVSEsOnUserView to true, showing sets it to false.
             if (!IsShowProjectSpecificVSE)
             {
-                filter |= VisualRole.ProjectSpecificVSE;
+                filter |= VisualRole.ProjectViewSpecificVSE;
                 HideProjectSpecificVSEs();
             }
             else
@@ -590,26 +590,26 @@ namespace VelviBex.ViewModel
 
         private void HideRFUnits()
         {
-            ShowHideByFilterCategory(VEFilterCategory.RFControl, false);
+            ShowHideByFilterCategory(VEFilterCategory.RFUnits, false);
         }
 
         private void HideShapes()
         {
-            ShowHideByFilterCategory(VEFilterCategory.NamedShape, false);
+            ShowHideByFilterCategory(VEFilterCategory.Shapes, false);
 
 
         }
 
         private void HideDisplays()
         {
-            ShowHideByFilterCategory(VEFilterCategory.Display, false);
+            ShowHideByFilterCategory(VEFilterCategory.Displays, false);
 
            
 
         }
         private void HideDrivers()
         {
-            ShowHideByFilterCategory(VEFilterCategory.Driver, false);
+            ShowHideByFilterCategory(VEFilterCategory.Drivers, false);
 
            
 
@@ -617,22 +617,22 @@ namespace VelviBex.ViewModel
 
         private void ShowRFUnits()
         {
-            ShowHideByFilterCategory(VEFilterCategory.RFControl, true);
+            ShowHideByFilterCategory(VEFilterCategory.RFUnits, true);
         }
 
         private void ShowShapes()
         {
-            ShowHideByFilterCategory(VEFilterCategory.NamedShape, true);
+            ShowHideByFilterCategory(VEFilterCategory.Shapes, true);
         }
 
 
         private void ShowDisplays()
         {
-            ShowHideByFilterCategory(VEFilterCategory.Display, true);
+            ShowHideByFilterCategory(VEFilterCategory.Displays, true);
         }
         private void ShowDrivers()
         {
-            ShowHideByFilterCategory(VEFilterCategory.Driver, true);
+            ShowHideByFilterCategory(VEFilterCategory.Drivers, true);
         }
 
         /// <summary>
@@ -709,10 +709,10 @@ namespace VelviBex.ViewModel
             var args = new EventBroker.SuggestedMemCellsEditorWindowEventArgs();
             List<MEMCellData> monitor = new List<MEMCellData>();
 
-            args.CellType = MemCellType.Ram;
+            args.CellType = MemCellType.RAM;
             foreach (MEMCellData cell in ve.VE.RAMCells)
             {
-                if (cell.MemCellValueEditor != MemCellValueEditorTypes.Hidden)
+                if (cell.MemCellValueEditor != MemCellValueEditorTypes.None)
                     monitor.Add((MEMCellData)cell.Clone());
             }
 
@@ -733,7 +733,7 @@ namespace VelviBex.ViewModel
             MemCellType cellType = param.CellType;
             switch (cellType)
             {
-                case MemCellType.Ram:
+                case MemCellType.RAM:
                     ManuallyUpdateRamCells(param.MemCells, Correlations, param.VE);
                     break;
             }

@@ -31,7 +31,7 @@ using HWMU;
                 // The delegate is copied into a local first so that a subscriber removed on
                 // another thread between the null check and the call cannot leave a null delegate
                 // to be invoked.
-                var handler = MouseMoveDuringCreatingConnectionSuggested;
+                var handler = MouseMoveDuringCreatingConnection;
 
                 // With no subscriber attached, the notification is dropped silently and nothing is
                 // raised.

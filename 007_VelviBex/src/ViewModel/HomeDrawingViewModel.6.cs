@@ -11,9 +11,6 @@ using WELLERO.Model;
 using WELLERO.Visuals.DisplayOnly;
 using VelviBex.Utils;
 using VelviBex.WirelessConnection;
-using HomerFirmware;
-using HomerFirmware.FirmwareLibrary;
-using HomerFirmware.Requests;
 using HomerVersioning;
 using MapElements = VelviBex.Model.MapElements;
 
@@ -30,7 +27,7 @@ namespace VelviBex.ViewModel
                 // The handler is read into abn, which is checked for null and then invoked, so
                 // raising this with no subscriber does nothing. abn is not declared in this part
                 // of the class.
-                if (abn != null) abn(VM, ea);
+                if (ChooseMobileGridProperties != null) ChooseMobileGridProperties(VM, ea);
             }
 
             /// <summary>

@@ -50,13 +50,11 @@ namespace VelviBex.ViewModel {
 
 		#region Events
 
-		private EventBroker fEvents;
 
 		#endregion
 
 		#region DTP
 
-		private DisplayTransformProjection fDTP;
 
 		#endregion
 
@@ -109,11 +107,8 @@ namespace VelviBex.ViewModel {
 
 		#region View Commands
 
-		private RelayCommand fViewAllCommand;
 
-		private RelayCommand fViewProjectCommand;
 
-		private RelayCommand fViewUserCommand;
 
 		private RelayCommand fViewRoomsToggleCommand;
 
@@ -276,7 +271,7 @@ namespace VelviBex.ViewModel {
 					}
 					else {
 						Correlations.RegisterObject( createdElement );
-						if( RomHelper.VEIsRFM( createdElement ) && ( createdElement.StandardROMObjectProperties.Protocol == VEProtocol.WIMOD.ToString() ) ) {
+						if( RomHelper.VEIsRFM( createdElement ) && ( createdElement.StandardROMObjectProperties.Protocol == VEProtocol.RF.ToString() ) ) {
 							if( rfIds.Contains( createdElement.StandardROMObjectProperties.ObjectId ) ) {
 								throw new Exception( HomeDrawingViewModel_Res.Exception_DuplicationOfRFObjectIds );
 							}
@@ -353,7 +348,7 @@ namespace VelviBex.ViewModel {
 								vse => vse.Name == connectionDTO.TargetCellName.Split( '.' )[ 0 ]
 								&& vse.Alignment != VectorSubElementAlignment.AlignmentDependentOnMemCell
 								).Single();
-							Correlations.EstablishConnection( sourceVeId , targetVEId , VectorSubElementType.SourceReactionCell , VectorSubElementType.TargetReactionCell , sourceMemCellId , targetMemCellId , sourceVSE.Name , targetVSE.Name );
+							Correlations.EstablishConnection( sourceVeId , targetVEId , VectorSubElementType.Input , VectorSubElementType.Output , sourceMemCellId , targetMemCellId , sourceVSE.Name , targetVSE.Name );
 						}
 					}
 				}
@@ -473,7 +468,7 @@ namespace VelviBex.ViewModel {
 					foreach( Int32 objectId in Correlations.Correlations[ floorObjectId ] ) {
 						IRomObject objectToHandle = Correlations.IdsToReferences[ objectId ];
 						if( objectToHandle is Room || objectToHandle is MobileDisplayProperties ) {
-							( ( IVisualRepresentation ) objectToHandle ).VisualRepresentationState = VisualRepresentationState.Dirty;
+							( ( IVisualRepresentation ) objectToHandle ).VisualRepresentationState = VisualRepresentationState.Refresh;
 							e.AddVisualRepresentation( ( IVisualRepresentation ) objectToHandle );
 
 							if( !Correlations.Correlations.ContainsKey( objectId ) ) {
@@ -516,10 +511,10 @@ namespace VelviBex.ViewModel {
 		}
 
 		private void RedrawVEInVDProperties( VEInVDProperties prop , HomeDrawingViewModel.EventBroker.SuggestedInvalidateEventArgs ea ) {
-			prop.VisualRepresentationState = VisualRepresentationState.Dirty;
+			prop.VisualRepresentationState = VisualRepresentationState.Refresh;
 			ea.AddVisualRepresentation( prop );
 			foreach( var item in prop.AllAttachedSpecialVEProperties ) {
-				item.VisualRepresentationState = VisualRepresentationState.Dirty;
+				item.VisualRepresentationState = VisualRepresentationState.Refresh;
 				ea.AddVisualRepresentation( item );
 			}
 
@@ -527,7 +522,7 @@ namespace VelviBex.ViewModel {
 			if( Correlations.Connections.ContainsKey( prop.StandardROMObjectProperties.ObjectId ) ) {
 				List<MemCellsConnection> cons = Correlations.Connections[ prop.StandardROMObjectProperties.ObjectId ].InputToOutputConnections;
 				foreach( MemCellsConnection con in cons ) {
-					con.VisualRepresentationState = VisualRepresentationState.Dirty;
+					con.VisualRepresentationState = VisualRepresentationState.Refresh;
 					ea.AddVisualRepresentation( con );
 				}
 			}

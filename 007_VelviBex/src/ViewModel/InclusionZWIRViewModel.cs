@@ -402,7 +402,7 @@ namespace VelviBex.ViewModel
                 if (obj is VEInVDProperties)
                 {
                     VEInVDProperties ve = (VEInVDProperties)obj;
-                    if (ve.StandardROMObjectProperties.Protocol == VEProtocol.PROTOCOL_ZWIRCLIENT.ToString()
+                    if (ve.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString()
                         && (WhichType(ve) == ZwirType.GatewayETH || WhichType(ve) == ZwirType.GatewayUSB))
                     {
                         GatewaysDataItem gdi = new GatewaysDataItem()

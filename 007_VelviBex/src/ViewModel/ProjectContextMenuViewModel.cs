@@ -89,7 +89,7 @@ namespace VelviBex.ViewModel
             {
               ProcessIncludeZWIR(ve);
             }
-              if (RomHelper.VEIsRegistrable(ve) && ve.StandardROMObjectProperties.Protocol == VEProtocol.RFID.ToString())
+              if (RomHelper.VEIsRegistrable(ve) && ve.StandardROMObjectProperties.Protocol == VEProtocol.RF.ToString())
             {
               ProcessRFMs(ve);
             }

@@ -69,8 +69,8 @@ namespace VelviBex.ViewModel
                 // Cells with no editor, a string editor or a date editor do not make an element
                 // editable here.
                 if(ram.MemCellValueEditor != MemCellValueEditorTypes.None &&
-                   ram.MemCellValueEditor != MemCellValueEditorTypes.StringEditor &&
-                   ram.MemCellValueEditor != MemCellValueEditorTypes.DateEditor)
+                   ram.MemCellValueEditor != MemCellValueEditorTypes.Text &&
+                   ram.MemCellValueEditor != MemCellValueEditorTypes.DatePicker)
                 {
                     if (!Commands.ContainsKey(ContextMenuCommandType.EditRAMCells))
                     {
@@ -80,7 +80,7 @@ namespace VelviBex.ViewModel
                         {
                             Command = relayCommand,
                             VE = ve,
-                            CellType = MemCellType.Ram
+                            CellType = MemCellType.RAM
                         };
                         Commands.Add(ContextMenuCommandType.EditRAMCells, new List<ViewModelBase> { editMemCellViewModel });
                     }

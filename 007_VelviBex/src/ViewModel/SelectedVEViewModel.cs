@@ -106,7 +106,7 @@ namespace VelviBex.ViewModel
         
         public void ResetRepresentationState()
         {
-            VisualRepresentationState = VisualRepresentationState.NoChange;
+            VisualRepresentationState = VisualRepresentationState.Unchanged;
         }
         
         

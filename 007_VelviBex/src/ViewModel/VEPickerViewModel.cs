@@ -69,7 +69,7 @@ namespace VelviBex.ViewModel
 
                 // Equipment goes to AllProtocolsVEs, the module-like categories go to
                 // AddModuleVEs, and everything else goes to VEs.
-                if (distinctStructuralCategory == VEStructuralCategory.Equipment)
+                if (distinctStructuralCategory == VEStructuralCategory.Hardware)
                 {
                     // Dictionary.Add throws if two categories localise to the same string.
                     AllProtocolsVEs.Add(
@@ -78,7 +78,7 @@ namespace VelviBex.ViewModel
                 }
                 else if (distinctStructuralCategory == VEStructuralCategory.PLC ||
                          distinctStructuralCategory == VEStructuralCategory.Firewall ||
-                         distinctStructuralCategory == VEStructuralCategory.Display ||
+                         distinctStructuralCategory == VEStructuralCategory.Displays ||
                          distinctStructuralCategory == VEStructuralCategory.Controller ||
                          distinctStructuralCategory == VEStructuralCategory.CSV ||
                          distinctStructuralCategory == VEStructuralCategory.Repeater)

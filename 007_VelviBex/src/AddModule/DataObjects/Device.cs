@@ -2,12 +2,9 @@ using System;
 using System.Windows;
 using WELLERO.Model;
 using WELLERO.Service.VirtualDevice;
-using HWMU.CommonService.CommandService;
-using HWMU.DataAccess;
 using WELLERO.Service.ROMMapping;
 using WELLERO.Hardware;
 using VelviBex.Mediator;
-using PCBConnection.PCBHardware;
 using VelviBex.AddModule.View;
 
 namespace VelviBex.AddModule.DataObjects

@@ -3,13 +3,10 @@ using System.Text;
 using System.Windows;
 using WELLERO.Model;
 using WELLERO.Service.VirtualDevice;
-using HWMU.CommonService.CommandService;
 using WELLERO.Service.ROMMapping;
-using HWMU.DataAccess;
 using VelviBex.AddModule.View;
 using WELLERO.Hardware;
 using VelviBex.Mediator;
-using PCBConnection.PCBHardware;
 
 namespace VelviBex.AddModule.DataObjects
 {

@@ -1,13 +1,10 @@
 using System.Windows;
 using WELLERO.Model;
 using WELLERO.Service.VirtualDevice;
-using HWMU.CommonService.CommandService;
-using HWMU.DataAccess;
 using VelviBex.AddModule.View;
 using WELLERO.Service.ROMMapping;
 using WELLERO.Hardware;
 using VelviBex.Mediator;
-using PCBConnection.PCBHardware;
 
 namespace VelviBex.AddModule.DataObjects
 {

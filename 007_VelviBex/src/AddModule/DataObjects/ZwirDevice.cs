@@ -345,6 +345,16 @@ namespace VelviBex.AddModule.DataObjects
             return WhichType(ClassID);
         }
 
+        /// <summary>
+        /// Includes the device in the board's network; ZwirGateway and ZwirModule send their own
+        /// inclusion. A plain device has no inclusion command, so it fails.
+        /// </summary>
+        /// <param name="c">Maximum time (in seconds) to wait to confirm the inclusion.</param>
+        public virtual ExecutionStatus Include(NameValuePair c)
+        {
+            return new ExecutionStatus { Success = false, ErrorMessage = View.AddModule_Res.ErrorInclude };
+        }
+
         public override void VeInVDFromCloneVE(VEProperties ve)
         {
             base.VeInVDFromCloneVE(ve);

@@ -6,6 +6,8 @@ using VelviBex.AddModule.View;
 
 namespace VelviBex.AddModule.DataObjects
 {
+    using Model = VelviBex.Model;
+
     /// <summary>
     /// Used by the ConfiguratorHomeGateway frame.
     /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using WELLERO.Model;
-using HWMU.Models;
 
 namespace VelviBex.AddModule.DataObjects
 {

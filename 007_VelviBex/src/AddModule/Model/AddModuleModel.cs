@@ -2,24 +2,14 @@ using System;
 using VelviBex.ViewModel.MainWorkArea;
 using WELLERO.Model;
 using WELLERO.Service.VirtualDevice;
-using HWMU.CommonService.ViewModelMediatorSingleton;
-using HWMU.Mediator;
-using HWMU.Model;
 using System.Windows;
 using WELLERO.Service.ROMMapping;
-using HWMU.CommonService.CommandService;
-using HWMU.Helper;
-using HWMU.Model.Threads;
 using System.Windows.Threading;
 using System.ComponentModel;
 using System.Windows.Controls;
-using HWMU.HexFile;
-using HWMU.Service.DragAndDropWindow;
-using HWMU.Actions;
 using WELLERO.Hardware;
 using VelviBex.AddModule.ViewModel;
 using VelviBex.AddModule.View;
-using PCBConnection.PCBHardware;
 using VelviBex.AddModule.DataObjects;
 
 namespace VelviBex.AddModule.Model

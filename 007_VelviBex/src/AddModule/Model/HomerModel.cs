@@ -244,7 +244,7 @@ namespace VelviBex.AddModule.Model
                         // The class from the board picks the catalogue entry; without one the
                         // module cannot be shown in the project.
                         OneVEInPickerViewModel selectedItem = OneVEInPickerViewModelFactory.GetVMByProtocolAndClass(projectViewModel.VEPickerViewModel.AddModuleVEs,
-                            VEProtocol.HOMER, SelectedDevice.ClassId);
+                            VEProtocol.Homer, SelectedDevice.ClassId);
                         if (selectedItem != null)
                         {
                             SelectedDevice.VeInVDFromCloneVE(selectedItem.VEProperties);
@@ -274,7 +274,7 @@ namespace VelviBex.AddModule.Model
         
         private List<HomerDevice> GetOfflineList()
         {
-            int protValue = MemCellHelper.GetProtocolValue(VEProtocol.HOMER);            
+            int protValue = MemCellHelper.GetProtocolValue(VEProtocol.Homer);            
             List<OneVEInPickerViewModel> veList = OneVEInPickerViewModelFactory.GetVMListForProtocol(projectViewModel.VEPickerViewModel.AddModuleVEs, protValue);
 
             List<HomerDevice> selectedDevices = new List<HomerDevice>();

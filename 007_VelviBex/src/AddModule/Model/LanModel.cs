@@ -66,6 +66,14 @@ namespace VelviBex.AddModule.Model
             return;
         }
 
+        /// <summary>
+        /// LAN devices are never taught in through the board, so there is nothing to send.
+        /// </summary>
+        protected override ExecutionStatus Include(NameValuePair c)
+        {
+            return new ExecutionStatus { Success = true };
+        }
+
         private void Continue()
         {
             SelectedDevice = null;

@@ -73,7 +73,7 @@ namespace VelviBex.AddModule.Model
                 return null;
             }
             List<VEInVDProperties> gwList = cm.IdsToReferences.Values.OfType<VEInVDProperties>().Cast<VEInVDProperties>()
-                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.Zwir.ToString()
+                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString()
                             && (ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayUSB || ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayETH)).ToList();
             // With several gateways sharing one interface name, the first in dictionary order
             // wins.
@@ -97,7 +97,7 @@ namespace VelviBex.AddModule.Model
                 return null;
             }
             List<VEInVDProperties> gwList = cm.IdsToReferences.Values.OfType<VEInVDProperties>().Cast<VEInVDProperties>()
-                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.Zwir.ToString()
+                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString()
                             && (ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayUSB || ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayETH)).ToList();
             var gw = gwList.Where(v => ZwirDevice.GetGatewayID(v.VE) == gd.GatewayId).FirstOrDefault();
             if (gw == null)
@@ -116,7 +116,7 @@ namespace VelviBex.AddModule.Model
         {
             var res = new List<ZwirGateway>();
             List<VEInVDProperties> gwList = cm.IdsToReferences.Values.OfType<VEInVDProperties>().Cast<VEInVDProperties>()
-                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.Zwir.ToString()
+                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString()
                       && ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayETH).ToList();
             foreach (VEInVDProperties vindvd in gwList)
             {
@@ -134,7 +134,7 @@ namespace VelviBex.AddModule.Model
         {
             var res = new List<ZwirGateway>();
             List<VEInVDProperties> gwList = cm.IdsToReferences.Values.OfType<VEInVDProperties>().Cast<VEInVDProperties>()
-                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.Zwir.ToString()
+                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString()
                       && ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayUSB).ToList();
             foreach (VEInVDProperties vindvd in gwList)
             {
@@ -155,7 +155,7 @@ namespace VelviBex.AddModule.Model
         {
             var res = new List<ZwirGateway>();
             List<VEInVDProperties> gwList = cm.IdsToReferences.Values.OfType<VEInVDProperties>().Cast<VEInVDProperties>()
-                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.Zwir.ToString()
+                .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString()
                       && (ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayUSB || ZwirDevice.WhichType(v.VE) == ZwirDevice.ZwirType.GatewayETH)).ToList();
             foreach (VEInVDProperties vindvd in gwList)
             {
@@ -394,7 +394,7 @@ namespace VelviBex.AddModule.Model
                             foreach (var device in zwirDevicesList2)
                             {
                                 var zwirDevice = device;
-                                var vm = OneVEInPickerViewModelFactory.GetVMByProtocolAndClass(projectViewModel.VEPickerViewModel.AddModuleVEs, VEProtocol.Zwir, zwirDevice.ClassID);
+                                var vm = OneVEInPickerViewModelFactory.GetVMByProtocolAndClass(projectViewModel.VEPickerViewModel.AddModuleVEs, VEProtocol.ZWIR, zwirDevice.ClassID);
                                 if (vm != null)
                                 {
                                     device.VeInVDFromCloneVE(vm.VEProperties.CloneAsVEProperties());
@@ -740,7 +740,7 @@ namespace VelviBex.AddModule.Model
                             // Properties are reloaded from the picker entry for the detected
                             // class.
                             selectedDevice.VeInVDFromCloneVE(OneVEInPickerViewModelFactory.GetVMByProtocolAndClass(projectViewModel.VEPickerViewModel.AddModuleVEs,
-                                VEProtocol.Zwir, selectedDevice.ClassID).VEProperties);
+                                VEProtocol.ZWIR, selectedDevice.ClassID).VEProperties);
                             viewModel.UpdateDevice(ref selectedDevice);
                             break;
                         case actions.replaceModule:
@@ -869,7 +869,7 @@ namespace VelviBex.AddModule.Model
         /// </summary>
         private List<ZwirDevice> GetMulticastList()
         {            
-            int protocol = MemCellHelper.GetProtocolValue(VEProtocol.Zwir);
+            int protocol = MemCellHelper.GetProtocolValue(VEProtocol.ZWIR);
             var listVMs = OneVEInPickerViewModelFactory.GetVMListForProtocol(projectViewModel.VEPickerViewModel.AddModuleVEs, protocol);
             List<ZwirDevice> list = new List<ZwirDevice>();
             foreach (OneVEInPickerViewModel vm in listVMs)
@@ -890,7 +890,7 @@ namespace VelviBex.AddModule.Model
         /// </summary>
         private List<ZwirDevice> GetOfflineList()
         {            
-            int protocol = MemCellHelper.GetProtocolValue(VEProtocol.Zwir);
+            int protocol = MemCellHelper.GetProtocolValue(VEProtocol.ZWIR);
             var listVMs = OneVEInPickerViewModelFactory.GetVMListForProtocol(projectViewModel.VEPickerViewModel.AddModuleVEs, protocol);
             List<ZwirDevice> list = new List<ZwirDevice>();
             foreach (OneVEInPickerViewModel vm in listVMs)
@@ -914,7 +914,7 @@ namespace VelviBex.AddModule.Model
         {
             var vp =
                 projectViewModel.HomeDrawingViewModel.Correlations.IdsToReferences.Values.OfType<VEInVDProperties>().Cast<VEInVDProperties>()
-                    .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.Zwir.ToString()
+                    .Where(v => v != null && v.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString()
                                  && ZwirDevice.GetIPv6Address(v.VE) == item.IPv6Address).FirstOrDefault();
             return vp != null;
         }

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
-using AvalonControlsLibrary.Controls;
 using Divelements.SandRibbon;
 using DriversLite.Model;
 using WELLERO.DB;
@@ -23,7 +22,6 @@ using VelviBex.Model;
 using VelviBex.Model.OnlineOperations.Commands;
 using VelviBex.ViewModel.MainWorkArea.EventsEditor;
 using VelviBex.ViewModel.MainWorkArea;
-using HWMU.Models;
 using VelviBex.AddModule.ViewModel;
 using VelviBex.AddModule.Model;
 

@@ -1,5 +1,4 @@
 using VelviBex.IL;
-using IdContainers;
 using WELLERO.Model;
 
 namespace VelviBex.Model.ILMappers {

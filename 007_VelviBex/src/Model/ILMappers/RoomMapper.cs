@@ -37,8 +37,8 @@ namespace VelviBex.Model.ILMappers {
                         new Pen(Consts.RoomWallsColor, 15 * dtp.AsRealInversedScale),
                         Brushes.Beige,
                         roomDTO.Vertices,
-                        closed: true,
-                        globalZ: 0
+                        isClosed: true,
+                        id: 0
                         );
         }
     }

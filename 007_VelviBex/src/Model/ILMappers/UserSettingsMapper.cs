@@ -30,7 +30,7 @@ namespace VelviBex.Model.ILMappers
                     UserSettingDTO usTemp = new UserSettingDTO() { ObjectId = objectId, VectorElementName = vectorElementName };
                     foreach (MEMCellData cell in ve.VE.RAMCells)
                     {
-                        if (cell.MemCellValueEditor != MemCellValueEditorTypes.ReadOnly)
+                        if (cell.MemCellValueEditor != MemCellValueEditorTypes.None)
                         {
                             // Cells are keyed by the DefaultPhrase of their name. Import looks
                             // them up by this same name.

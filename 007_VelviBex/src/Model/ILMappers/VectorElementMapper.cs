@@ -3,7 +3,6 @@ using VelviBex.IL;
 using WELLERO.Helpers;
 using WELLERO.Model;
 using System.Diagnostics.CodeAnalysis;
-using IdContainers;
 
 namespace VelviBex.Model.ILMappers {
     public static class VectorElementMapper {

@@ -6,7 +6,6 @@ using System;
 using System.Windows;
 using System.Xml;
 using System.Xml.Serialization;
-using PCBConnection.Device;
 
 #endregion
 

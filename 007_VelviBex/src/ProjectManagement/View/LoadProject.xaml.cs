@@ -17,6 +17,7 @@ namespace VelviBex.ProjectManagement.View
     using VelviBex.ProjectManagement.ViewModel;
     using HWMU;
     using HEL;
+    using Settings = VelviBex.Properties.Settings;
     
     /// <summary>
     /// Interaction logic for LoadProject.xaml

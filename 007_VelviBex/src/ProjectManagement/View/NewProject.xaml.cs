@@ -57,8 +57,8 @@ namespace VelviBex.ProjectManagement.View
             if (!Regex.IsMatch(this.name.Text.Trim(),"^[a-zA-Z0-9][a-zA-Z0-9 ]*$"))
             {  
 				VelviBex.View.Dialogs.MessageBox.Show(
-				Resources.invalid,
-				Resources.title,
+				NewProject_Res.invalid,
+				NewProject_Res.title,
 				VelviBex.View.Dialogs.MessageBoxButton.OK,
 				System.Windows.MessageBoxImage.Hand,
 				false);

@@ -101,7 +101,7 @@ namespace VelviBex.ProjectManagement.ViewModel
 
         private UPnPDiscovery discovery;
 
-        private Projects foundInstallations;
+        private Projects foundInstallations = new Projects();
 
         // custom event declaration
         public delegate void UPnPCompleted(int count);
@@ -902,7 +902,8 @@ namespace VelviBex.ProjectManagement.ViewModel
             byte[] b = reader.ReadBytes(count);
             Encoding encoding = Encoding.ASCII;
             s = encoding.GetString(b);
-            return s.Contains("VelviBex");
+            // This assembly's name holds "VelviBex" too: only a file naming another such assembly is old.
+            return s.Contains("VelviBex") && s.Split(',')[0] != typeof(PcbConnectionData).Assembly.GetName().Name;
         }
 
         private void RestoreTmpFile(ProjectModel pm)

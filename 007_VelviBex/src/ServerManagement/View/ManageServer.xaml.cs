@@ -14,6 +14,7 @@ using VelviBex.ProjectManagement.ViewModel.Languages;
 using VelviBex.ServerManagement.Classes;
 using VelviBex.ServerManagement.Classes.ServerCommands;
 using VelviBex.View.Dialogs;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 
 namespace VelviBex.ServerManagement.View
 {

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Divelements.SandRibbon;
 using VelviBex.Model;
-using VelviBex.ViewModel.HomeDrawingViewModel.EventBroker;
+using static VelviBex.ViewModel.HomeDrawingViewModel.EventBroker;
 using VelviBex.Utils.UI;
 using VelviBex.Resources.Localization.UI.Dialog;
 using WELLERO.Model;
@@ -47,10 +47,10 @@ namespace VelviBex.View.Dialogs {
                     textBlockEditingCells.Text = fEditorParams.VE.VE.VectorElementName.Phrase;
                 } else {
                     switch (fEditorParams.CellType) {
-                        case MemCellType.UserSetup:
+                        case MemCellType.RAM:
                         textBlockEditingCells.Text = global::VelviBex.Resources.Localization.UI.Dialog.EditMemCellsDialog_Res.textBlockEditingCells_UserSetup_Text;
                         break;
-                        case MemCellType.InstallerSetup:
+                        case MemCellType.ROM:
                         textBlockEditingCells.Text = global::VelviBex.Resources.Localization.UI.Dialog.EditMemCellsDialog_Res.textBlockEditingCells_InstallerSetup_Text;
                         break;
                     }
@@ -77,11 +77,11 @@ namespace VelviBex.View.Dialogs {
             iWorkFinished = true;
 
             switch (EditorParams.CellType) {
-                case MemCellType.UserSetup:
+                case MemCellType.RAM:
                 EditCellsPanel.Visibility = Visibility.Hidden;
                 QueryRamPanel.Visibility = Visibility.Visible;
                 break;
-                case MemCellType.InstallerSetup:
+                case MemCellType.ROM:
                 QueryRamPanel.Visibility = Visibility.Hidden;
                 EditCellsPanel.Visibility = Visibility.Visible;
                 break;
@@ -91,7 +91,7 @@ namespace VelviBex.View.Dialogs {
         }
         
         void EditMemCellsDialog_Loaded(object sender, RoutedEventArgs e) {
-            if (EditorParams.CellType == MemCellType.UserSetup) {
+            if (EditorParams.CellType == MemCellType.RAM) {
                 iErrorBitmapUR32 = new Uri(@"pack://application:,,,/Resources/Icons/32/ErrorExclamationIcon.png");
 
                 iVERamSize = EditorParams.VE.DesiredRAMSize;
@@ -170,14 +170,14 @@ namespace VelviBex.View.Dialogs {
                 //copiamos la informacion de la ram a memcellsdata
                 for (int i = 0; i < EditorParams.VE.VE.RAMCells.Count; i++) {
                     MEMCellData memCellData = null;
-                    if (EditorParams.VE.VE.RAMCells[i].MemCellValueEditor != MemCellValueEditorTypes.Information) {
+                    if (EditorParams.VE.VE.RAMCells[i].MemCellValueEditor != MemCellValueEditorTypes.TextBlock) {
                         // Single() throws if no MEMCellData, or more than one, carries this id, so
                         // every non-Information RAM cell needs exactly one match in MemCells.
                         memCellData = EditorParams.MemCells
                             .Where(c => c.Id.Equals(EditorParams.VE.VE.RAMCells[i].Id))
                             .Single();
                     }
-                    int cellSize = EditorParams.VE.VE.RAMCells[i].CellSize.CalcMemCellSizeInBytes();
+                    int cellSize = MemCellHelper.CalcMemCellSizeInBytes(EditorParams.VE.VE.RAMCells[i].CellSize);
                     //solo actualizamos los valores en caso de ser editable (tener el memcelldata asociado)
                     if (memCellData != null) {
                         byte[] values = new byte[cellSize];
@@ -290,21 +290,21 @@ namespace VelviBex.View.Dialogs {
             FrameworkElement element = (FrameworkElement)container;
             MEMCellData memCellData = (MEMCellData) item;
             switch (memCellData.MemCellValueEditor) {
-                case MemCellValueEditorTypes.Integer:
+                case MemCellValueEditorTypes.IntegerValue:
                     return (DataTemplate)element.FindResource("IntegerValueEditorDataTemplate");
-                case MemCellValueEditorTypes.OptionList:
+                case MemCellValueEditorTypes.OptionListCombo:
                     return (DataTemplate)element.FindResource("OptionListComboEditorDataTemplate");
-                case MemCellValueEditorTypes.RangeList:
+                case MemCellValueEditorTypes.SliderValue:
                     return (DataTemplate)element.FindResource("SliderEditorDataTemplate");
-                case MemCellValueEditorTypes.Timepicker:
+                case MemCellValueEditorTypes.TimePicker:
                     return (DataTemplate)element.FindResource("TimePickerDataTemplate");
                 case MemCellValueEditorTypes.Text:
                     return (DataTemplate)element.FindResource("TextValueEditorDataTemplate");
-                case MemCellValueEditorTypes.TextConst:
+                case MemCellValueEditorTypes.ConstText:
                     return (DataTemplate)element.FindResource("ConstTextValueEditorDataTemplate");
-                case MemCellValueEditorTypes.IntegerConst:
+                case MemCellValueEditorTypes.ConstIntegerValue:
                     return (DataTemplate)element.FindResource("ConstIntegerValueEditorDataTemplate");
-                case MemCellValueEditorTypes.Label:
+                case MemCellValueEditorTypes.TextBlock:
                     return (DataTemplate)element.FindResource("TextBlockValueEditorDataTemplate");
                 default:
                     return null;

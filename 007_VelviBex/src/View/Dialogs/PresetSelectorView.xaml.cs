@@ -17,6 +17,7 @@ using WELLERO.Model;
 using WELLERO.Visuals.DisplayOnly;
 using System.IO;
 using System.Linq;
+using Button = System.Windows.Controls.Button;
 
 // ReSharper disable once CheckNamespace
 namespace VelviBex.View.Dialogs

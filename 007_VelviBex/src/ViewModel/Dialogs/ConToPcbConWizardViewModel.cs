@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Text;
 using VelviBex.Model;
+using VelviBex.ProjectManagement.ViewModel;
 using log4net;
 using PCBConnection;
 using System.Collections.Generic;
@@ -12,6 +13,9 @@ using System.Configuration;
 
 namespace VelviBex.ViewModel.Dialogs
 {
+    // The namespace VelviBex.ViewModel.Properties would otherwise hide VelviBex.Properties.
+    using Properties = VelviBex.Properties;
+
     public class ConToPcbConWizardViewModel : FlashOperationsBaseViewModel
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

@@ -26,5 +26,16 @@ namespace VelviBex.ViewModel.Dialogs
             this.VE = ve;
             this.HDVM = homeDrawingViewModel;
         }
+
+        /// <summary>
+        /// Shows the element in the chosen preset and redraws it with its connections.
+        /// </summary>
+        public void ApplyPreset(ComposePreset preset)
+        {
+            AppFlowLog.Debug("Preset " + preset + " applied to " + VE.ToShortString());
+            VE.VE.Preset = preset;
+            HDVM.Events.SuggestInvalidateForRefresh(VE);
+            HDVM.RedrawAllConnectionsAndSpecialVesFor(VE);
+        }
     }
 }

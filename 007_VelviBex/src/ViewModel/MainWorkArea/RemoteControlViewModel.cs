@@ -429,7 +429,7 @@ namespace VelviBex.ViewModel.MainWorkArea
                 var i =
                     ve.MemCellInVEPropertiesList.Where(
                         display =>
-                            display.MemCellType == MemCellType.RamMemCell &&
+                            display.MemCellType == MemCellType.RAM &&
                             display.MemCell.Id.Equals(mcd.Id))
                         .SingleOrDefault();
                 if (i != null && !iVisualsToRefresh.Contains(i)) iVisualsToRefresh.Add(i);
@@ -625,7 +625,7 @@ namespace VelviBex.ViewModel.MainWorkArea
                 "pack://application:,,,/Resources/Icons/16/RFMNotRegisteredYet.png",
                 ve, currentVisualsOfVE, useParentTranslation,
                 HomeDrawingViewModel.DTP.AsRealScale,
-                VisualRole.FloorBackgroundSymbols);
+                VisualRole.ProblemIcon);
         }
 
         private void AddBatteryProblemIcon(VEInVDProperties ve,
@@ -635,7 +635,7 @@ namespace VelviBex.ViewModel.MainWorkArea
                 "pack://application:,,,/Resources/Icons/16/LowBattery.png",
                 ve, currentVisualsOfVE, useParentTranslation,
                 HomeDrawingViewModel.DTP.AsRealScale,
-                VisualRole.FloorBackgroundSymbols);
+                VisualRole.ProblemIcon);
         }
 
         public ICommand BackupUserSettingsCommand

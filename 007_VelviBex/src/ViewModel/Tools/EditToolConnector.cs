@@ -107,7 +107,7 @@ namespace VelviBex.ViewModel.Tools
 	                set { visible = value; }
 	            }
 
-	            private VisualRepresentationState visualRepresenationState = VisualRepresentationState.Normal;
+	            private VisualRepresentationState visualRepresenationState = VisualRepresentationState.Unchanged;
 	            public VisualRepresentationState VisualRepresentationState 
 	            {
 	                get { return visualRepresenationState; }
@@ -123,7 +123,7 @@ namespace VelviBex.ViewModel.Tools
 
 	            public void ResetRepresentationState()
 	            {
-	                VisualRepresentationState = VisualRepresentationState.Normal;
+	                VisualRepresentationState = VisualRepresentationState.Unchanged;
 	            }
 
 	            /// <summary>
@@ -215,8 +215,8 @@ namespace VelviBex.ViewModel.Tools
 
 	            iSourceSelectorHelper = vm.SelectedFloorViewModel.FloorModel.VectorDrawing.SelectVisualUnderPoint(point);
 	            if (iSourceSelectorHelper != null &&
-	                (iSourceSelectorHelper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput ||
-	                 iSourceSelectorHelper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalOutput))
+	                (iSourceSelectorHelper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Input ||
+	                 iSourceSelectorHelper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Output))
 	            {
 	                iParentToolPointer.UnselectAll(vm);
 	                // Capture is taken before the checks below. If a check throws, the capture
@@ -237,11 +237,11 @@ namespace VelviBex.ViewModel.Tools
 	                    iConnectingSourceType = iSourceSelectorHelper.VSE.Type;
 						iConnectingSourceMemCellId = iSourceSelectorHelper.VSE.MemCellId.Value;
 
-						if (iConnectingSourceType == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput)
+						if (iConnectingSourceType == WELLERO.VectorSubElements.VectorSubElementType.Input)
 						{
 							//dig. inputs are allowed to have only 1-css mem. cells
 							if (iSourceSelectorHelper.VE.VE.ROMCells[iSourceSelectorHelper.VSE.MemCellId.Value].CellSize !=
-							    MEMCellSize.Size1)
+							    MEMCellSize.Byte)
 							{
 								throw new Exception(
 									EditToolConnector_Res.Exception_MemoryCellHasToSize2Bajts);
@@ -298,9 +298,9 @@ namespace VelviBex.ViewModel.Tools
 	                        point);
 	                if (helper != null)
 	                {
-	                    if (helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput)
+	                    if (helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Input)
 	                        onInput = true;
-	                    if (helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalOutput)
+	                    if (helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Output)
 	                        onOutput = true;
 	                }
 
@@ -379,10 +379,10 @@ namespace VelviBex.ViewModel.Tools
 	                // output. A drop on the same kind, on empty space or on the source misses
 	                // here.
 	                if (helper != null &&
-	                    ((iConnectingSourceType == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput &&
-	                      helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalOutput) ||
-	                     (iConnectingSourceType == WELLERO.VectorSubElements.VectorSubElementType.DigitalOutput &&
-	                      helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput)))
+	                    ((iConnectingSourceType == WELLERO.VectorSubElements.VectorSubElementType.Input &&
+	                      helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Output) ||
+	                     (iConnectingSourceType == WELLERO.VectorSubElements.VectorSubElementType.Output &&
+	                      helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Input)))
 	                {
 						if (!helper.VSE.MemCellId.HasValue)
 							throw new Exception(EditToolConnector_Res.Exception_MemoryCellIsNotBoundForThisVSE);
@@ -390,10 +390,10 @@ namespace VelviBex.ViewModel.Tools
 	                    WELLERO.VectorSubElements.VectorSubElementType targetType = helper.VSE.Type;
 						int targetMemCellId = helper.VSE.MemCellId.Value;
 
-	                    if (targetType == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput)
+	                    if (targetType == WELLERO.VectorSubElements.VectorSubElementType.Input)
 	                    {
 	                        //dig. inputs are allowed to have only 1-css mem. cells
-	                        if (helper.VE.VE.ROMCells[targetMemCellId].CellSize != MEMCellSize.Size1)
+	                        if (helper.VE.VE.ROMCells[targetMemCellId].CellSize != MEMCellSize.Byte)
 	                        {
 	                            throw new Exception(EditToolConnector_Res.Exception_MemoryCellHasToSize2Bajts);
 	                        }
@@ -517,17 +517,17 @@ namespace VelviBex.ViewModel.Tools
 
 						switch(selected.VSE.Type)
 						{
-							case WELLERO.VectorSubElements.VectorSubElementType.DigitalInput:
+							case WELLERO.VectorSubElements.VectorSubElementType.Input:
 							{
-								if (vse.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalOutput)
+								if (vse.Type == WELLERO.VectorSubElements.VectorSubElementType.Output)
 								{
 									AddVSENameToStartHintOnVisuals(hintsEventArgs, ve, vse);
 								}
 								break;
 							}
-							case WELLERO.VectorSubElements.VectorSubElementType.DigitalOutput:
+							case WELLERO.VectorSubElements.VectorSubElementType.Output:
 							{
-								if (vse.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput)
+								if (vse.Type == WELLERO.VectorSubElements.VectorSubElementType.Input)
 								{
 									bool addThisItem = true;
 									// When the source is an output, inputs that already have an
@@ -574,7 +574,7 @@ namespace VelviBex.ViewModel.Tools
 	        /// </summary>
 	        private bool ReconnectOutput(HomeDrawingViewModel vm, VDProperties.SelectorHelper selected, System.Windows.Point point)
 	        {
-	            if (selected.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput)
+	            if (selected.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Input)
 	            {
 	                int sourceId = selected.VE.StandardROMObjectProperties.ObjectId;
 	                string sourceName = selected.VSE.Name;
@@ -588,7 +588,7 @@ namespace VelviBex.ViewModel.Tools
 	                    // that output and drawn from its centre.
 	                    iConnectingSourceName = existingCon.TargetVSEName;
 	                    iConnectingSourceId = existingCon.TargetId;
-	                    iConnectingSourceType = WELLERO.VectorSubElements.VectorSubElementType.DigitalOutput;
+	                    iConnectingSourceType = WELLERO.VectorSubElements.VectorSubElementType.Output;
 	                    iConnectingSourceMemCellId = existingCon.TargetMemCellId;
 	                    iConnectionSourceFloorNumber = vm.SelectedFloorViewModel.FloorViewModelNumber;
 	                    IsInUse = true;

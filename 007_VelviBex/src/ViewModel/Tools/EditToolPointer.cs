@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using VelviBex.Mediator;
 using VelviBex.Model;
-using VelviBex.Model.NotificationMessages;
+using static VelviBex.Model.NotificationMessages;
 using VelviBex.Utils;
 using WELLERO;
 using WELLERO.Model;
@@ -149,7 +149,7 @@ namespace VelviBex.ViewModel.Tools
 			 VDProperties.SelectorHelper helper = vm.SelectedFloorViewModel.FloorModel.VectorDrawing.SelectVisualUnderPoint(mousePos);
 			 if (helper != null)
 			 {
-				 if (helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.DigitalInput)
+				 if (helper.VSE.Type == WELLERO.VectorSubElements.VectorSubElementType.Input)
 				 {
 					 int objId = helper.VE.StandardROMObjectProperties.ObjectId;
 					 string vseName = helper.VSE.Name;

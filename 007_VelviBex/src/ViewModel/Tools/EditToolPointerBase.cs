@@ -13,7 +13,7 @@ using HEL;
 using WELLERO.Helpers;
 using WELLERO.Model;
 using WELLERO.Model.VectorDrawing;
-using WELLERO.Model.VDProperties;
+using static WELLERO.Model.VDProperties;
 using WELLERO.Model.VDTemplates;
 using WELLERO.VectorDrawingManager.Interface;
 using WELLERO.VectorDrawingManager.Models;
@@ -263,7 +263,7 @@ namespace VelviBex.ViewModel.Tools
 				VSEInVEProperties sourceVSEInVE = sourceVEInVD.VE.GetVSEByName(mcc.SourceVSEName);
 				// A virtual element output can feed several other floors, so the target may need
 				// to be chosen.
-				if (sourceVSEInVE.Type == VectorSubElementType.VIRTUAL_ELEMENT_OUTPUT)
+				if (sourceVSEInVE.Type == VectorSubElementType.Output)
 				{
 					// Check if there are more than 1 output connections
 					List<MemCellsConnection> outputToInputs = new List<MemCellsConnection>();

@@ -3,7 +3,7 @@ using VelviBex.Model;
 using VelviBex.Resources.ContextMenus;
 using VelviBex.Utils;
 using VelviBex.ViewModel.Interface;
-using WELLERO.Model.VDProperties;
+using static WELLERO.Model.VDProperties;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;

@@ -10,6 +10,7 @@ using VelviBex.Mediator;
 using VelviBex.Model;
 using VelviBex.Utils;
 using log4net;
+using ObjectIdGenerators = VelviBex.Model.ObjectIdGenerators;
 
 namespace VelviBex.ViewModel.Tools
 {

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System;
 using System.Collections.Generic;
+using Math = System.Math;
 
 namespace VelviBex.ViewModel.Tools
 {

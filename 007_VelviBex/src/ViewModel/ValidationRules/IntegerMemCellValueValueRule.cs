@@ -46,17 +46,17 @@ namespace VelviBex.ViewModel.ValidationRules
             // skip range checks.
             switch (this.MemCellSize)
             {
-                case MEMCellSize.mcSmall:
+                case MEMCellSize.Byte:
                     if (n > 255)
                         return new ValidationResult(false, IntegerMemCellValueValidationRule_Res.CalueIsNotInValidRange);
                     break;
 
-                case MEMCellSize.mcLarge:
+                case MEMCellSize.Word:
                     if (n > 65535)
                         return new ValidationResult(false, IntegerMemCellValueValidationRule_Res.CalueIsNotInValidRange);
                     break;
 
-                case MEMCellSize.mcLargest:
+                case MEMCellSize.DWord:
                     if (n > 4294967295)
                         return new ValidationResult(false, IntegerMemCellValueValidationRule_Res.CalueIsNotInValidRange);
                     break;

@@ -36,47 +36,47 @@ namespace VelviBex.ViewModel.ValidationRules
             // 2000.
             switch (MemCellSize)
             {
-                case MEMCellSize.MEMCELL32Bit:
+                case MEMCellSize.DWord:
                     if (valueToCheck.Length > 4)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 4));
                     break;
-                case MEMCellSize.MEMCELL64Bit:
+                case MEMCellSize.Array8:
                     if (valueToCheck.Length > 8)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 8));
                     break;
-                case MEMCellSize.MEMCELL128Bit:
+                case MEMCellSize.Array16:
                     if (valueToCheck.Length > 16)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 16));
                     break;
-                case MEMCellSize.MEMCELL192Bit:
+                case MEMCellSize.Array24:
                     if (valueToCheck.Length > 24)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 24));
                     break;
-                case MEMCellSize.MEMCELL256Bit:
+                case MEMCellSize.Array32:
                     if (valueToCheck.Length > 32)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 32));
                     break;
-                case MEMCellSize.MEMCELL512Bit:
+                case MEMCellSize.Array64:
                     if (valueToCheck.Length > 64)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 64));
                     break;
-                case MEMCellSize.MEMCELL1024Bit:
+                case MEMCellSize.Array128:
                     if (valueToCheck.Length > 128)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 128));
                     break;
-                case MEMCellSize.MEMCELL2048Bit:
+                case MEMCellSize.Array256:
                     if (valueToCheck.Length > 256)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 256));
                     break;
-                case MEMCellSize.MEMCELL4096Bit:
+                case MEMCellSize.Array512:
                     if (valueToCheck.Length > 512)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 512));
                     break;
-                case MEMCellSize.MEMCELL8192Bit:
+                case MEMCellSize.Array1024:
                     if (valueToCheck.Length > 1024)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 1024));
                     break;
-                case MEMCellSize.MEMCELL16000Bit:
+                case MEMCellSize.Array2000:
                     if (valueToCheck.Length > 2000)
                         return new ValidationResult(false, string.Format(TextMemCellValueValidationRule_Res.ReachedMaximumAllowedCharacters, 2000));
                     break;

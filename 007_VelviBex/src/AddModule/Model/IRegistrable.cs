@@ -1,0 +1,23 @@
+using WELLERO.Model;
+
+namespace VelviBex.AddModule.Model
+{
+    /// <summary>
+    /// What the add-module window needs of a wizard model: the action it runs and, once it has
+    /// finished, the device it produced and where that device goes.
+    /// </summary>
+    public interface IRegistrable
+    {
+        AddModuleActions Action { get; set; }
+
+        /// <summary>
+        /// True when the device belongs on the system floor (an Ethernet gateway) rather than on
+        /// a floor the user chooses.
+        /// </summary>
+        bool ToSystemFloor { get; set; }
+
+        VEInVDProperties VeInVD { get; }
+
+        void Init();
+    }
+}

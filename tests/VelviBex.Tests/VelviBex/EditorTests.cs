@@ -1,0 +1,49 @@
+namespace VelviBex.Tests.Editor
+{
+    using System;
+    using System.Globalization;
+    using System.Resources;
+    using global::VelviBex.Utils;
+    using global::VelviBex.ViewModel.Tools;
+    using Xunit;
+
+    /// <summary>
+    /// The home drawing editor is WPF through and through (view models hold Points, Rects and
+    /// commands, the model holds visuals); what runs here is the part of it that is text: the
+    /// toolbar labels and the messages it formats.
+    /// </summary>
+    public class EditorTests
+    {
+        [Fact]
+        public void EveryEditToolHasAToolbarLabel()
+        {
+            var enumStrings = new ResourceManager("VelviBex.Resources.Strings.EnumResStrings", typeof(EditToolTypes).Assembly);
+            foreach (EditToolTypes tool in Enum.GetValues(typeof(EditToolTypes)))
+            {
+                string label = enumStrings.GetString("EditToolTypes_" + tool, CultureInfo.InvariantCulture);
+                Assert.NotNull(label);
+                Assert.Equal(label, EnumLocalization.GetLocalizedString(tool));
+            }
+            Assert.Equal("Room editor", EnumLocalization.GetLocalizedString(EditToolTypes.RoomEditer));
+        }
+
+        [Theory]
+        [InlineData("VelviBex.ViewModel.HomeDrawingViewModel_Res", "ProblemsWithProjectImport", 2)]
+        [InlineData("VelviBex.ViewModel.HomeDrawingViewModel_Res", "Exception_UnableToCreateIRomObject", 2)]
+        [InlineData("VelviBex.ViewModel.Tools.EditToolPointerForRemoteControl_Res", "ElementHasLowBatteryLevel", 2)]
+        [InlineData("VelviBex.ViewModel.Tools.EditToolPointerForRemoteControl_Res", "ElementWithIdHasNoConnection", 2)]
+        [InlineData("VelviBex.ViewModel.ValidationRules.TextMemCellValueValidationRule_Res", "ReachedMaximumAllowedCharacters", 1)]
+        [InlineData("VelviBex.ViewModel.OptionViewModel_Res", "Exception_TypeIsNotAnEnum", 1)]
+        public void EditorMessagesShowEveryValueTheirCallersPass(string resClass, string key, int argCount)
+        {
+            var resources = new ResourceManager(resClass, typeof(EditToolTypes).Assembly);
+            string format = resources.GetString(key, CultureInfo.InvariantCulture);
+            object[] args = { "first-arg", "second-arg" };
+
+            string text = string.Format(format, args);
+
+            for (int i = 0; i < args.Length; i++)
+                Assert.Equal(i < argCount, text.Contains((string)args[i]));
+        }
+    }
+}
