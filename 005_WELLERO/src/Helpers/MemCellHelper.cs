@@ -791,6 +791,11 @@ namespace WELLERO.Helpers
                 case 22: veProtocol = VEProtocol.ZWIR; break;
                 case 23: veProtocol = VEProtocol.EnOcean; break;
                 default:
+                    // The protocols after EnOcean (BACnet to Mobile) take the codes that follow 23, in enum order.
+                    if (protocolNb > 23 && Enum.IsDefined(typeof(VEProtocol), protocolNb - 14))
+                    {
+                        return (VEProtocol)(protocolNb - 14);
+                    }
                     throw new NotImplementedException("Not supported Protocol type " + protocolNb);
             }
 
@@ -816,6 +821,10 @@ namespace WELLERO.Helpers
                 case VEProtocol.ZWIR: protocolNb = 22; break;
                 case VEProtocol.EnOcean: protocolNb = 23; break;
                 default:
+                    if (veProtocol > VEProtocol.EnOcean && Enum.IsDefined(typeof(VEProtocol), veProtocol))
+                    {
+                        return (int)veProtocol + 14;
+                    }
                     throw new NotImplementedException("Not supported Protocol type " + Enum.GetName(typeof(VEProtocol), veProtocol));
             }
 

@@ -76,6 +76,7 @@ namespace WELLERO.Model
                 ToolTip = ToolTip, 
                 Type = Type,
                 MemCellId = MemCellId,
+                Alignment = Alignment,
                 fVSE = fVSE != null ? fVSE.CloneAsVSEProperties() : null, //harmless for fVSE to be null
                 RootResourceDescriptor = RootResourceDescriptor.RootClone(RootResourceDescriptor.Path),
             };

@@ -112,6 +112,7 @@ namespace VelviBex.Canvas
 
             // No focus rectangle is drawn around the canvas.
             FocusVisualStyle = null;
+            AllowDrop = true;
 
 
             DataContextChanged += new DependencyPropertyChangedEventHandler(HCMainCanvas_DataContextChanged);
@@ -350,6 +351,48 @@ namespace VelviBex.Canvas
                 pointerButtons = PointerButtonsEnum.Auxiliary;
 
             ViewModel.PointerMove(pointerButtons, p);
+        }
+
+        /// <summary>
+        /// An element dragged from the picker (a OneVEInPickerViewModel) may be dropped on the
+        /// floor anywhere outside the mobile grids, and into an empty grid cell that takes its
+        /// protocol; the hovered cell is marked meanwhile.
+        /// </summary>
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            OneVEInPickerViewModel picked = e.Data.GetData(typeof(OneVEInPickerViewModel)) as OneVEInPickerViewModel;
+            FloorViewModel floor = ViewModel == null ? null : ViewModel.SelectedFloorViewModel;
+            e.Effects = DragDropEffects.None;
+            if (picked != null && floor != null)
+            {
+                Point p = e.GetPosition(this);
+                bool allowDrop;
+                floor.MarkMobileGridCellIfPointIsOverOne(p, true, picked.VEProperties.Protocol.ToString(), out allowDrop);
+                if (allowDrop || !floor.IsOverMobileGrid(p, true))
+                    e.Effects = DragDropEffects.Copy;
+            }
+            e.Handled = true;
+        }
+
+        protected override void OnDragLeave(DragEventArgs e)
+        {
+            if (ViewModel != null && ViewModel.SelectedFloorViewModel != null)
+                ViewModel.SelectedFloorViewModel.ClearMobileGridCellMarkers();
+        }
+
+        protected override void OnDrop(DragEventArgs e)
+        {
+            OneVEInPickerViewModel picked = e.Data.GetData(typeof(OneVEInPickerViewModel)) as OneVEInPickerViewModel;
+            FloorViewModel floor = ViewModel == null ? null : ViewModel.SelectedFloorViewModel;
+            if (picked != null && floor != null)
+            {
+                Point p = e.GetPosition(this);
+                // The preset choice and the placement (on the floor or into the marked cell) are
+                // the floor view model's.
+                floor.AddVectorElementAtPosition(new Model.VectorElementsManager.Key(picked.VEProperties.Class, picked.VEProperties.Protocol), p);
+                floor.RefreshElementPlacedAtGivenPoint(p);
+            }
+            e.Handled = true;
         }
 
         private void vm_PropertyChanged(object sender, PropertyChangedEventArgs e)

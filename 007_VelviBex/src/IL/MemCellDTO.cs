@@ -32,6 +32,29 @@ namespace VelviBex.IL
             get { return userSettings; }
             set { userSettings = value; }
         }
+
+        /// <summary>
+        /// The local settings with the values read from the controller put in: a cell of a local
+        /// element takes the remote value of the cell with the same name of the remote element with
+        /// the same object id and element name. Local elements and cells with no remote match keep
+        /// their local values; remote elements not in the local settings are left out.
+        /// </summary>
+        public static UserSettingsDTO MergeUserSettings(UserSettingsDTO remote, UserSettingsDTO local)
+        {
+            UserSettingsDTO result = new UserSettingsDTO();
+            foreach (UserSettingDTO localSetting in local.UserSettings)
+            {
+                UserSettingDTO remoteSetting = remote.UserSettings.Find(r => r.ObjectId == localSetting.ObjectId && r.VectorElementName == localSetting.VectorElementName);
+                UserSettingDTO merged = new UserSettingDTO { ObjectId = localSetting.ObjectId, VectorElementName = localSetting.VectorElementName };
+                foreach (MemCellDTO localCell in localSetting.Settings)
+                {
+                    MemCellDTO remoteCell = remoteSetting == null ? null : remoteSetting.Settings.Find(c => c.CellName == localCell.CellName);
+                    merged.Settings.Add(new MemCellDTO { CellName = localCell.CellName, CellValue = (remoteCell ?? localCell).CellValue });
+                }
+                result.UserSettings.Add(merged);
+            }
+            return result;
+        }
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace VelviBex.View {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class ApplicationMainView_Res {
+    public class ApplicationMainView_Res {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -53,7 +53,7 @@ namespace VelviBex.View {
         ///   Looks up a localized string similar to Ok to disconnect,
         ///submit configuration...&lt;BR&gt;.
         /// </summary>
-        internal static string ACPowerConnected_ToolTip {
+        public static string ACPowerConnected_ToolTip {
             get {
                 return ResourceManager.GetString("ACPowerConnected_ToolTip", resourceCulture);
             }
@@ -62,7 +62,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Connection.
         /// </summary>
-        internal static string btnConnection_Connection_Text {
+        public static string btnConnection_Connection_Text {
             get {
                 return ResourceManager.GetString("btnConnection_Connection_Text", resourceCulture);
             }
@@ -71,7 +71,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Optionally manages existing connections.
         /// </summary>
-        internal static string btnConnection_ManageConnections_ToolTip {
+        public static string btnConnection_ManageConnections_ToolTip {
             get {
                 return ResourceManager.GetString("btnConnection_ManageConnections_ToolTip", resourceCulture);
             }
@@ -80,7 +80,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Delete.
         /// </summary>
-        internal static string btnDeleteFloor_Delete_Text {
+        public static string btnDeleteFloor_Delete_Text {
             get {
                 return ResourceManager.GetString("btnDeleteFloor_Delete_Text", resourceCulture);
             }
@@ -89,7 +89,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to New.
         /// </summary>
-        internal static string btnNewFloor_New_Text {
+        public static string btnNewFloor_New_Text {
             get {
                 return ResourceManager.GetString("btnNewFloor_New_Text", resourceCulture);
             }
@@ -98,7 +98,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Show.
         /// </summary>
-        internal static string btnOverlayON_Show_Text {
+        public static string btnOverlayON_Show_Text {
             get {
                 return ResourceManager.GetString("btnOverlayON_Show_Text", resourceCulture);
             }
@@ -107,7 +107,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Delete floor.
         /// </summary>
-        internal static string ConfirmFloorDeleteCaption {
+        public static string ConfirmFloorDeleteCaption {
             get {
                 return ResourceManager.GetString("ConfirmFloorDeleteCaption", resourceCulture);
             }
@@ -116,7 +116,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Connection is closed.
         /// </summary>
-        internal static string connectionLed_ConnectionIsClosed_ToolTip {
+        public static string connectionLed_ConnectionIsClosed_ToolTip {
             get {
                 return ResourceManager.GetString("connectionLed_ConnectionIsClosed_ToolTip", resourceCulture);
             }
@@ -125,7 +125,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Connection is opened.
         /// </summary>
-        internal static string connectionLed_ConnectionIsOpened_ToolTip {
+        public static string connectionLed_ConnectionIsOpened_ToolTip {
             get {
                 return ResourceManager.GetString("connectionLed_ConnectionIsOpened_ToolTip", resourceCulture);
             }
@@ -134,7 +134,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to CurrentConnection not secured.
         /// </summary>
-        internal static string CurrentConnectionNotSecuredCaption {
+        public static string CurrentConnectionNotSecuredCaption {
             get {
                 return ResourceManager.GetString("CurrentConnectionNotSecuredCaption", resourceCulture);
             }
@@ -145,7 +145,7 @@ namespace VelviBex.View {
         ///
         ///Do you want to continue ?.
         /// </summary>
-        internal static string CurrentlyFloorDeletedMessage {
+        public static string CurrentlyFloorDeletedMessage {
             get {
                 return ResourceManager.GetString("CurrentlyFloorDeletedMessage", resourceCulture);
             }
@@ -154,7 +154,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Error.
         /// </summary>
-        internal static string Error {
+        public static string Error {
             get {
                 return ResourceManager.GetString("Error", resourceCulture);
             }
@@ -165,7 +165,7 @@ namespace VelviBex.View {
         ///
         ///Do you really want to overwrite the firmware?.
         /// </summary>
-        internal static string firmwareVersionMismatch {
+        public static string firmwareVersionMismatch {
             get {
                 return ResourceManager.GetString("firmwareVersionMismatch", resourceCulture);
             }
@@ -174,7 +174,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to HomerFirmware is older than VelviBex.
         /// </summary>
-        internal static string firmwareVersionMismatchCaption {
+        public static string firmwareVersionMismatchCaption {
             get {
                 return ResourceManager.GetString("firmwareVersionMismatchCaption", resourceCulture);
             }
@@ -183,7 +183,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to HomerFirmware is newer than VelviBex.
         /// </summary>
-        internal static string firmwareVersionNewerCaption {
+        public static string firmwareVersionNewerCaption {
             get {
                 return ResourceManager.GetString("firmwareVersionNewerCaption", resourceCulture);
             }
@@ -195,7 +195,7 @@ namespace VelviBex.View {
         ///
         ///Do you want to continue loading firmware ?.
         /// </summary>
-        internal static string firmwareVersionNewerMessage {
+        public static string firmwareVersionNewerMessage {
             get {
                 return ResourceManager.GetString("firmwareVersionNewerMessage", resourceCulture);
             }
@@ -204,7 +204,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to New Floor.
         /// </summary>
-        internal static string FloorNameCaption {
+        public static string FloorNameCaption {
             get {
                 return ResourceManager.GetString("FloorNameCaption", resourceCulture);
             }
@@ -213,7 +213,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Choose a name for the new Floor.
         /// </summary>
-        internal static string FloorNameMessage {
+        public static string FloorNameMessage {
             get {
                 return ResourceManager.GetString("FloorNameMessage", resourceCulture);
             }
@@ -225,7 +225,7 @@ namespace VelviBex.View {
         ///
         ///Do you still want to load this Firmware ?.
         /// </summary>
-        internal static string HomerFirmwareVersionIsOlderThanCurrentHCVersion {
+        public static string HomerFirmwareVersionIsOlderThanCurrentHCVersion {
             get {
                 return ResourceManager.GetString("HomerFirmwareVersionIsOlderThanCurrentHCVersion", resourceCulture);
             }
@@ -235,7 +235,7 @@ namespace VelviBex.View {
         ///   Looks up a localized string similar to Connection is closed.
         ///Reconnect manually...&lt;BR&gt;.
         /// </summary>
-        internal static string iAdornerForConnectionLed_ConnectionClosed {
+        public static string iAdornerForConnectionLed_ConnectionClosed {
             get {
                 return ResourceManager.GetString("iAdornerForConnectionLed_ConnectionClosed", resourceCulture);
             }
@@ -245,7 +245,7 @@ namespace VelviBex.View {
         ///   Looks up a localized string similar to Connection is lost.
         ///Reconnect manually...&lt;BR&gt;.
         /// </summary>
-        internal static string iAdornerForConnectionLed_ConnectionLost {
+        public static string iAdornerForConnectionLed_ConnectionLost {
             get {
                 return ResourceManager.GetString("iAdornerForConnectionLed_ConnectionLost", resourceCulture);
             }
@@ -257,7 +257,7 @@ namespace VelviBex.View {
         ///
         ///This Led will be off if you are disconneted...&lt;BR&gt;.
         /// </summary>
-        internal static string iAdornerForConnectionLed_ConnectionOpened {
+        public static string iAdornerForConnectionLed_ConnectionOpened {
             get {
                 return ResourceManager.GetString("iAdornerForConnectionLed_ConnectionOpened", resourceCulture);
             }
@@ -266,7 +266,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to VelviBex version doesn&apos;t match current VelviBex version.
         /// </summary>
-        internal static string LibraryVersionDoesNotMatchCurrentHCVersion {
+        public static string LibraryVersionDoesNotMatchCurrentHCVersion {
             get {
                 return ResourceManager.GetString("LibraryVersionDoesNotMatchCurrentHCVersion", resourceCulture);
             }
@@ -275,7 +275,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to About.
         /// </summary>
-        internal static string mainRibbon_About_Text {
+        public static string mainRibbon_About_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_About_Text", resourceCulture);
             }
@@ -284,7 +284,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Close.
         /// </summary>
-        internal static string mainRibbon_Close_Text {
+        public static string mainRibbon_Close_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_Close_Text", resourceCulture);
             }
@@ -293,7 +293,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Debugging.
         /// </summary>
-        internal static string mainRibbon_Debugging_Text {
+        public static string mainRibbon_Debugging_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_Debugging_Text", resourceCulture);
             }
@@ -302,7 +302,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Diagnostics.
         /// </summary>
-        internal static string mainRibbon_Diagnostics_Text {
+        public static string mainRibbon_Diagnostics_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_Diagnostics_Text", resourceCulture);
             }
@@ -311,7 +311,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Documentation.
         /// </summary>
-        internal static string mainRibbon_Documentation_Text {
+        public static string mainRibbon_Documentation_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_Documentation_Text", resourceCulture);
             }
@@ -320,7 +320,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Firmware tools.
         /// </summary>
-        internal static string mainRibbon_Firmware_Header {
+        public static string mainRibbon_Firmware_Header {
             get {
                 return ResourceManager.GetString("mainRibbon_Firmware_Header", resourceCulture);
             }
@@ -329,7 +329,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Firmware.
         /// </summary>
-        internal static string mainRibbon_FirmwareDialog_Text {
+        public static string mainRibbon_FirmwareDialog_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_FirmwareDialog_Text", resourceCulture);
             }
@@ -338,7 +338,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Installer.
         /// </summary>
-        internal static string mainRibbon_Installer_Text {
+        public static string mainRibbon_Installer_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_Installer_Text", resourceCulture);
             }
@@ -347,7 +347,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Show below the Ribbon.
         /// </summary>
-        internal static string mainRibbon_LanguageStrings_ShowBelowTheRibbon_Show {
+        public static string mainRibbon_LanguageStrings_ShowBelowTheRibbon_Show {
             get {
                 return ResourceManager.GetString("mainRibbon_LanguageStrings_ShowBelowTheRibbon_Show", resourceCulture);
             }
@@ -356,7 +356,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Load from PCB.
         /// </summary>
-        internal static string mainRibbon_LoadFromPCB_Text {
+        public static string mainRibbon_LoadFromPCB_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_LoadFromPCB_Text", resourceCulture);
             }
@@ -365,7 +365,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Loads project, ...&lt;BR&gt;from Homer&apos;s Box to VelviBex&lt;BR&gt;.
         /// </summary>
-        internal static string mainRibbon_LoadProjectFromPCB_ToolTip {
+        public static string mainRibbon_LoadProjectFromPCB_ToolTip {
             get {
                 return ResourceManager.GetString("mainRibbon_LoadProjectFromPCB_ToolTip", resourceCulture);
             }
@@ -374,7 +374,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Memory.
         /// </summary>
-        internal static string mainRibbon_Memory_Header {
+        public static string mainRibbon_Memory_Header {
             get {
                 return ResourceManager.GetString("mainRibbon_Memory_Header", resourceCulture);
             }
@@ -383,7 +383,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Vectors.
         /// </summary>
-        internal static string mainRibbon_MemoryVectors_Text {
+        public static string mainRibbon_MemoryVectors_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_MemoryVectors_Text", resourceCulture);
             }
@@ -392,7 +392,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Save to PCB.
         /// </summary>
-        internal static string mainRibbon_SaveToPCB_Text {
+        public static string mainRibbon_SaveToPCB_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_SaveToPCB_Text", resourceCulture);
             }
@@ -401,7 +401,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Set plan.
         /// </summary>
-        internal static string mainRibbon_SetPlan_Text {
+        public static string mainRibbon_SetPlan_Text {
             get {
                 return ResourceManager.GetString("mainRibbon_SetPlan_Text", resourceCulture);
             }
@@ -410,7 +410,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Writes project,... into Homer&apos;s box from VelviBex&lt;br&gt;.
         /// </summary>
-        internal static string mainRibbon_WriteProjectToPCB_ToolTip {
+        public static string mainRibbon_WriteProjectToPCB_ToolTip {
             get {
                 return ResourceManager.GetString("mainRibbon_WriteProjectToPCB_ToolTip", resourceCulture);
             }
@@ -419,7 +419,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to New.
         /// </summary>
-        internal static string newMenuItem_New_Text {
+        public static string newMenuItem_New_Text {
             get {
                 return ResourceManager.GetString("newMenuItem_New_Text", resourceCulture);
             }
@@ -428,7 +428,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Create a new Project...&lt;BR&gt;.
         /// </summary>
-        internal static string newMenuItem_New_ToolTip {
+        public static string newMenuItem_New_ToolTip {
             get {
                 return ResourceManager.GetString("newMenuItem_New_ToolTip", resourceCulture);
             }
@@ -437,7 +437,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to There is no HomerFirmware.
         /// </summary>
-        internal static string NoFirmwareCaption {
+        public static string NoFirmwareCaption {
             get {
                 return ResourceManager.GetString("NoFirmwareCaption", resourceCulture);
             }
@@ -449,7 +449,7 @@ namespace VelviBex.View {
         ///
         ///Do you want to do this ?.
         /// </summary>
-        internal static string noFirmwareMessage {
+        public static string noFirmwareMessage {
             get {
                 return ResourceManager.GetString("noFirmwareMessage", resourceCulture);
             }
@@ -458,7 +458,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Open.
         /// </summary>
-        internal static string openMenuItem_Open_Text {
+        public static string openMenuItem_Open_Text {
             get {
                 return ResourceManager.GetString("openMenuItem_Open_Text", resourceCulture);
             }
@@ -467,7 +467,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Open a Project file from your Hard disk.
         /// </summary>
-        internal static string openMenuItem_OpenProjectFromDiskFile_ToolTip {
+        public static string openMenuItem_OpenProjectFromDiskFile_ToolTip {
             get {
                 return ResourceManager.GetString("openMenuItem_OpenProjectFromDiskFile_ToolTip", resourceCulture);
             }
@@ -476,7 +476,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Some HOMER elements are not linked to a Homer Base in the project:&lt;LineBreak /&gt;- Displays :&lt;LineBreak /&gt;  - {0}&lt;LineBreak /&gt;- Drivers :&lt;LineBreak /&gt;  - {1}&lt;LineBreak /&gt; &lt;LineBreak /&gt;You may choose to pair them automatically (and you must load the project file onto the Homer Base right after), or you may cancel your last action..
         /// </summary>
-        internal static string pnlRFStatus_RFElementsWithoutConnection_ToolTip {
+        public static string pnlRFStatus_RFElementsWithoutConnection_ToolTip {
             get {
                 return ResourceManager.GetString("pnlRFStatus_RFElementsWithoutConnection_ToolTip", resourceCulture);
             }
@@ -485,7 +485,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Project.
         /// </summary>
-        internal static string ProjectTabCaption {
+        public static string ProjectTabCaption {
             get {
                 return ResourceManager.GetString("ProjectTabCaption", resourceCulture);
             }
@@ -494,7 +494,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Remote Control.
         /// </summary>
-        internal static string RemoteControlTabCaption {
+        public static string RemoteControlTabCaption {
             get {
                 return ResourceManager.GetString("RemoteControlTabCaption", resourceCulture);
             }
@@ -503,7 +503,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Help.
         /// </summary>
-        internal static string ribbonTabAbout_Help {
+        public static string ribbonTabAbout_Help {
             get {
                 return ResourceManager.GetString("ribbonTabAbout_Help", resourceCulture);
             }
@@ -512,7 +512,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Information.
         /// </summary>
-        internal static string ribbonTabAbout_Information {
+        public static string ribbonTabAbout_Information {
             get {
                 return ResourceManager.GetString("ribbonTabAbout_Information", resourceCulture);
             }
@@ -521,7 +521,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Licence.
         /// </summary>
-        internal static string ribbonTabAbout_Licence {
+        public static string ribbonTabAbout_Licence {
             get {
                 return ResourceManager.GetString("ribbonTabAbout_Licence", resourceCulture);
             }
@@ -530,7 +530,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to + Add module.
         /// </summary>
-        internal static string ribbonTabAddModule {
+        public static string ribbonTabAddModule {
             get {
                 return ResourceManager.GetString("ribbonTabAddModule", resourceCulture);
             }
@@ -539,7 +539,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to ›.
         /// </summary>
-        internal static string ribbonTabAddModuleArrow {
+        public static string ribbonTabAddModuleArrow {
             get {
                 return ResourceManager.GetString("ribbonTabAddModuleArrow", resourceCulture);
             }
@@ -548,7 +548,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to +.
         /// </summary>
-        internal static string ribbonTabAddModulePlus {
+        public static string ribbonTabAddModulePlus {
             get {
                 return ResourceManager.GetString("ribbonTabAddModulePlus", resourceCulture);
             }
@@ -557,7 +557,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Adjust.
         /// </summary>
-        internal static string ribbonTabProject_Adjust_Text {
+        public static string ribbonTabProject_Adjust_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Adjust_Text", resourceCulture);
             }
@@ -566,7 +566,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to All.
         /// </summary>
-        internal static string ribbonTabProject_All_Text {
+        public static string ribbonTabProject_All_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_All_Text", resourceCulture);
             }
@@ -575,7 +575,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Arial.
         /// </summary>
-        internal static string ribbonTabProject_Arial_Text {
+        public static string ribbonTabProject_Arial_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Arial_Text", resourceCulture);
             }
@@ -584,7 +584,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Brush.
         /// </summary>
-        internal static string ribbonTabProject_Brush_Text {
+        public static string ribbonTabProject_Brush_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Brush_Text", resourceCulture);
             }
@@ -593,7 +593,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Change project.
         /// </summary>
-        internal static string ribbonTabProject_ChangeProject {
+        public static string ribbonTabProject_ChangeProject {
             get {
                 return ResourceManager.GetString("ribbonTabProject_ChangeProject", resourceCulture);
             }
@@ -602,7 +602,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Connect.
         /// </summary>
-        internal static string ribbonTabProject_Connect {
+        public static string ribbonTabProject_Connect {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Connect", resourceCulture);
             }
@@ -611,7 +611,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to /HCResources/HomerConfig/Connect.ico.
         /// </summary>
-        internal static string ribbonTabProject_Connect_Icon {
+        public static string ribbonTabProject_Connect_Icon {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Connect_Icon", resourceCulture);
             }
@@ -620,7 +620,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Curve.
         /// </summary>
-        internal static string ribbonTabProject_Curve_Text {
+        public static string ribbonTabProject_Curve_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Curve_Text", resourceCulture);
             }
@@ -629,7 +629,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Delete.
         /// </summary>
-        internal static string ribbonTabProject_Delete_Text {
+        public static string ribbonTabProject_Delete_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Delete_Text", resourceCulture);
             }
@@ -638,7 +638,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Edit.
         /// </summary>
-        internal static string ribbonTabProject_Edit_Header {
+        public static string ribbonTabProject_Edit_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Edit_Header", resourceCulture);
             }
@@ -647,7 +647,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Edit.
         /// </summary>
-        internal static string ribbonTabProject_Edit_Text {
+        public static string ribbonTabProject_Edit_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Edit_Text", resourceCulture);
             }
@@ -656,7 +656,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Ellipse.
         /// </summary>
-        internal static string ribbonTabProject_Ellipse_Text {
+        public static string ribbonTabProject_Ellipse_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Ellipse_Text", resourceCulture);
             }
@@ -665,7 +665,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Export project.
         /// </summary>
-        internal static string ribbonTabProject_ExportProject {
+        public static string ribbonTabProject_ExportProject {
             get {
                 return ResourceManager.GetString("ribbonTabProject_ExportProject", resourceCulture);
             }
@@ -674,7 +674,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Floor.
         /// </summary>
-        internal static string ribbonTabProject_Floor_Header {
+        public static string ribbonTabProject_Floor_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Floor_Header", resourceCulture);
             }
@@ -683,7 +683,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Line.
         /// </summary>
-        internal static string ribbonTabProject_Line_Text {
+        public static string ribbonTabProject_Line_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Line_Text", resourceCulture);
             }
@@ -692,7 +692,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Mobile.
         /// </summary>
-        internal static string ribbonTabProject_Mobile_Header {
+        public static string ribbonTabProject_Mobile_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Mobile_Header", resourceCulture);
             }
@@ -701,7 +701,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Mobile preview.
         /// </summary>
-        internal static string ribbonTabProject_MobilePreview_Text {
+        public static string ribbonTabProject_MobilePreview_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_MobilePreview_Text", resourceCulture);
             }
@@ -710,7 +710,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Move.
         /// </summary>
-        internal static string ribbonTabProject_Move_Text {
+        public static string ribbonTabProject_Move_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Move_Text", resourceCulture);
             }
@@ -719,7 +719,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to New.
         /// </summary>
-        internal static string ribbonTabProject_New_Text {
+        public static string ribbonTabProject_New_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_New_Text", resourceCulture);
             }
@@ -728,7 +728,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Notes.
         /// </summary>
-        internal static string ribbonTabProject_Notes_Button {
+        public static string ribbonTabProject_Notes_Button {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Notes_Button", resourceCulture);
             }
@@ -737,7 +737,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Notes.
         /// </summary>
-        internal static string ribbonTabProject_Notes_Header {
+        public static string ribbonTabProject_Notes_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Notes_Header", resourceCulture);
             }
@@ -746,7 +746,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Pen.
         /// </summary>
-        internal static string ribbonTabProject_Pen_Text {
+        public static string ribbonTabProject_Pen_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Pen_Text", resourceCulture);
             }
@@ -755,7 +755,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Plan.
         /// </summary>
-        internal static string ribbonTabProject_Plan_Header {
+        public static string ribbonTabProject_Plan_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Plan_Header", resourceCulture);
             }
@@ -764,7 +764,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Pointer.
         /// </summary>
-        internal static string ribbonTabProject_PointerTool_Text {
+        public static string ribbonTabProject_PointerTool_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_PointerTool_Text", resourceCulture);
             }
@@ -773,7 +773,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Project.
         /// </summary>
-        internal static string ribbonTabProject_Project_Text {
+        public static string ribbonTabProject_Project_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Project_Text", resourceCulture);
             }
@@ -782,7 +782,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Rectangle.
         /// </summary>
-        internal static string ribbonTabProject_Rectangle_Text {
+        public static string ribbonTabProject_Rectangle_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Rectangle_Text", resourceCulture);
             }
@@ -791,7 +791,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Room.
         /// </summary>
-        internal static string ribbonTabProject_Room_Header {
+        public static string ribbonTabProject_Room_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Room_Header", resourceCulture);
             }
@@ -800,7 +800,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Run &amp; overwrite project.
         /// </summary>
-        internal static string ribbonTabProject_RunOverwriteProject {
+        public static string ribbonTabProject_RunOverwriteProject {
             get {
                 return ResourceManager.GetString("ribbonTabProject_RunOverwriteProject", resourceCulture);
             }
@@ -809,7 +809,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to /HCResources/HomerConfig/Overwrite.ico.
         /// </summary>
-        internal static string ribbonTabProject_RunOverwriteProject_Icon {
+        public static string ribbonTabProject_RunOverwriteProject_Icon {
             get {
                 return ResourceManager.GetString("ribbonTabProject_RunOverwriteProject_Icon", resourceCulture);
             }
@@ -818,7 +818,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Run project.
         /// </summary>
-        internal static string ribbonTabProject_RunProject {
+        public static string ribbonTabProject_RunProject {
             get {
                 return ResourceManager.GetString("ribbonTabProject_RunProject", resourceCulture);
             }
@@ -827,7 +827,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to /HCResources/HomerConfig/Run.ico.
         /// </summary>
-        internal static string ribbonTabProject_RunProject_Icon {
+        public static string ribbonTabProject_RunProject_Icon {
             get {
                 return ResourceManager.GetString("ribbonTabProject_RunProject_Icon", resourceCulture);
             }
@@ -836,7 +836,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Save draft.
         /// </summary>
-        internal static string ribbonTabProject_SaveDraft {
+        public static string ribbonTabProject_SaveDraft {
             get {
                 return ResourceManager.GetString("ribbonTabProject_SaveDraft", resourceCulture);
             }
@@ -845,7 +845,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Save project.
         /// </summary>
-        internal static string ribbonTabProject_SaveProject {
+        public static string ribbonTabProject_SaveProject {
             get {
                 return ResourceManager.GetString("ribbonTabProject_SaveProject", resourceCulture);
             }
@@ -854,7 +854,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Search.
         /// </summary>
-        internal static string ribbonTabProject_Search_Text {
+        public static string ribbonTabProject_Search_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Search_Text", resourceCulture);
             }
@@ -863,7 +863,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Server.
         /// </summary>
-        internal static string ribbonTabProject_Server_Header {
+        public static string ribbonTabProject_Server_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Server_Header", resourceCulture);
             }
@@ -872,7 +872,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Settings.
         /// </summary>
-        internal static string ribbonTabProject_Settings_Text {
+        public static string ribbonTabProject_Settings_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Settings_Text", resourceCulture);
             }
@@ -881,7 +881,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Text.
         /// </summary>
-        internal static string ribbonTabProject_Text_Text {
+        public static string ribbonTabProject_Text_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Text_Text", resourceCulture);
             }
@@ -890,7 +890,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Tools.
         /// </summary>
-        internal static string ribbonTabProject_Tools_Header {
+        public static string ribbonTabProject_Tools_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Tools_Header", resourceCulture);
             }
@@ -899,7 +899,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Triangle.
         /// </summary>
-        internal static string ribbonTabProject_Triangle_Text {
+        public static string ribbonTabProject_Triangle_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_Triangle_Text", resourceCulture);
             }
@@ -908,7 +908,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to User.
         /// </summary>
-        internal static string ribbonTabProject_User_Button {
+        public static string ribbonTabProject_User_Button {
             get {
                 return ResourceManager.GetString("ribbonTabProject_User_Button", resourceCulture);
             }
@@ -917,7 +917,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to User.
         /// </summary>
-        internal static string ribbonTabProject_User_Header {
+        public static string ribbonTabProject_User_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_User_Header", resourceCulture);
             }
@@ -926,7 +926,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to User settings.
         /// </summary>
-        internal static string ribbonTabProject_User_Settings_Header {
+        public static string ribbonTabProject_User_Settings_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_User_Settings_Header", resourceCulture);
             }
@@ -935,7 +935,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to User.
         /// </summary>
-        internal static string ribbonTabProject_User_Text {
+        public static string ribbonTabProject_User_Text {
             get {
                 return ResourceManager.GetString("ribbonTabProject_User_Text", resourceCulture);
             }
@@ -944,7 +944,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to View.
         /// </summary>
-        internal static string ribbonTabProject_View_Header {
+        public static string ribbonTabProject_View_Header {
             get {
                 return ResourceManager.GetString("ribbonTabProject_View_Header", resourceCulture);
             }
@@ -953,7 +953,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Backup.
         /// </summary>
-        internal static string ribbonTabRemoteControl_Backup_Text {
+        public static string ribbonTabRemoteControl_Backup_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_Backup_Text", resourceCulture);
             }
@@ -962,7 +962,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Change authorization key.
         /// </summary>
-        internal static string ribbonTabRemoteControl_ChangeAuthorizationKey_Text {
+        public static string ribbonTabRemoteControl_ChangeAuthorizationKey_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_ChangeAuthorizationKey_Text", resourceCulture);
             }
@@ -971,7 +971,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Connection.
         /// </summary>
-        internal static string ribbonTabRemoteControl_Connection_Header {
+        public static string ribbonTabRemoteControl_Connection_Header {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_Connection_Header", resourceCulture);
             }
@@ -980,7 +980,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Elements library.
         /// </summary>
-        internal static string ribbonTabRemoteControl_ElementsLibrary_Text {
+        public static string ribbonTabRemoteControl_ElementsLibrary_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_ElementsLibrary_Text", resourceCulture);
             }
@@ -989,7 +989,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to VelviBex.
         /// </summary>
-        internal static string ribbonTabRemoteControl_VelviBex_Text {
+        public static string ribbonTabRemoteControl_VelviBex_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_VelviBex_Text", resourceCulture);
             }
@@ -998,7 +998,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Homer PCB firmware.
         /// </summary>
-        internal static string ribbonTabRemoteControl_HomerPCBFirmware_Text {
+        public static string ribbonTabRemoteControl_HomerPCBFirmware_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_HomerPCBFirmware_Text", resourceCulture);
             }
@@ -1007,7 +1007,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to HomerRadio firmware.
         /// </summary>
-        internal static string ribbonTabRemoteControl_HomerRadioFirmware_Text {
+        public static string ribbonTabRemoteControl_HomerRadioFirmware_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_HomerRadioFirmware_Text", resourceCulture);
             }
@@ -1016,7 +1016,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to HomerRouter firmware.
         /// </summary>
-        internal static string ribbonTabRemoteControl_HomerRouterFirmware_Text {
+        public static string ribbonTabRemoteControl_HomerRouterFirmware_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_HomerRouterFirmware_Text", resourceCulture);
             }
@@ -1025,7 +1025,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Local time.
         /// </summary>
-        internal static string ribbonTabRemoteControl_LocalTime_Header {
+        public static string ribbonTabRemoteControl_LocalTime_Header {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_LocalTime_Header", resourceCulture);
             }
@@ -1034,7 +1034,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Main power.
         /// </summary>
-        internal static string ribbonTabRemoteControl_MainPower_Header {
+        public static string ribbonTabRemoteControl_MainPower_Header {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_MainPower_Header", resourceCulture);
             }
@@ -1043,7 +1043,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Restore.
         /// </summary>
-        internal static string ribbonTabRemoteControl_Restore_Text {
+        public static string ribbonTabRemoteControl_Restore_Text {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_Restore_Text", resourceCulture);
             }
@@ -1052,7 +1052,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to RF Status.
         /// </summary>
-        internal static string ribbonTabRemoteControl_RFStatus_Header {
+        public static string ribbonTabRemoteControl_RFStatus_Header {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_RFStatus_Header", resourceCulture);
             }
@@ -1061,7 +1061,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to User settings.
         /// </summary>
-        internal static string ribbonTabRemoteControl_UserSettings_Header {
+        public static string ribbonTabRemoteControl_UserSettings_Header {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_UserSettings_Header", resourceCulture);
             }
@@ -1070,7 +1070,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Versions.
         /// </summary>
-        internal static string ribbonTabRemoteControl_Version_Header {
+        public static string ribbonTabRemoteControl_Version_Header {
             get {
                 return ResourceManager.GetString("ribbonTabRemoteControl_Version_Header", resourceCulture);
             }
@@ -1079,7 +1079,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Save as.
         /// </summary>
-        internal static string saveAsMenuItem_SaveAs_Text {
+        public static string saveAsMenuItem_SaveAs_Text {
             get {
                 return ResourceManager.GetString("saveAsMenuItem_SaveAs_Text", resourceCulture);
             }
@@ -1088,7 +1088,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Save the current Project in a file on your disk...&lt;BR&gt;(Lets you choose a file name).
         /// </summary>
-        internal static string saveAsMenuItem_SaveProjectToDiskFile_ToolTip {
+        public static string saveAsMenuItem_SaveProjectToDiskFile_ToolTip {
             get {
                 return ResourceManager.GetString("saveAsMenuItem_SaveProjectToDiskFile_ToolTip", resourceCulture);
             }
@@ -1100,7 +1100,7 @@ namespace VelviBex.View {
         ///
         ///Do you want to save them now ?.
         /// </summary>
-        internal static string SaveConfirmationContent {
+        public static string SaveConfirmationContent {
             get {
                 return ResourceManager.GetString("SaveConfirmationContent", resourceCulture);
             }
@@ -1109,7 +1109,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Modifications will be lost.
         /// </summary>
-        internal static string SaveConfirmationTitle {
+        public static string SaveConfirmationTitle {
             get {
                 return ResourceManager.GetString("SaveConfirmationTitle", resourceCulture);
             }
@@ -1118,7 +1118,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Save.
         /// </summary>
-        internal static string saveMenuItem_Save_Text {
+        public static string saveMenuItem_Save_Text {
             get {
                 return ResourceManager.GetString("saveMenuItem_Save_Text", resourceCulture);
             }
@@ -1127,7 +1127,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Save current Project in its existing file on your disk &lt;BR&gt;(its apparent name is: Untitled if not yet saved).
         /// </summary>
-        internal static string saveMenuItem_SaveProjectToDiskFile_ToolTip {
+        public static string saveMenuItem_SaveProjectToDiskFile_ToolTip {
             get {
                 return ResourceManager.GetString("saveMenuItem_SaveProjectToDiskFile_ToolTip", resourceCulture);
             }
@@ -1136,7 +1136,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Connections.
         /// </summary>
-        internal static string textBlockViewConnections_Connections_Text {
+        public static string textBlockViewConnections_Connections_Text {
             get {
                 return ResourceManager.GetString("textBlockViewConnections_Connections_Text", resourceCulture);
             }
@@ -1145,7 +1145,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Displays.
         /// </summary>
-        internal static string textBlockViewDisplays_Displays_Text {
+        public static string textBlockViewDisplays_Displays_Text {
             get {
                 return ResourceManager.GetString("textBlockViewDisplays_Displays_Text", resourceCulture);
             }
@@ -1154,7 +1154,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Drivers.
         /// </summary>
-        internal static string textBlockViewDrivers_Drivers_Text {
+        public static string textBlockViewDrivers_Drivers_Text {
             get {
                 return ResourceManager.GetString("textBlockViewDrivers_Drivers_Text", resourceCulture);
             }
@@ -1163,7 +1163,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to RF units.
         /// </summary>
-        internal static string textBlockViewRFUnits_RFUnits_Text {
+        public static string textBlockViewRFUnits_RFUnits_Text {
             get {
                 return ResourceManager.GetString("textBlockViewRFUnits_RFUnits_Text", resourceCulture);
             }
@@ -1172,7 +1172,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Rooms.
         /// </summary>
-        internal static string textBlockViewRooms_Rooms_Text {
+        public static string textBlockViewRooms_Rooms_Text {
             get {
                 return ResourceManager.GetString("textBlockViewRooms_Rooms_Text", resourceCulture);
             }
@@ -1181,7 +1181,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Shapes.
         /// </summary>
-        internal static string textBlockViewShapes_Shapes_Text {
+        public static string textBlockViewShapes_Shapes_Text {
             get {
                 return ResourceManager.GetString("textBlockViewShapes_Shapes_Text", resourceCulture);
             }
@@ -1190,7 +1190,7 @@ namespace VelviBex.View {
         /// <summary>
         ///   Looks up a localized string similar to Warning.
         /// </summary>
-        internal static string WarningCaption {
+        public static string WarningCaption {
             get {
                 return ResourceManager.GetString("WarningCaption", resourceCulture);
             }

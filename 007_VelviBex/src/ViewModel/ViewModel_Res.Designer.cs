@@ -86,6 +86,16 @@ namespace VelviBex.ViewModel
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Library validation: these element definitions could not be loaded:
+        ///{0}.
+        /// </summary>
+        internal static string LibraryValidtationNotLoaded {
+            get {
+                return ResourceManager.GetString("LibraryValidtationNotLoaded", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Panel.
         /// </summary>
         internal static string Panel {

@@ -90,6 +90,7 @@ namespace VelviBex.Tests.Device
             var read = Assert.Throws<HomerFileSystemOperationException>(() => files.Read(new byte[600], new StandardArrayPartitioner(), i => progress++));
             Assert.Equal(HomerFileSystemOperationResultCode.OperationTimeout, write.Result);
             Assert.Equal(HomerFileSystemOperationResultCode.OperationTimeout, read.Result);
+            Assert.False(string.IsNullOrEmpty(write.ErrorMessage));
             Assert.Equal(0, progress);
 
             // A file name is exactly 4 bytes: longer and shorter names fail before anything is sent.

@@ -27,6 +27,21 @@ namespace VelviBex.Tests.Editor
             Assert.Equal("Room editor", EnumLocalization.GetLocalizedString(EditToolTypes.RoomEditer));
         }
 
+        [Fact]
+        public void ThePointerToolsFindTheirPanCursorsInTheAssembly()
+        {
+            foreach (string name in new[] { "PanPossibleCursor", "PanningCursor" })
+            {
+                using (var stream = typeof(EditToolTypes).Assembly.GetManifestResourceStream("VelviBex.Resources.Cursors." + name + ".cur"))
+                {
+                    Assert.NotNull(stream);
+                    var header = new byte[6];
+                    stream.Read(header, 0, header.Length);
+                    Assert.Equal(new byte[] { 0, 0, 2, 0, 1, 0 }, header);
+                }
+            }
+        }
+
         [Theory]
         [InlineData("VelviBex.ViewModel.HomeDrawingViewModel_Res", "ProblemsWithProjectImport", 2)]
         [InlineData("VelviBex.ViewModel.HomeDrawingViewModel_Res", "Exception_UnableToCreateIRomObject", 2)]

@@ -53,6 +53,8 @@ namespace VelviBex.Tests
             Assert.Equal(18, MemCellHelper.GetProtocolValue("ZWave"));
             Assert.Equal(1, MemCellHelper.GetProtocolValue(""));
             Assert.Equal(VEProtocol.EnOcean, MemCellHelper.ParseProtocol("23"));
+            Assert.Equal(VEProtocol.BACnet, MemCellHelper.GetProtocol(MemCellHelper.GetProtocolValue(VEProtocol.BACnet)));
+            Assert.Equal(VEProtocol.Mobile, MemCellHelper.ParseProtocol(MemCellHelper.GetProtocolValue("Mobile").ToString()));
             Assert.Equal(VEProtocol.Homer, MemCellHelper.ParseProtocol("Homer"));
             Assert.Equal(VEProtocol.Main, MemCellHelper.ParseProtocol(null));
             Assert.Throws<NotImplementedException>(() => MemCellHelper.ParseProtocol("99"));
