@@ -278,6 +278,39 @@ namespace VelviBex.View.Dialogs {
             byte[] sourceBytes = BitConverter.GetBytes(checked((Int32)timePicker.SelectedTime.TotalMinutes));
             MemCellHelper.ParseMemCellValueFromByteArray(sourceBytes, memCellData);
         }
+
+        /// <summary>
+        /// Gives each value box its own binding carrying the rule for its cell (the template's
+        /// binding is shared by every cell, so it cannot hold the cell size), so an entry the cell
+        /// cannot hold is reported to Border_Error. Text cells get the text rule, option numbers
+        /// the non-negative rule, other numbers the integer rule.
+        /// </summary>
+        private void ValueTextBox_Loaded(object sender, RoutedEventArgs e) {
+            TextBox textBox = (TextBox)sender;
+            MEMCellData memCellData = (MEMCellData)textBox.DataContext;
+            System.Windows.Data.Binding template = System.Windows.Data.BindingOperations.GetBinding(textBox, TextBox.TextProperty);
+            // A box loaded again already carries its own rule.
+            if (template.ValidationRules.Count > 0)
+                return;
+
+            var binding = new System.Windows.Data.Binding("Value") {
+                Converter = template.Converter,
+                NotifyOnValidationError = true,
+                ValidatesOnExceptions = true
+            };
+            switch (memCellData.MemCellValueEditor) {
+                case MemCellValueEditorTypes.Text:
+                    binding.ValidationRules.Add(new VelviBex.ViewModel.ValidationRules.TextMemCellValueValueRule { MemCellSize = memCellData.CellSize });
+                    break;
+                case MemCellValueEditorTypes.OptionListCombo:
+                    binding.ValidationRules.Add(new VelviBex.ViewModel.ValidationRules.NonNegativeIntegerMemCellValueValidationRule { MemCellSize = memCellData.CellSize });
+                    break;
+                default:
+                    binding.ValidationRules.Add(new VelviBex.ViewModel.ValidationRules.IntegerMemCellValueValueRule { MemCellSize = memCellData.CellSize });
+                    break;
+            }
+            textBox.SetBinding(TextBox.TextProperty, binding);
+        }
     }
 
     /// <summary>
