@@ -1,6 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using VelviBex.Model;
+using VelviBex.ViewModel;
 
 namespace VelviBex.View
 {
@@ -18,6 +20,24 @@ namespace VelviBex.View
                 DisplayConnectionAdorner(ApplicationMainView_Res.connectionLed_ConnectionIsClosed_ToolTip);
             
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Moving the mouse with the left button pressed over a picker entry starts dragging it;
+        /// HCMainCanvas takes the dropped OneVEInPickerViewModel and places the element.
+        /// </summary>
+        private void VEPicker_PreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton != MouseButtonState.Pressed)
+                return;
+
+            ListBoxItem container = ItemsControl.ContainerFromElement((ListBox)sender, (DependencyObject)e.OriginalSource) as ListBoxItem;
+            if (container == null)
+                return;
+
+            OneVEInPickerViewModel pickedItem = container.DataContext as OneVEInPickerViewModel;
+            if (pickedItem != null)
+                DragDrop.DoDragDrop(container, pickedItem, DragDropEffects.Copy);
         }
 	}
 }

@@ -108,6 +108,8 @@ namespace VelviBex.ViewModel
         public void FireVEManagerReinitialized()
         {
             CreateVEs();
+            // A picker bound before the library was loaded shows the new lists only on this notice.
+            OnPropertyChanged("VEs");
             if (VEManagerReinitialized != null)
             {
                 this.VEManagerReinitialized(this, System.EventArgs.Empty);
