@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Media;
 using WELLERO.Helpers;
-using WELLERO.PropertiesOfVisuals;
 using WELLERO.Visuals.DisplayOnly;
 
 namespace WELLERO.Model
@@ -61,11 +58,6 @@ namespace WELLERO.Model
         public string TextAfterValue { get; set; }
 
         /// <summary>
-        /// The library element drawn as this display's picture.
-        /// </summary>
-        public VEProperties Graphics { get; set; }
-
-        /// <summary>
         /// The cell value as shown: typed values through MemValueFormatter, a one-byte cell as its
         /// number.
         /// </summary>
@@ -95,19 +87,7 @@ namespace WELLERO.Model
 
         public override IList<DisplayOnlyVisual> CreateVisuals(double scale)
         {
-            List<DisplayOnlyVisual> visuals = Graphics != null
-                ? Graphics.CreateVisualsAt(scale, StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, DisplayZOrderPriority)
-                : new List<DisplayOnlyVisual>();
-
-            Rect rect = TextRect;
-            PropertiesOfText text = new PropertiesOfText(new Pen(Brushes.Black, 5), rect.Left, rect.Top, rect.Right, rect.Bottom,
-                TextBeforeValue + ValueText + TextAfterValue, TextFontSize * FontSizeToDesignUnits, "Arial",
-                FontStyles.Normal, FontWeights.Normal, FontStretches.Normal, 0) { Scale = scale };
-            DisplayOnlyVisual visual = text.CreateVisual<DisplayOnlyVisual>();
-            visual.DisplayZOrderPriority = DisplayZOrderPriority;
-            visual.VisualRole = VisualRole.SpecialVE;
-            visuals.Add(visual);
-            return visuals;
+            return CreateVisualsWithText(scale, TextBeforeValue + ValueText + TextAfterValue, TextFontSize * FontSizeToDesignUnits);
         }
 
         /// <summary>
@@ -115,39 +95,7 @@ namespace WELLERO.Model
         /// </summary>
         public override Rect BoundingRect
         {
-            get
-            {
-                Rect rect = GraphicsRect;
-                rect.Union(TextRect);
-                return rect;
-            }
-        }
-
-        private Rect GraphicsRect
-        {
-            get
-            {
-                if (Graphics == null)
-                    return new Rect(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, 0, 0);
-                Rect rect = Graphics.BoundingRect;
-                rect.Offset(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY);
-                return rect;
-            }
-        }
-
-        /// <summary>
-        /// One text line, as high as the font, starting right of the picture; its width allows
-        /// one font size per character.
-        /// </summary>
-        private Rect TextRect
-        {
-            get
-            {
-                Rect graphics = GraphicsRect;
-                double height = TextFontSize * FontSizeToDesignUnits;
-                string text = TextBeforeValue + ValueText + TextAfterValue;
-                return new Rect(graphics.Right + height / 2, graphics.Top, Math.Max(1, text.Length) * height, height);
-            }
+            get { return GraphicsAndTextRect(TextBeforeValue + ValueText + TextAfterValue, TextFontSize * FontSizeToDesignUnits); }
         }
 
         public override void Clear()

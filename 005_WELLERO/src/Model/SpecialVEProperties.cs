@@ -7,7 +7,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using System.Windows.Media;
 using System.Xml.Serialization;
+using WELLERO.PropertiesOfVisuals;
 using WELLERO.Visuals.DisplayOnly;
 using Utils;
 
@@ -127,6 +129,65 @@ namespace WELLERO.Model
         /// If this SE is a part of a VE-In-VD, than this property should be of the VE-In-VD. otherwise, null.
         /// </summary>
         public VEInVDProperties Parent { get; set; }
+
+        /// <summary>
+        /// The library element drawn as this display's picture, at PosX/PosY.
+        /// </summary>
+        public VEProperties Graphics { get; set; }
+
+        /// <summary>
+        /// Where the picture stands on the drawing; an empty rectangle at PosX/PosY without one.
+        /// </summary>
+        protected Rect GraphicsRect
+        {
+            get
+            {
+                if (Graphics == null)
+                    return new Rect(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, 0, 0);
+                Rect rect = Graphics.BoundingRect;
+                rect.Offset(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY);
+                return rect;
+            }
+        }
+
+        /// <summary>
+        /// One text line of the given height, starting right of the picture; its width allows one
+        /// height per character.
+        /// </summary>
+        protected Rect TextRect(string text, double height)
+        {
+            Rect graphics = GraphicsRect;
+            return new Rect(graphics.Right + height / 2, graphics.Top, Math.Max(1, text.Length) * height, height);
+        }
+
+        /// <summary>
+        /// The picture and the text line to its right.
+        /// </summary>
+        protected Rect GraphicsAndTextRect(string text, double height)
+        {
+            Rect rect = GraphicsRect;
+            rect.Union(TextRect(text, height));
+            return rect;
+        }
+
+        /// <summary>
+        /// The picture's visuals followed by the text line.
+        /// </summary>
+        protected IList<DisplayOnlyVisual> CreateVisualsWithText(double scale, string text, double height)
+        {
+            List<DisplayOnlyVisual> visuals = Graphics != null
+                ? Graphics.CreateVisualsAt(scale, StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, DisplayZOrderPriority)
+                : new List<DisplayOnlyVisual>();
+
+            Rect rect = TextRect(text, height);
+            PropertiesOfText textProperties = new PropertiesOfText(new Pen(Brushes.Black, 5), rect.Left, rect.Top, rect.Right, rect.Bottom,
+                text, height, "Arial", FontStyles.Normal, FontWeights.Normal, FontStretches.Normal, 0) { Scale = scale };
+            DisplayOnlyVisual visual = textProperties.CreateVisual<DisplayOnlyVisual>();
+            visual.DisplayZOrderPriority = DisplayZOrderPriority;
+            visual.VisualRole = VisualRole.SpecialVE;
+            visuals.Add(visual);
+            return visuals;
+        }
 
         public override string ToString()
         {

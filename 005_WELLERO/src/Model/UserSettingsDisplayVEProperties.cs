@@ -20,11 +20,6 @@ namespace WELLERO.Model
         }
 
         /// <summary>
-        /// The library element drawn as the pencil.
-        /// </summary>
-        public VEProperties Graphics { get; set; }
-
-        /// <summary>
         /// Attaches this display to its element (the parent).
         /// </summary>
         public override IRomObject FinishCreation(IRomObject parent)
@@ -44,14 +39,7 @@ namespace WELLERO.Model
 
         public override Rect BoundingRect
         {
-            get
-            {
-                if (Graphics == null)
-                    return new Rect(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, 0, 0);
-                Rect rect = Graphics.BoundingRect;
-                rect.Offset(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY);
-                return rect;
-            }
+            get { return GraphicsRect; }
         }
 
         public override void Clear()

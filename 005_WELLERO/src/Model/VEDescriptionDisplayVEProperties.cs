@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Media;
-using WELLERO.PropertiesOfVisuals;
 using WELLERO.Visuals.DisplayOnly;
 
 namespace WELLERO.Model
@@ -32,11 +29,6 @@ namespace WELLERO.Model
         public bool VisibleForUser { get; set; }
 
         /// <summary>
-        /// The library element drawn in front of the text.
-        /// </summary>
-        public VEProperties Graphics { get; set; }
-
-        /// <summary>
         /// Attaches this display to its element (the parent).
         /// </summary>
         public override IRomObject FinishCreation(IRomObject parent)
@@ -49,53 +41,12 @@ namespace WELLERO.Model
 
         public override IList<DisplayOnlyVisual> CreateVisuals(double scale)
         {
-            List<DisplayOnlyVisual> visuals = Graphics != null
-                ? Graphics.CreateVisualsAt(scale, StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, DisplayZOrderPriority)
-                : new List<DisplayOnlyVisual>();
-
-            Rect rect = TextRect;
-            PropertiesOfText text = new PropertiesOfText(new Pen(Brushes.Black, 5), rect.Left, rect.Top, rect.Right, rect.Bottom,
-                DescriptionText ?? "", TextFontSize, "Arial", FontStyles.Normal, FontWeights.Normal, FontStretches.Normal, 0) { Scale = scale };
-            DisplayOnlyVisual visual = text.CreateVisual<DisplayOnlyVisual>();
-            visual.DisplayZOrderPriority = DisplayZOrderPriority;
-            visual.VisualRole = VisualRole.SpecialVE;
-            visuals.Add(visual);
-            return visuals;
+            return CreateVisualsWithText(scale, DescriptionText ?? "", TextFontSize);
         }
 
         public override Rect BoundingRect
         {
-            get
-            {
-                Rect rect = GraphicsRect;
-                rect.Union(TextRect);
-                return rect;
-            }
-        }
-
-        private Rect GraphicsRect
-        {
-            get
-            {
-                if (Graphics == null)
-                    return new Rect(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, 0, 0);
-                Rect rect = Graphics.BoundingRect;
-                rect.Offset(StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY);
-                return rect;
-            }
-        }
-
-        /// <summary>
-        /// One text line right of the picture, one font size wide per character.
-        /// </summary>
-        private Rect TextRect
-        {
-            get
-            {
-                Rect graphics = GraphicsRect;
-                int length = DescriptionText == null ? 0 : DescriptionText.Length;
-                return new Rect(graphics.Right + TextFontSize / 2, graphics.Top, Math.Max(1, length) * TextFontSize, TextFontSize);
-            }
+            get { return GraphicsAndTextRect(DescriptionText ?? "", TextFontSize); }
         }
 
         public override void Clear()
