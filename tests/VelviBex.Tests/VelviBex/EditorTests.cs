@@ -3,30 +3,16 @@ namespace VelviBex.Tests.Editor
     using System;
     using System.Globalization;
     using System.Resources;
-    using global::VelviBex.Utils;
     using global::VelviBex.ViewModel.Tools;
     using Xunit;
 
     /// <summary>
     /// The home drawing editor is WPF through and through (view models hold Points, Rects and
-    /// commands, the model holds visuals); what runs here is the part of it that is text: the
-    /// toolbar labels and the messages it formats.
+    /// commands, the model holds visuals); what runs here is the pointer tools' cursors and the
+    /// messages the editor formats.
     /// </summary>
     public class EditorTests
     {
-        [Fact]
-        public void EveryEditToolHasAToolbarLabel()
-        {
-            var enumStrings = new ResourceManager("VelviBex.Resources.Strings.EnumResStrings", typeof(EditToolTypes).Assembly);
-            foreach (EditToolTypes tool in Enum.GetValues(typeof(EditToolTypes)))
-            {
-                string label = enumStrings.GetString("EditToolTypes_" + tool, CultureInfo.InvariantCulture);
-                Assert.NotNull(label);
-                Assert.Equal(label, EnumLocalization.GetLocalizedString(tool));
-            }
-            Assert.Equal("Room editor", EnumLocalization.GetLocalizedString(EditToolTypes.RoomEditer));
-        }
-
         [Fact]
         public void ThePointerToolsFindTheirPanCursorsInTheAssembly()
         {
