@@ -4,14 +4,11 @@ using System.Windows.Input;
 namespace VelviBex.Command
 {
     /// <summary>
-    /// Command that relays Execute and CanExecute to the delegates it was created with. Without a
-    /// CanExecute delegate the command can always execute.
+    /// Command that relays Execute and CanExecute to the delegates it was created with, ignoring
+    /// the command parameter. Without a CanExecute delegate the command can always execute.
     /// </summary>
-    public class RelayCommand : ICommand
+    public class RelayCommand : RelayCommand<object>
     {
-        private readonly Action execute;
-        private readonly Func<bool> canExecute;
-
         /// <summary>
         /// Creates a command that can always execute
         /// </summary>
@@ -24,45 +21,9 @@ namespace VelviBex.Command
         /// Creates a command that can execute while canExecute returns true
         /// </summary>
         public RelayCommand(Action execute, Func<bool> canExecute)
+            : base(execute == null ? null : new Action<object>(parameter => execute()),
+                   canExecute == null ? null : new Predicate<object>(parameter => canExecute()))
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
-
-            this.execute = execute;
-            this.canExecute = canExecute;
-        }
-
-        /// <summary>
-        /// Raised when WPF asks the commands to query CanExecute again (CommandManager.RequerySuggested)
-        /// </summary>
-        public event EventHandler CanExecuteChanged
-        {
-            add
-            {
-                if (canExecute != null)
-                    CommandManager.RequerySuggested += value;
-            }
-            remove
-            {
-                if (canExecute != null)
-                    CommandManager.RequerySuggested -= value;
-            }
-        }
-
-        /// <summary>
-        /// The parameter is ignored
-        /// </summary>
-        public bool CanExecute(object parameter)
-        {
-            return canExecute == null || canExecute();
-        }
-
-        /// <summary>
-        /// The parameter is ignored
-        /// </summary>
-        public void Execute(object parameter)
-        {
-            execute();
         }
     }
 
