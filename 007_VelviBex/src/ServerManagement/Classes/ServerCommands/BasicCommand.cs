@@ -75,35 +75,7 @@ namespace VelviBex.ServerManagement.Classes.ServerCommands
             }
 
 
-            System.Threading.Thread.Sleep(100);
-
-            byte[] buffer = null;
-
-            if (TimeoutGranulationMiliseconds > 0)
-            {
-                int total = TimeoutSec * 1000;
-
-                // Example: 10 s and 1000 ms slices give 11 waits, from 10000 down to 0 remaining.
-                // The last report is -1000, just before the throw.
-                while (total >= 0)
-                {
-                    if (ConToPcb.Singleton.WaitForEvent(commandId, TimeSpan.FromMilliseconds(TimeoutGranulationMiliseconds), out buffer))
-                        break;
-
-                    total -= TimeoutGranulationMiliseconds;
-
-                    OnCommandProgress(total);
-                }
-
-                // Reached with total >= 0 only when a reply arrived, even on the last slice.
-                if (total < 0)
-                    throw new CommandTimeoutException();
-            }
-            else
-            {
-                if (!ConToPcb.Singleton.WaitForEvent(commandId, TimeSpan.FromSeconds(TimeoutSec), out buffer))
-                    throw new CommandTimeoutException();
-            }
+            byte[] buffer = WaitForReply(commandId);
             
             // ParseResponse may return null; the handlers below then receive null.
             List<string> response = ParseResponse(buffer);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using VelviBex.Model;
 
 namespace VelviBex.ServerManagement.Classes.ServerCommands
 {
@@ -161,6 +162,47 @@ namespace VelviBex.ServerManagement.Classes.ServerCommands
         /// <param name="data">Containing the data received.</param>
         /// <returns>List of string representing the response of the Run.</returns>
         protected abstract List<String> ParseResponse(byte[] data);
+
+        /// <summary>
+        /// Waits for the server's reply to a command just sent: in TimeoutGranulationMiliseconds
+        /// slices, reporting the remaining time, or in one wait of TimeoutSec.
+        /// </summary>
+        /// <param name="replyEvent">The reply that ConToPcb raises for the command.</param>
+        /// <returns>The data of the reply.</returns>
+        protected byte[] WaitForReply(RecCommandsEvents replyEvent)
+        {
+            System.Threading.Thread.Sleep(100);
+
+            byte[] buffer = null;
+
+            if (TimeoutGranulationMiliseconds > 0)
+            {
+                int total = TimeoutSec * 1000;
+
+                // Example: 10 s and 1000 ms slices give 11 waits, from 10000 down to 0 remaining.
+                // The last report is -1000, just before the throw.
+                while (total >= 0)
+                {
+                    if (ConToPcb.Singleton.WaitForEvent(replyEvent, TimeSpan.FromMilliseconds(TimeoutGranulationMiliseconds), out buffer))
+                        break;
+
+                    total -= TimeoutGranulationMiliseconds;
+
+                    OnCommandProgress(total);
+                }
+
+                // Reached with total >= 0 only when a reply arrived, even on the last slice.
+                if (total < 0)
+                    throw new CommandTimeoutException();
+            }
+            else
+            {
+                if (!ConToPcb.Singleton.WaitForEvent(replyEvent, TimeSpan.FromSeconds(TimeoutSec), out buffer))
+                    throw new CommandTimeoutException();
+            }
+
+            return buffer;
+        }
     }
 
 }

@@ -45,32 +45,7 @@ namespace VelviBex.ServerManagement.Classes.ServerCommands
         {
             ConToPcb.Singleton.RunScript(PrepareCommand());
 
-            System.Threading.Thread.Sleep(100);
-
-            byte[] buffer = null;
-
-            if (TimeoutGranulationMiliseconds > 0)
-            {
-                int total = TimeoutSec * 1000;
-
-                while (total >= 0)
-                {
-                    if (ConToPcb.Singleton.WaitForEvent(RecCommandsEvents.RunScript, TimeSpan.FromMilliseconds(TimeoutGranulationMiliseconds), out buffer))
-                        break;
-
-                    total -= TimeoutGranulationMiliseconds;
-
-                    OnCommandProgress(total);
-                }
-
-                if (total < 0)
-                    throw new CommandTimeoutException();
-            }
-            else
-            {
-                if (!ConToPcb.Singleton.WaitForEvent(RecCommandsEvents.RunScript, TimeSpan.FromSeconds(TimeoutSec), out buffer))
-                    throw new CommandTimeoutException();
-            }
+            byte[] buffer = WaitForReply(RecCommandsEvents.RunScript);
 
             List<string> response = ParseResponse(buffer);
 
