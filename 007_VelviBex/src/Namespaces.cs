@@ -21,7 +21,6 @@ namespace Utils.Localisation.Xml { }
 namespace VelviBex.AddModule.LibCommunication { }
 namespace VelviBex.AddModule.Model.HomeManagementPeripheralousLibrary { }
 namespace VelviBex.Attributes { }
-namespace VelviBex.Commands { }
 namespace VelviBex.Components.HwPicker { }
 namespace VelviBex.DataProvider { }
 namespace VelviBex.Drawing { }
@@ -75,7 +74,6 @@ namespace VelviBex.ViewModel.Interface { }
 namespace VelviBex.ViewModel.MainWorkArea.EventsEditor { }
 namespace VelviBex.ViewModel.Models { }
 namespace VelviBex.ViewModel.Models.Templates { }
-namespace VelviBex.ViewModel.Properties { }
 namespace VelviBex.ViewModel.RemoteControl { }
 namespace VelviBex.ViewModel.Terminal { }
 namespace VelviBex.ViewModel.UndoRedo { }

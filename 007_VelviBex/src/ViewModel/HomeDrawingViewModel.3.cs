@@ -12,7 +12,6 @@ using VelviBex.Model.ObjectIdGenerators;
 using VelviBex.UIHelpers;
 using VelviBex.Utils;
 using VelviBex.ViewModel.Dialogs;
-using VelviBex.ViewModel.Properties;
 using VelviBex.ViewModel.Tools;
 using WELLERO;
 using WELLERO.Model;

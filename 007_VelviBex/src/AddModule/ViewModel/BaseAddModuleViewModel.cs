@@ -7,7 +7,6 @@ using WELLERO.Helpers;
 using WELLERO.Model;
 using VelviBex.AddModule;
 using VelviBex.AddModule.DataObjects;
-using VelviBex.Commands;
 using VelviBex.Components.HwPicker;
 using VelviBex.Helper;
 using VelviBex.Helper.OneVECreate;

@@ -6,9 +6,6 @@ using VelviBex.Utils.ConnectionHelpers;
 
 namespace VelviBex.Model.RamQuery
 {
-    // The namespace VelviBex.Commands would otherwise hide the imported Commands.
-    using Commands = ComPortConnectionGenerics.Commands;
-
     /// <summary>
     /// Запрос всей оперативной памяти
     /// </summary>

@@ -7,9 +7,6 @@ using VelviBex.Utils.ConnectionHelpers;
 
 namespace VelviBex.Model.RamQuery
 {
-    // The namespace VelviBex.Commands would otherwise hide the imported Commands.
-    using Commands = ComPortConnectionGenerics.Commands;
-
     /// <summary>
     /// Побыстрый запрос оперативной памяти, который состоит из запроса только изменяющихся ячеек
     /// </summary>

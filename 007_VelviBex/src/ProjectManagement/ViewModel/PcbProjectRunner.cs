@@ -10,7 +10,6 @@ using VelviBex.Model;
 using VelviBex.IL;
 using VelviBex.Model.Xml;
 using VelviBex.ViewModel.FrontPanel;
-using VelviBex.Commands;
 using VelviBex.ViewModel.Xml;
 using VelviBex.ViewModel.Dialogs;
 using VelviBex.ViewModel.Actions;

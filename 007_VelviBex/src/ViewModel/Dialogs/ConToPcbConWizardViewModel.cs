@@ -13,9 +13,6 @@ using System.Configuration;
 
 namespace VelviBex.ViewModel.Dialogs
 {
-    // The namespace VelviBex.ViewModel.Properties would otherwise hide VelviBex.Properties.
-    using Properties = VelviBex.Properties;
-
     public class ConToPcbConWizardViewModel : FlashOperationsBaseViewModel
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
