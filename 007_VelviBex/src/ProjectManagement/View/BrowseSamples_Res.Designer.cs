@@ -9,7 +9,7 @@ namespace VelviBex.ProjectManagement.View
     /// </summary>
     [System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [System.Diagnostics.DebuggerNonUserCode]
-    internal class BrowseSamples_Res
+    public class BrowseSamples_Res
     {
         private static ResourceManager resourceMan;
 
@@ -20,7 +20,7 @@ namespace VelviBex.ProjectManagement.View
         }
 
         [EditorBrowsable(EditorBrowsableState.Advanced)]
-        internal static ResourceManager ResourceManager
+        public static ResourceManager ResourceManager
         {
             get
             {
@@ -33,28 +33,28 @@ namespace VelviBex.ProjectManagement.View
         }
 
         [EditorBrowsable(EditorBrowsableState.Advanced)]
-        internal static CultureInfo Culture
+        public static CultureInfo Culture
         {
             get { return resourceCulture; }
             set { resourceCulture = value; }
         }
 
-        internal static string btnCancel
+        public static string btnCancel
         {
             get { return ResourceManager.GetString("btnCancel", resourceCulture); }
         }
 
-        internal static string btnOK
+        public static string btnOK
         {
             get { return ResourceManager.GetString("btnOK", resourceCulture); }
         }
 
-        internal static string infoText
+        public static string infoText
         {
             get { return ResourceManager.GetString("infoText", resourceCulture); }
         }
 
-        internal static string title
+        public static string title
         {
             get { return ResourceManager.GetString("title", resourceCulture); }
         }

@@ -9,7 +9,7 @@ namespace VelviBex.ProjectManagement.View {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class ManageProjects_Res {
+    public class ManageProjects_Res {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -23,7 +23,7 @@ namespace VelviBex.ProjectManagement.View {
         ///   Retourne l'instance ResourceManager mise en cache utilisée par cette classe.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelviBex.ProjectManagement.View.ManageProjects_Res", typeof(ManageProjects_Res).Assembly);
@@ -38,7 +38,7 @@ namespace VelviBex.ProjectManagement.View {
         ///   les recherches de ressources à l'aide de cette classe de ressource fortement typée.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -50,7 +50,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Adresse IP :.
         /// </summary>
-        internal static string adressIpLabel {
+        public static string adressIpLabel {
             get {
                 return ResourceManager.GetString("adressIpLabel", resourceCulture);
             }
@@ -59,7 +59,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Annuler.
         /// </summary>
-        internal static string cancelButton {
+        public static string cancelButton {
             get {
                 return ResourceManager.GetString("cancelButton", resourceCulture);
             }
@@ -68,7 +68,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Connexion en cours + loader + .
         /// </summary>
-        internal static string connect {
+        public static string connect {
             get {
                 return ResourceManager.GetString("connect", resourceCulture);
             }
@@ -77,7 +77,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Courante.
         /// </summary>
-        internal static string currentRadio {
+        public static string currentRadio {
             get {
                 return ResourceManager.GetString("currentRadio", resourceCulture);
             }
@@ -86,7 +86,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Supprimer.
         /// </summary>
-        internal static string delDraftButton {
+        public static string delDraftButton {
             get {
                 return ResourceManager.GetString("delDraftButton", resourceCulture);
             }
@@ -95,7 +95,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Supprimer.
         /// </summary>
-        internal static string delServerButton {
+        public static string delServerButton {
             get {
                 return ResourceManager.GetString("delServerButton", resourceCulture);
             }
@@ -104,7 +104,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Répertoire :.
         /// </summary>
-        internal static string directoryLabel {
+        public static string directoryLabel {
             get {
                 return ResourceManager.GetString("directoryLabel", resourceCulture);
             }
@@ -113,7 +113,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Les archives sont triés chronologiquement, ligne par ligne, du plus récent au plus ancien..
         /// </summary>
-        internal static string dirsDescription {
+        public static string dirsDescription {
             get {
                 return ResourceManager.GetString("dirsDescription", resourceCulture);
             }
@@ -122,7 +122,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Tous les installations.
         /// </summary>
-        internal static string draftsLabel {
+        public static string draftsLabel {
             get {
                 return ResourceManager.GetString("draftsLabel", resourceCulture);
             }
@@ -131,7 +131,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Chercher.
         /// </summary>
-        internal static string fileButton {
+        public static string fileButton {
             get {
                 return ResourceManager.GetString("fileButton", resourceCulture);
             }
@@ -140,7 +140,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Fichier :.
         /// </summary>
-        internal static string fileLabel {
+        public static string fileLabel {
             get {
                 return ResourceManager.GetString("fileLabel", resourceCulture);
             }
@@ -149,7 +149,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Depuis le disque.
         /// </summary>
-        internal static string fromDiskLabel {
+        public static string fromDiskLabel {
             get {
                 return ResourceManager.GetString("fromDiskLabel", resourceCulture);
             }
@@ -158,7 +158,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Historique.
         /// </summary>
-        internal static string history {
+        public static string history {
             get {
                 return ResourceManager.GetString("history", resourceCulture);
             }
@@ -167,7 +167,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Précédente.
         /// </summary>
-        internal static string historyRadio {
+        public static string historyRadio {
             get {
                 return ResourceManager.GetString("historyRadio", resourceCulture);
             }
@@ -176,7 +176,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Installations.
         /// </summary>
-        internal static string installationsLabel {
+        public static string installationsLabel {
             get {
                 return ResourceManager.GetString("installationsLabel", resourceCulture);
             }
@@ -185,7 +185,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Recharger.
         /// </summary>
-        internal static string lastConnectionsListContextImport {
+        public static string lastConnectionsListContextImport {
             get {
                 return ResourceManager.GetString("lastConnectionsListContextImport", resourceCulture);
             }
@@ -194,7 +194,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Dernières connexions.
         /// </summary>
-        internal static string lastConnLabel {
+        public static string lastConnLabel {
             get {
                 return ResourceManager.GetString("lastConnLabel", resourceCulture);
             }
@@ -203,7 +203,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Charger.
         /// </summary>
-        internal static string load {
+        public static string load {
             get {
                 return ResourceManager.GetString("load", resourceCulture);
             }
@@ -212,7 +212,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Nouveau.
         /// </summary>
-        internal static string newDraftButton {
+        public static string newDraftButton {
             get {
                 return ResourceManager.GetString("newDraftButton", resourceCulture);
             }
@@ -221,7 +221,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Nouveau.
         /// </summary>
-        internal static string newProjectButton {
+        public static string newProjectButton {
             get {
                 return ResourceManager.GetString("newProjectButton", resourceCulture);
             }
@@ -230,7 +230,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Veuillez choisir.
         /// </summary>
-        internal static string notChosen {
+        public static string notChosen {
             get {
                 return ResourceManager.GetString("notChosen", resourceCulture);
             }
@@ -239,7 +239,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Depuis le disque.
         /// </summary>
-        internal static string offLineLabel {
+        public static string offLineLabel {
             get {
                 return ResourceManager.GetString("offLineLabel", resourceCulture);
             }
@@ -248,7 +248,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Depuis un serveur.
         /// </summary>
-        internal static string onLineLabel {
+        public static string onLineLabel {
             get {
                 return ResourceManager.GetString("onLineLabel", resourceCulture);
             }
@@ -257,7 +257,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Actualiser.
         /// </summary>
-        internal static string refreshInstallationsListButton {
+        public static string refreshInstallationsListButton {
             get {
                 return ResourceManager.GetString("refreshInstallationsListButton", resourceCulture);
             }
@@ -266,7 +266,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Retour.
         /// </summary>
-        internal static string returnButton {
+        public static string returnButton {
             get {
                 return ResourceManager.GetString("returnButton", resourceCulture);
             }
@@ -275,7 +275,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Modèles.
         /// </summary>
-        internal static string samplesButton {
+        public static string samplesButton {
             get {
                 return ResourceManager.GetString("samplesButton", resourceCulture);
             }
@@ -284,7 +284,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Recherche des serveurs en cours + loader + .
         /// </summary>
-        internal static string Searching {
+        public static string Searching {
             get {
                 return ResourceManager.GetString("Searching", resourceCulture);
             }
@@ -293,7 +293,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Serveurs.
         /// </summary>
-        internal static string serversLabel {
+        public static string serversLabel {
             get {
                 return ResourceManager.GetString("serversLabel", resourceCulture);
             }
@@ -302,7 +302,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Modèles.
         /// </summary>
-        internal static string templateLabel {
+        public static string templateLabel {
             get {
                 return ResourceManager.GetString("templateLabel", resourceCulture);
             }
@@ -311,7 +311,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Projets.
         /// </summary>
-        internal static string title {
+        public static string title {
             get {
                 return ResourceManager.GetString("title", resourceCulture);
             }
@@ -320,7 +320,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Veuillez choisir une installation.
         /// </summary>
-        internal static string titleChoose {
+        public static string titleChoose {
             get {
                 return ResourceManager.GetString("titleChoose", resourceCulture);
             }
@@ -329,7 +329,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Importer.
         /// </summary>
-        internal static string treeContextImportTemplate {
+        public static string treeContextImportTemplate {
             get {
                 return ResourceManager.GetString("treeContextImportTemplate", resourceCulture);
             }
@@ -338,7 +338,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Etendre les versions.
         /// </summary>
-        internal static string treeContextNewTemplate {
+        public static string treeContextNewTemplate {
             get {
                 return ResourceManager.GetString("treeContextNewTemplate", resourceCulture);
             }
@@ -347,7 +347,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Ouvrir.
         /// </summary>
-        internal static string treeContextOpen {
+        public static string treeContextOpen {
             get {
                 return ResourceManager.GetString("treeContextOpen", resourceCulture);
             }
@@ -356,7 +356,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Supprimer.
         /// </summary>
-        internal static string treeContextRemoveProject {
+        public static string treeContextRemoveProject {
             get {
                 return ResourceManager.GetString("treeContextRemoveProject", resourceCulture);
             }
@@ -365,7 +365,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Supprimer.
         /// </summary>
-        internal static string treeContextRemoveTemplate {
+        public static string treeContextRemoveTemplate {
             get {
                 return ResourceManager.GetString("treeContextRemoveTemplate", resourceCulture);
             }
@@ -374,7 +374,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Supprimer.
         /// </summary>
-        internal static string treeContextRemoveVersion {
+        public static string treeContextRemoveVersion {
             get {
                 return ResourceManager.GetString("treeContextRemoveVersion", resourceCulture);
             }
@@ -383,7 +383,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Renommer.
         /// </summary>
-        internal static string treeContextRenameProject {
+        public static string treeContextRenameProject {
             get {
                 return ResourceManager.GetString("treeContextRenameProject", resourceCulture);
             }
@@ -392,7 +392,7 @@ namespace VelviBex.ProjectManagement.View {
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Renommer.
         /// </summary>
-        internal static string treeContextRenameTemplate {
+        public static string treeContextRenameTemplate {
             get {
                 return ResourceManager.GetString("treeContextRenameTemplate", resourceCulture);
             }

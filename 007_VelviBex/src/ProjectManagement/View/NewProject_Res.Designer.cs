@@ -1,7 +1,7 @@
 namespace VelviBex.ProjectManagement.View {
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-  internal class NewProject_Res {
+  public class NewProject_Res {
     
     private static global::System.Resources.ResourceManager resourceMan;
     
@@ -12,7 +12,7 @@ namespace VelviBex.ProjectManagement.View {
     }
 
     [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-    internal static global::System.Resources.ResourceManager ResourceManager {
+    public static global::System.Resources.ResourceManager ResourceManager {
       get {
         if (object.ReferenceEquals(resourceMan, null)) {
           global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelviBex.ProjectManagement.View.NewProject_Res", typeof(NewProject_Res).Assembly);
@@ -23,7 +23,7 @@ namespace VelviBex.ProjectManagement.View {
     }
 
     [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-    internal static global::System.Globalization.CultureInfo Culture {
+    public static global::System.Globalization.CultureInfo Culture {
       get {
         return resourceCulture;
       }
@@ -32,31 +32,31 @@ namespace VelviBex.ProjectManagement.View {
       }
     }
     
-    internal static string cancelButton {
+    public static string cancelButton {
       get {
         return ResourceManager.GetString("cancelButton", resourceCulture);
       }
     }
     
-    internal static string invalid {
+    public static string invalid {
       get {
         return ResourceManager.GetString("invalid", resourceCulture);
       }
     }
     
-    internal static string okButton {
+    public static string okButton {
       get {
         return ResourceManager.GetString("okButton", resourceCulture);
       }
     }
 
-    internal static string title {
+    public static string title {
       get {
         return ResourceManager.GetString("title", resourceCulture);
       }
     }
     
-    internal static string warning {
+    public static string warning {
       get {
         return ResourceManager.GetString("warning", resourceCulture);
       }

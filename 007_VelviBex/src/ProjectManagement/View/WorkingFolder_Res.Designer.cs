@@ -3,7 +3,7 @@ namespace VelviBex.ProjectManagement.View
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class WorkingFolder_Res
+    public class WorkingFolder_Res
     {
         private static global::System.Resources.ResourceManager resourceMan;
 
@@ -15,7 +15,7 @@ namespace VelviBex.ProjectManagement.View
         }
 
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager
+        public static global::System.Resources.ResourceManager ResourceManager
         {
             get
             {
@@ -29,7 +29,7 @@ namespace VelviBex.ProjectManagement.View
         }
 
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture
+        public static global::System.Globalization.CultureInfo Culture
         {
             get
             {
@@ -41,7 +41,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string closeButton
+        public static string closeButton
         {
             get
             {
@@ -49,7 +49,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string copySamples
+        public static string copySamples
         {
             get
             {
@@ -57,7 +57,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string directoryLabel
+        public static string directoryLabel
         {
             get
             {
@@ -65,7 +65,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string infoLabel
+        public static string infoLabel
         {
             get
             {
@@ -73,7 +73,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string label
+        public static string label
         {
             get
             {
@@ -81,7 +81,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string missingFolder
+        public static string missingFolder
         {
             get
             {
@@ -89,7 +89,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string missingFolderTitle
+        public static string missingFolderTitle
         {
             get
             {
@@ -97,7 +97,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string okButton
+        public static string okButton
         {
             get
             {
@@ -105,7 +105,7 @@ namespace VelviBex.ProjectManagement.View
             }
         }
 
-        internal static string title
+        public static string title
         {
             get
             {

@@ -9,7 +9,7 @@ namespace VelviBex.ServerManagement.View {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class WiFiSelect_Res {
+    public class WiFiSelect_Res {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -23,7 +23,7 @@ namespace VelviBex.ServerManagement.View {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelviBex.ServerManagement.View.WiFiSelect_Res", typeof(WiFiSelect_Res).Assembly);
@@ -38,7 +38,7 @@ namespace VelviBex.ServerManagement.View {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -50,7 +50,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Cancel.
         /// </summary>
-        internal static string Cancel {
+        public static string Cancel {
             get {
                 return ResourceManager.GetString("Cancel", resourceCulture);
             }
@@ -59,7 +59,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Connect.
         /// </summary>
-        internal static string Connect {
+        public static string Connect {
             get {
                 return ResourceManager.GetString("Connect", resourceCulture);
             }
@@ -68,7 +68,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Network Name.
         /// </summary>
-        internal static string NetworkName {
+        public static string NetworkName {
             get {
                 return ResourceManager.GetString("NetworkName", resourceCulture);
             }
@@ -77,7 +77,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Password.
         /// </summary>
-        internal static string Password {
+        public static string Password {
             get {
                 return ResourceManager.GetString("Password", resourceCulture);
             }
@@ -86,7 +86,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Refresh.
         /// </summary>
-        internal static string Refresh {
+        public static string Refresh {
             get {
                 return ResourceManager.GetString("Refresh", resourceCulture);
             }
@@ -95,7 +95,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Your last earlier connection data..
         /// </summary>
-        internal static string WifiLatest {
+        public static string WifiLatest {
             get {
                 return ResourceManager.GetString("WifiLatest", resourceCulture);
             }
@@ -104,7 +104,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Connect to another.
         /// </summary>
-        internal static string WifiOther {
+        public static string WifiOther {
             get {
                 return ResourceManager.GetString("WifiOther", resourceCulture);
             }
@@ -113,7 +113,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Use one of the available..
         /// </summary>
-        internal static string WifiScanned {
+        public static string WifiScanned {
             get {
                 return ResourceManager.GetString("WifiScanned", resourceCulture);
             }
@@ -122,7 +122,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Please select the Wifi connection you would like your Home to connect to..
         /// </summary>
-        internal static string WifiSelectIntro {
+        public static string WifiSelectIntro {
             get {
                 return ResourceManager.GetString("WifiSelectIntro", resourceCulture);
             }
@@ -131,7 +131,7 @@ namespace VelviBex.ServerManagement.View {
         /// <summary>
         ///   Looks up a localized string similar to Select WiFi Network.
         /// </summary>
-        internal static string WifiSelectTitle {
+        public static string WifiSelectTitle {
             get {
                 return ResourceManager.GetString("WifiSelectTitle", resourceCulture);
             }

@@ -11,7 +11,7 @@ namespace VelviBex.View.Dialogs {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class ChangeConnAuthKeyDialog_Res {
+    public class ChangeConnAuthKeyDialog_Res {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -25,7 +25,7 @@ namespace VelviBex.View.Dialogs {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelviBex.View.Dialogs.ChangeConnAuthKeyDialog_Res", typeof(ChangeConnAuthKeyDialog_Res).Assembly);
@@ -40,7 +40,7 @@ namespace VelviBex.View.Dialogs {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -52,7 +52,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Change.
         /// </summary>
-        internal static string btnChange_Change_Content {
+        public static string btnChange_Change_Content {
             get {
                 return ResourceManager.GetString("btnChange_Change_Content", resourceCulture);
             }
@@ -61,7 +61,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Exit.
         /// </summary>
-        internal static string btnExit_Exit_Content {
+        public static string btnExit_Exit_Content {
             get {
                 return ResourceManager.GetString("btnExit_Exit_Content", resourceCulture);
             }
@@ -70,7 +70,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Change connection authorization key.
         /// </summary>
-        internal static string ChangeConnectionAuthorizationKey_Title {
+        public static string ChangeConnectionAuthorizationKey_Title {
             get {
                 return ResourceManager.GetString("ChangeConnectionAuthorizationKey_Title", resourceCulture);
             }
@@ -81,7 +81,7 @@ namespace VelviBex.View.Dialogs {
         ///
         ///.
         /// </summary>
-        internal static string NewAuthorizationKey_Content {
+        public static string NewAuthorizationKey_Content {
             get {
                 return ResourceManager.GetString("NewAuthorizationKey_Content", resourceCulture);
             }
@@ -96,7 +96,7 @@ namespace VelviBex.View.Dialogs {
         ///
         ///.
         /// </summary>
-        internal static string pnlChanging_Changing_Text {
+        public static string pnlChanging_Changing_Text {
             get {
                 return ResourceManager.GetString("pnlChanging_Changing_Text", resourceCulture);
             }
@@ -109,7 +109,7 @@ namespace VelviBex.View.Dialogs {
         ///
         ///Please restart the application...
         /// </summary>
-        internal static string pnlError_ChangeFailed_Text {
+        public static string pnlError_ChangeFailed_Text {
             get {
                 return ResourceManager.GetString("pnlError_ChangeFailed_Text", resourceCulture);
             }
@@ -122,7 +122,7 @@ namespace VelviBex.View.Dialogs {
         ///
         ///Please close the application...
         /// </summary>
-        internal static string pnlSuccess_Success_Text {
+        public static string pnlSuccess_Success_Text {
             get {
                 return ResourceManager.GetString("pnlSuccess_Success_Text", resourceCulture);
             }

@@ -12,7 +12,7 @@ namespace VelviBex.View.Dialogs {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class ConnectionWizardDialog_Res {
+    public class ConnectionWizardDialog_Res {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -26,7 +26,7 @@ namespace VelviBex.View.Dialogs {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelviBex.View.Dialogs.ConnectionWizardDialog_Res", typeof(ConnectionWizardDialog_Res).Assembly);
@@ -41,7 +41,7 @@ namespace VelviBex.View.Dialogs {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -53,7 +53,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Back.
         /// </summary>
-        internal static string Back {
+        public static string Back {
             get {
                 return ResourceManager.GetString("Back", resourceCulture);
             }
@@ -62,7 +62,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Refresh.
         /// </summary>
-        internal static string btnAutoLocateRefresh_Refresh_Content {
+        public static string btnAutoLocateRefresh_Refresh_Content {
             get {
                 return ResourceManager.GetString("btnAutoLocateRefresh_Refresh_Content", resourceCulture);
             }
@@ -71,7 +71,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Internet.
         /// </summary>
-        internal static string btnConnectByInternet_Internet_Text {
+        public static string btnConnectByInternet_Internet_Text {
             get {
                 return ResourceManager.GetString("btnConnectByInternet_Internet_Text", resourceCulture);
             }
@@ -80,7 +80,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to SecuredLAN.
         /// </summary>
-        internal static string btnConnectByTCPIP_SecuredLAN_Text {
+        public static string btnConnectByTCPIP_SecuredLAN_Text {
             get {
                 return ResourceManager.GetString("btnConnectByTCPIP_SecuredLAN_Text", resourceCulture);
             }
@@ -89,7 +89,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to USB.
         /// </summary>
-        internal static string btnConnectByUSB_USB_Text {
+        public static string btnConnectByUSB_USB_Text {
             get {
                 return ResourceManager.GetString("btnConnectByUSB_USB_Text", resourceCulture);
             }
@@ -98,7 +98,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Disconnect.
         /// </summary>
-        internal static string btnDisconnect_Disconnect_Text {
+        public static string btnDisconnect_Disconnect_Text {
             get {
                 return ResourceManager.GetString("btnDisconnect_Disconnect_Text", resourceCulture);
             }
@@ -107,7 +107,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Exit.
         /// </summary>
-        internal static string btnExitBack_Exit_Content {
+        public static string btnExitBack_Exit_Content {
             get {
                 return ResourceManager.GetString("btnExitBack_Exit_Content", resourceCulture);
             }
@@ -116,7 +116,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Thread safe counter locating failed - routing table is full.
         /// </summary>
-        internal static string ExceptionMessage_LocateThreadSafeCounterError {
+        public static string ExceptionMessage_LocateThreadSafeCounterError {
             get {
                 return ResourceManager.GetString("ExceptionMessage_LocateThreadSafeCounterError", resourceCulture);
             }
@@ -125,7 +125,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Authorization.
         /// </summary>
-        internal static string gridConnectByTCPIP_Authorization_Header {
+        public static string gridConnectByTCPIP_Authorization_Header {
             get {
                 return ResourceManager.GetString("gridConnectByTCPIP_Authorization_Header", resourceCulture);
             }
@@ -134,7 +134,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Connection authorization key:.
         /// </summary>
-        internal static string gridConnectByTCPIP_ConnectionAuthorizationKey_Text {
+        public static string gridConnectByTCPIP_ConnectionAuthorizationKey_Text {
             get {
                 return ResourceManager.GetString("gridConnectByTCPIP_ConnectionAuthorizationKey_Text", resourceCulture);
             }
@@ -143,7 +143,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to IP Address.
         /// </summary>
-        internal static string gridConnectByTCPIP_IPAddress_Header {
+        public static string gridConnectByTCPIP_IPAddress_Header {
             get {
                 return ResourceManager.GetString("gridConnectByTCPIP_IPAddress_Header", resourceCulture);
             }
@@ -152,7 +152,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Remember key and HOMER address.
         /// </summary>
-        internal static string gridConnectByTCPIP_RememberKey_Text {
+        public static string gridConnectByTCPIP_RememberKey_Text {
             get {
                 return ResourceManager.GetString("gridConnectByTCPIP_RememberKey_Text", resourceCulture);
             }
@@ -161,7 +161,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Connecting...
         /// </summary>
-        internal static string gridConnectingStatus_Connecting_Text {
+        public static string gridConnectingStatus_Connecting_Text {
             get {
                 return ResourceManager.GetString("gridConnectingStatus_Connecting_Text", resourceCulture);
             }
@@ -170,7 +170,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to MAC Address.
         /// </summary>
-        internal static string groupBoxMACAddress_MACAddress_Header {
+        public static string groupBoxMACAddress_MACAddress_Header {
             get {
                 return ResourceManager.GetString("groupBoxMACAddress_MACAddress_Header", resourceCulture);
             }
@@ -179,7 +179,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Opening Connection....
         /// </summary>
-        internal static string OpeningConnection_Title {
+        public static string OpeningConnection_Title {
             get {
                 return ResourceManager.GetString("OpeningConnection_Title", resourceCulture);
             }
@@ -188,7 +188,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Device Type.
         /// </summary>
-        internal static string panelAutoLocateList_DeviceType_Text {
+        public static string panelAutoLocateList_DeviceType_Text {
             get {
                 return ResourceManager.GetString("panelAutoLocateList_DeviceType_Text", resourceCulture);
             }
@@ -197,7 +197,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to IP Address.
         /// </summary>
-        internal static string panelAutoLocateList_IPAddress_Text {
+        public static string panelAutoLocateList_IPAddress_Text {
             get {
                 return ResourceManager.GetString("panelAutoLocateList_IPAddress_Text", resourceCulture);
             }
@@ -206,7 +206,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to MAC Address.
         /// </summary>
-        internal static string panelAutoLocateList_MACAddress_Text {
+        public static string panelAutoLocateList_MACAddress_Text {
             get {
                 return ResourceManager.GetString("panelAutoLocateList_MACAddress_Text", resourceCulture);
             }
@@ -215,7 +215,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Auto Locate Cold Configurators.
         /// </summary>
-        internal static string panelAutoLocateMain_AutoLocate_Header {
+        public static string panelAutoLocateMain_AutoLocate_Header {
             get {
                 return ResourceManager.GetString("panelAutoLocateMain_AutoLocate_Header", resourceCulture);
             }
@@ -224,7 +224,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Searching for Cold Configurators....
         /// </summary>
-        internal static string panelAutoLocateSearching_Searching_Text {
+        public static string panelAutoLocateSearching_Searching_Text {
             get {
                 return ResourceManager.GetString("panelAutoLocateSearching_Searching_Text", resourceCulture);
             }
@@ -233,7 +233,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Connection failed.
         /// </summary>
-        internal static string panelConnectionOpeningFailed_ConnectionFailed_Text {
+        public static string panelConnectionOpeningFailed_ConnectionFailed_Text {
             get {
                 return ResourceManager.GetString("panelConnectionOpeningFailed_ConnectionFailed_Text", resourceCulture);
             }
@@ -242,7 +242,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Connection opened.
         /// </summary>
-        internal static string panelConnectionOpeningSuccessful_ConnectionOpened_Text {
+        public static string panelConnectionOpeningSuccessful_ConnectionOpened_Text {
             get {
                 return ResourceManager.GetString("panelConnectionOpeningSuccessful_ConnectionOpened_Text", resourceCulture);
             }
@@ -251,7 +251,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to &lt;%placeholder for automatically regenerated fixed string not present in this locale%&gt;.
         /// </summary>
-        internal static string String1 {
+        public static string String1 {
             get {
                 return ResourceManager.GetString("String1", resourceCulture);
             }
@@ -260,7 +260,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Connect.
         /// </summary>
-        internal static string TCPConnectButton_Connect_Value {
+        public static string TCPConnectButton_Connect_Value {
             get {
                 return ResourceManager.GetString("TCPConnectButton_Connect_Value", resourceCulture);
             }
@@ -269,7 +269,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Exception Details:.
         /// </summary>
-        internal static string textBlockAutoLocateException_ExceptionDetails_Text {
+        public static string textBlockAutoLocateException_ExceptionDetails_Text {
             get {
                 return ResourceManager.GetString("textBlockAutoLocateException_ExceptionDetails_Text", resourceCulture);
             }

@@ -5,7 +5,7 @@ namespace VelviBex.View.Dialogs {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class FlashLoadingDialog_Res {
+    public class FlashLoadingDialog_Res {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -18,7 +18,7 @@ namespace VelviBex.View.Dialogs {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelviBex.View.Dialogs.FlashLoadingDialog_Res", typeof(FlashLoadingDialog_Res).Assembly);
@@ -33,7 +33,7 @@ namespace VelviBex.View.Dialogs {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -45,7 +45,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Close.
         /// </summary>
-        internal static string Close {
+        public static string Close {
             get {
                 return ResourceManager.GetString("Close", resourceCulture);
             }
@@ -54,7 +54,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Different version.
         /// </summary>
-        internal static string DifferentVersionMessage {
+        public static string DifferentVersionMessage {
             get {
                 return ResourceManager.GetString("DifferentVersionMessage", resourceCulture);
             }
@@ -63,7 +63,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to The project was loaded..
         /// </summary>
-        internal static string Finished {
+        public static string Finished {
             get {
                 return ResourceManager.GetString("Finished", resourceCulture);
             }
@@ -72,7 +72,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Invalid project version.
         /// </summary>
-        internal static string InvalidProjectVersionCaption {
+        public static string InvalidProjectVersionCaption {
             get {
                 return ResourceManager.GetString("InvalidProjectVersionCaption", resourceCulture);
             }
@@ -81,7 +81,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Loading error.
         /// </summary>
-        internal static string LoadingErrorMessage {
+        public static string LoadingErrorMessage {
             get {
                 return ResourceManager.GetString("LoadingErrorMessage", resourceCulture);
             }
@@ -90,7 +90,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Loading the project....
         /// </summary>
-        internal static string LoadingProject {
+        public static string LoadingProject {
             get {
                 return ResourceManager.GetString("LoadingProject", resourceCulture);
             }
@@ -99,7 +99,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to No program.
         /// </summary>
-        internal static string PcbHasNoProgram_ErrorCaption {
+        public static string PcbHasNoProgram_ErrorCaption {
             get {
                 return ResourceManager.GetString("PcbHasNoProgram_ErrorCaption", resourceCulture);
             }
@@ -108,7 +108,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to The controller contains no program..
         /// </summary>
-        internal static string PcbHasNoProgram_ErrorMessage {
+        public static string PcbHasNoProgram_ErrorMessage {
             get {
                 return ResourceManager.GetString("PcbHasNoProgram_ErrorMessage", resourceCulture);
             }
@@ -117,7 +117,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to The project was made by a different version of VelviBex. It will be converted to the current version and the remote control will be disabled..
         /// </summary>
-        internal static string ProjectFromDifferentVersionVelviBexProjectWillBeConvertedToCurrentVersionRemoteControlWillBeDisabled {
+        public static string ProjectFromDifferentVersionVelviBexProjectWillBeConvertedToCurrentVersionRemoteControlWillBeDisabled {
             get {
                 return ResourceManager.GetString("ProjectFromDifferentVersionVelviBexProjectWillBeConvertedToCurrentVersionRemoteControlWillBeDisabled", resourceCulture);
             }
@@ -126,7 +126,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to The project was made by a newer version of VelviBex and cannot be loaded..
         /// </summary>
-        internal static string ProjectFromNewerVersionVelviBexCannotBeLoaded {
+        public static string ProjectFromNewerVersionVelviBexCannotBeLoaded {
             get {
                 return ResourceManager.GetString("ProjectFromNewerVersionVelviBexCannotBeLoaded", resourceCulture);
             }
@@ -135,7 +135,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Reading the project from the controller....
         /// </summary>
-        internal static string ReadingProject {
+        public static string ReadingProject {
             get {
                 return ResourceManager.GetString("ReadingProject", resourceCulture);
             }
@@ -144,7 +144,7 @@ namespace VelviBex.View.Dialogs {
         /// <summary>
         ///   Looks up a localized string similar to Loading project from the controller.
         /// </summary>
-        internal static string Title {
+        public static string Title {
             get {
                 return ResourceManager.GetString("Title", resourceCulture);
             }
