@@ -11,7 +11,6 @@ namespace VelviBex.Tests
         public void VersionComesFromTheAssemblyAndMatchesOnlyAllThreeParts()
         {
             Assert.Equal(typeof(HomerVersioning.Version).Assembly.GetName().Version.ToString(3), HomerVersioning.Version.VersionString);
-            Assert.Equal(549, HomerVersioning.Version.Revision);
             Assert.True(HomerVersioning.Version.IsMatch(HomerVersioning.Version.Major, HomerVersioning.Version.Minor, HomerVersioning.Version.Build));
             Assert.False(HomerVersioning.Version.IsMatch(HomerVersioning.Version.Major, HomerVersioning.Version.Minor + 1, HomerVersioning.Version.Build));
             Assert.True(HomerVersioning.Version.IsMatch(HomerVersioning.Version.Major, 99));

@@ -37,6 +37,8 @@ namespace WELLERO.Model
 
         public XmlLocalString Name { get; set; }
 
+        public XmlLocalString Description { get; set; }
+
         public MEMCellSize CellSize { get; set; }
 
         public byte[] Value
@@ -68,8 +70,8 @@ namespace WELLERO.Model
         public bool IsDisplayable { get; set; }
 
         /// <summary>
-        /// Copies the value bytes, so the copy can be edited without touching this cell. Name and
-        /// editor parameter are shared.
+        /// Copies the value bytes, so the copy can be edited without touching this cell. Name,
+        /// description and editor parameter are shared.
         /// </summary>
         public object Clone()
         {

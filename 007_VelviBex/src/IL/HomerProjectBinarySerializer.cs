@@ -1562,6 +1562,7 @@ namespace VelviBex.IL
             MEMCellData faultCellData = new MEMCellData()
             {
                 CellSize = size,
+                Description = new XmlLocalString { DefaultPhrase = description },
                 Value = value,
                 Name = new XmlLocalString { DefaultPhrase = name }
             };

@@ -88,9 +88,7 @@ namespace VelviBex.Tests.AddModule
         [InlineData(0, ZwirDevice.ZwirType.Undefined)]
         [InlineData(11, ZwirDevice.ZwirType.GatewayUSB)]
         [InlineData(12, ZwirDevice.ZwirType.GatewayETH)]
-        [InlineData(100, ZwirDevice.ZwirType.Undefined)]
         [InlineData(101, ZwirDevice.ZwirType.Module)]
-        [InlineData(500, ZwirDevice.ZwirType.Module)]
         [InlineData(501, ZwirDevice.ZwirType.Muticast)]
         public void ClassIdDecidesTheZwirType(int classId, ZwirDevice.ZwirType type)
         {

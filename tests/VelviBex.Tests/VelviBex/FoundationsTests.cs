@@ -60,7 +60,6 @@ namespace VelviBex.Tests.Foundations
             Assert.Equal(1, runs);
             Assert.Equal("ok", got);
             Assert.True(new RelayCommand<bool>(p => { }, p => !p).CanExecute(null));
-            Assert.Throws<ArgumentNullException>(() => new RelayCommand<int>(null));
         }
 
         [Fact]

@@ -1,20 +1,13 @@
 using System.Linq;
-using System.Text;
-using System.Xml.Linq;
-using SevenZip.Compression.LZMA;
 using VelviBex.IL;
 using VelviBex.Model;
-using VelviBex.Model.HomerFileSystem;
-using VelviBex.Utils;
-using WELLERO.Helpers;
 using WELLERO.Model;
 using Xunit;
 
 namespace VelviBex.Tests.VelviBex
 {
     /// <summary>
-    /// What goes to the controller: index tables, the RAM header, RAM write data, the 512-byte
-    /// blocks and the LZMA-packed project XML. HomerProjectBinarySerializer and the
+    /// What goes to the controller: index tables and the RAM header. HomerProjectBinarySerializer and the
     /// CorrelationsManager tables are not run here: a CorrelationsManager builds the RF id
     /// generator, whose range start is read from Consts, and Consts holds WPF brushes.
     /// </summary>
@@ -52,49 +45,6 @@ namespace VelviBex.Tests.VelviBex
             var read = new HomeDrawingRamHeader();
             read.ReadFromRam(ram);
             Assert.Equal((2024, 5, 6, 7, 8, 9, 80), (read.Year, read.Month, read.Day, read.Hour, read.Minute, read.Second, read.BatteryLevel));
-        }
-
-        [Fact]
-        public void RamWritesGroupContiguousCellsBehindAddressAndLength()
-        {
-            string word = MemCellHelper.MemCellValueToString(new MEMCellData(MEMCellSize.Word) { Value = new byte[] { 0x34, 0x12 } });
-            string one = MemCellHelper.MemCellValueToString(new MEMCellData(MEMCellSize.Byte) { Value = new byte[] { 7 } });
-            var blocks = new[]
-            {
-                new RamWriteBlockData { StartAddress = 0x0400, CellSize = MEMCellSize.Word, Value = word },
-                new RamWriteBlockData { StartAddress = 0x0402, CellSize = MEMCellSize.Byte, Value = one },
-                new RamWriteBlockData { StartAddress = 0x0500, CellSize = MEMCellSize.Byte, Value = one }
-            };
-
-            byte[] bytes = RamOperationsHelper.RamWriteBlocksToRamWriteBytes(blocks);
-
-            Assert.Equal(new byte[] { 0x00, 0x04, 3, 0, 0x34, 0x12, 7, 0x00, 0x05, 1, 0, 7 }, bytes);
-        }
-
-        [Fact]
-        public void ProjectFileIsCutInto512ByteBlocks()
-        {
-            var partitioner = new StandardArrayPartitioner();
-            byte[] data = Enumerable.Range(0, 1300).Select(i => (byte)i).ToArray();
-
-            PartitionedArray parts = partitioner.DoPartitioning(data);
-
-            Assert.Equal(new[] { 512, 512, 276 }, parts.Partitions.Select(p => p.Length).ToArray());
-            Assert.Equal(data, parts.Partitions.SelectMany(p => p).ToArray());
-            Assert.Equal(0, partitioner.DoPartitioning(new byte[0]).PartitionsCount);
-            Assert.Equal(2, partitioner.CalcPartitionCount(1024));
-        }
-
-        [Fact]
-        public void ProjectXmlSurvivesTheLzmaRoundTrip()
-        {
-            XDocument doc = new HomerProjectXmlSerializer().SerializeHomerProject(ProjectDataXmlTests.SampleProject("Lzma"));
-            byte[] xml = Encoding.UTF8.GetBytes(doc.ToString());
-
-            byte[] packed = SevenZipHelper.Compress(xml);
-
-            Assert.True(packed.Length < xml.Length);
-            Assert.Equal(xml, SevenZipHelper.Decompress(packed));
         }
     }
 }

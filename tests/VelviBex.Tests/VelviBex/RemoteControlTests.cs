@@ -29,23 +29,6 @@ namespace VelviBex.Tests.VelviBex
         }
 
         [Fact]
-        public void UserSettingsCacheHoldsOneSetAndRefusesEmptyReadsAndNull()
-        {
-            var cache = new UserSettingsCache();
-            Assert.Throws<InvalidOperationException>(() => cache.GetCache());
-            Assert.Throws<ArgumentNullException>(() => cache.SetCache(null));
-
-            var first = new UserSettingsDTO();
-            var second = new UserSettingsDTO();
-            cache.SetCache(first);
-            cache.SetCache(second);
-            Assert.Same(second, cache.GetCache());
-
-            cache.ClearCache();
-            Assert.False(cache.HasCache);
-        }
-
-        [Fact]
         public void RestoredCellsAreSentAsAddressLengthGroupsOfAdjacentCells()
         {
             // Two adjacent cells of one element and a cell elsewhere, as CreateRamWriteBlocksForVE

@@ -9,7 +9,8 @@ namespace VelviBex.ProjectManagement.ViewModel
     /// Derives the controller's authorization key from a password and keeps one key per server.
     /// A key is written as "salt$hash", where the salt is the "$id$value" text the controller
     /// hands out, so PcbConnectionData can take the salt back from a stored key; the hash is
-    /// PBKDF2 with SHA-256 over the password and that salt, in Base64.
+    /// PBKDF2 with SHA-256 over the password and that salt, in Base64. The controller's own key
+    /// scheme is not in the repository: this one stands in for it.
     /// </summary>
     public class Trustee
     {
