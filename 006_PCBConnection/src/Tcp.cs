@@ -89,11 +89,11 @@ namespace PCBConnection
 		}
 
 		/// <summary>
-		/// The board's address as IP:Port.
+		/// The board's IP address (the mobile-panel preview reads a bare IPv4 address).
 		/// </summary>
 		public override string Describe()
 		{
-			return this.iIP + ":" + this.iPort;
+			return this.iIP;
 		}
 
 		protected override bool IsConnectionOpened()

@@ -87,11 +87,12 @@ namespace CefSharp.Wpf
         }
 
         /// <summary>
-        /// Opens the print dialog of the page shown
+        /// Opens the print dialog of the page shown; does nothing before a page has loaded
         /// </summary>
         public void Print()
         {
-            browser.InvokeScript("print");
+            if (browser.Document != null)
+                browser.InvokeScript("print");
         }
 
         /// <summary>

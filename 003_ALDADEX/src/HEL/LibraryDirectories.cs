@@ -11,12 +11,14 @@ namespace HEL
     /// VectorSubElements, shared brushes and pens in SharedProperties and the help pages in
     /// Resources. VectorElements holds the special elements that VelviBex loads by name
     /// (Pencil, Description, Display); they are not listed, so they are not offered for placing.
+    /// LibraryRootDir and LibraryResourcesRootDir are relative to the installation directory, as
+    /// their callers take them; the folders read and written here and by the dialogs are absolute.
     /// </summary>
     public static class LibraryDirectories
     {
         public static string LibraryRootDir
         {
-            get { return Path.Combine(AppContext.BaseDirectory, "Resources", "Library"); }
+            get { return Path.Combine("Resources", "Library"); }
         }
 
         /// <summary>
@@ -29,17 +31,17 @@ namespace HEL
 
         private static string LibraryElementsDir
         {
-            get { return Path.Combine(LibraryRootDir, "Elements"); }
+            get { return Path.Combine(AppContext.BaseDirectory, LibraryRootDir, "Elements"); }
         }
 
         public static string LibrarySharedPropertiesBrushesDir
         {
-            get { return Path.Combine(LibraryRootDir, "SharedProperties", "Brushes"); }
+            get { return Path.Combine(AppContext.BaseDirectory, LibraryRootDir, "SharedProperties", "Brushes"); }
         }
 
         public static string LibrarySharedPropertiesPensDir
         {
-            get { return Path.Combine(LibraryRootDir, "SharedProperties", "Pens"); }
+            get { return Path.Combine(AppContext.BaseDirectory, LibraryRootDir, "SharedProperties", "Pens"); }
         }
 
         /// <summary>
@@ -59,7 +61,7 @@ namespace HEL
                 List<string> files = XmlFilesProvider.GetXmlFiles(LibraryElementsDir);
                 foreach (string file in files)
                 {
-                    string relativePath = Path.GetRelativePath(LibraryRootDir, file);
+                    string relativePath = Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, LibraryRootDir), file);
                     list.Add(new ResourceDescriptor(relativePath, ResourceLookupType.INSTALLATION_ROOT_REL, LibraryRootDir));
                 }
                 return list;

@@ -1,5 +1,6 @@
 namespace VelviBex.Tests.ALDADEX
 {
+    using System;
     using System.Globalization;
     using System.IO;
     using System.Linq;
@@ -47,7 +48,7 @@ namespace VelviBex.Tests.ALDADEX
         public void EveryPhraseIdInTheLibraryHasAPhraseInXmlLocalStrings()
         {
             XmlStringProvider.Initialize(typeof(LibraryDirectories).Assembly, "HEL.XmlLocalStrings", CultureInfo.InvariantCulture);
-            var files = Directory.GetFiles(LibraryDirectories.LibraryRootDir, "*.xml", SearchOption.AllDirectories);
+            var files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, LibraryDirectories.LibraryRootDir), "*.xml", SearchOption.AllDirectories);
             var ids = files.SelectMany(f => XDocument.Load(f).Descendants("DefaultPhrase")).Select(p => p.Parent.Element("Id").Value).ToList();
 
             Assert.NotEmpty(ids);

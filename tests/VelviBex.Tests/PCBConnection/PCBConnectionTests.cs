@@ -86,7 +86,7 @@ namespace VelviBex.Tests.PCBConnection
             Assert.Equal((MAIN, 0x10), (r.s, r.c));
             Assert.Equal(new byte[] { 5 }, r.d);
             Assert.Equal(Frame(MAIN, PC, 0x10, new byte[0], true), device.Result);
-            Assert.Equal("127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port, con.ConnectionDescription());
+            Assert.Equal("127.0.0.1", con.ConnectionDescription());
             Assert.Throws<ConnectionAlreadyOpenedException>(() => ((Connection)con).GetUnderlyingConnection().Open());
             l.Stop();
         }

@@ -3,6 +3,10 @@ namespace VelviBex.Tests.WiHomeViewer
     using System;
     using System.IO;
     using System.Threading;
+    using System.Xml.Linq;
+    using global::HEL;
+    using global::Utils.IO;
+    using global::WELLERO.Helpers;
     using global::WiHomeViewer.Classes;
     using Xunit;
 
@@ -14,7 +18,7 @@ namespace VelviBex.Tests.WiHomeViewer
         [Fact]
         public void HelpRequestBecomesAFileUriBelowTheProgramFolder()
         {
-            string dir = Path.GetTempPath();
+            string dir = AppContext.BaseDirectory;
             NavigationRequest req = new NavigationRequest("Help\\index.html?lang=de_DE", dir);
 
             Assert.True(req.IsValid());
@@ -23,6 +27,26 @@ namespace VelviBex.Tests.WiHomeViewer
             Assert.Null(req.Password);
             Assert.StartsWith("file:///", req.CompleteUri());
             Assert.Equal(new Uri(Path.Combine(dir, "Help", "index.html")).AbsoluteUri + "?lang=de_DE", req.CompleteUri());
+            Assert.True(File.Exists(Path.Combine(dir, "Help", "index.html")));
+        }
+
+        [Fact]
+        public void ElementHelpRequestOpensTheShippedPageOfEachLibraryElement()
+        {
+            foreach (ResourceDescriptor descriptor in LibraryDirectories.VectorElementsFlatListForResourcesOnly)
+            {
+                XElement element;
+                using (Stream stream = descriptor.GetStream())
+                    element = XElement.Load(stream);
+                string protocol = MemCellHelper.GetProtocolValue(element.Element("Protocol").Value).ToString();
+                string vClass = element.Element("Class").Value;
+                string elementName = Path.Combine(protocol, Path.Combine(protocol + "." + vClass, vClass + ".html"));
+
+                NavigationRequest req = new NavigationRequest(Path.Combine(LibraryDirectories.LibraryResourcesRootDir, elementName) + "?lang=de_DE");
+
+                Assert.Equal(RequestType.Help, req.RequestType);
+                Assert.True(File.Exists(new Uri(req.CompleteUri()).LocalPath), req.CompleteUri());
+            }
         }
 
         [Fact]
