@@ -113,6 +113,8 @@ namespace VelviBex.Canvas
             // No focus rectangle is drawn around the canvas.
             FocusVisualStyle = null;
             AllowDrop = true;
+            // A Background, even a transparent one, lets empty areas take the mouse and drops.
+            Background = Brushes.Transparent;
 
 
             DataContextChanged += new DependencyPropertyChangedEventHandler(HCMainCanvas_DataContextChanged);
@@ -384,7 +386,7 @@ namespace VelviBex.Canvas
         {
             OneVEInPickerViewModel picked = e.Data.GetData(typeof(OneVEInPickerViewModel)) as OneVEInPickerViewModel;
             FloorViewModel floor = ViewModel == null ? null : ViewModel.SelectedFloorViewModel;
-            if (picked != null && floor != null)
+            if (picked != null && floor != null && floor.IsDropAllowed())
             {
                 Point p = e.GetPosition(this);
                 // The preset choice and the placement (on the floor or into the marked cell) are

@@ -176,6 +176,7 @@ namespace VelviBex.Model
             line.Properties.Scale = scale;
             line.DisplayZOrderPriority = DisplayZOrderPriority;
             line.Tag = floorId;
+            line.VisualRole = VisualRole.Connection;
             line.RefreshDrawing(false);
             return line;
         }
@@ -186,6 +187,7 @@ namespace VelviBex.Model
             icon.Properties.Scale = scale;
             icon.DisplayZOrderPriority = DisplayZOrderPriority;
             icon.Tag = floorId;
+            icon.VisualRole = VisualRole.Connection;
             icon.RefreshDrawing(false);
             return icon;
         }

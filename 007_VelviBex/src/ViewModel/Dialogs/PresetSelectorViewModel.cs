@@ -34,6 +34,7 @@ namespace VelviBex.ViewModel.Dialogs
         {
             AppFlowLog.Debug("Preset " + preset + " applied to " + VE.ToShortString());
             VE.VE.Preset = preset;
+            VE.StandardROMObjectProperties.Preset = (short)preset;
             HDVM.Events.SuggestInvalidateForRefresh(VE);
             HDVM.RedrawAllConnectionsAndSpecialVesFor(VE);
         }

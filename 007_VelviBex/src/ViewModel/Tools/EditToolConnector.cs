@@ -241,7 +241,7 @@ namespace VelviBex.ViewModel.Tools
 						{
 							//dig. inputs are allowed to have only 1-css mem. cells
 							if (iSourceSelectorHelper.VE.VE.ROMCells[iSourceSelectorHelper.VSE.MemCellId.Value].CellSize !=
-							    MEMCellSize.Byte)
+							    MEMCellSize.Word)
 							{
 								throw new Exception(
 									EditToolConnector_Res.Exception_MemoryCellHasToSize2Bajts);
@@ -393,7 +393,7 @@ namespace VelviBex.ViewModel.Tools
 	                    if (targetType == WELLERO.VectorSubElements.VectorSubElementType.Input)
 	                    {
 	                        //dig. inputs are allowed to have only 1-css mem. cells
-	                        if (helper.VE.VE.ROMCells[targetMemCellId].CellSize != MEMCellSize.Byte)
+	                        if (helper.VE.VE.ROMCells[targetMemCellId].CellSize != MEMCellSize.Word)
 	                        {
 	                            throw new Exception(EditToolConnector_Res.Exception_MemoryCellHasToSize2Bajts);
 	                        }
