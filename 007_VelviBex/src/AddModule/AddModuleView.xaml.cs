@@ -17,8 +17,8 @@ namespace VelviBex.AddModule
 {
     /// <summary>
     /// The add-module wizard window. The view model of the device's protocol switches its pages
-    /// (AddDevicePage) and buttons; the window passes the buttons on to it and, when the model
-    /// reports the device finished, puts a new device into the project.
+    /// (AddDevicePage) and buttons; the window passes the buttons on to it and closes when the
+    /// model reports the device finished.
     /// </summary>
     public partial class AddModuleView : Window, IColleague
     {
@@ -36,8 +36,8 @@ namespace VelviBex.AddModule
         public ObservableCollection<ZwirDevice> ZwirDevicesList { get; set; }
 
         /// <summary>
-        /// The protocol of ve picks the wizard: for replace and unregister ve is the device itself,
-        /// for add and register any element of the protocol (such as its picker entry).
+        /// The protocol of ve picks the wizard (BaseAddModuleModel.WizardProtocol): for replace and
+        /// unregister ve is the device itself, for add and register any element of the protocol.
         /// </summary>
         public AddModuleView(ApplicationMainViewModel appVM, VEInVDProperties ve, AddModuleActions action)
         {
@@ -64,7 +64,7 @@ namespace VelviBex.AddModule
             radioChLabel.Text = AddModule_Res.ZwirRadioCh;
             modulationLabel.Text = AddModule_Res.ZwirModulation;
 
-            switch (ve.VE.Protocol)
+            switch (BaseAddModuleModel.WizardProtocol(ve.VE.Protocol))
             {
                 case VEProtocol.ZWIR:
                     titleText.Text = AddModule_Res.TitleZWIR;
@@ -107,7 +107,7 @@ namespace VelviBex.AddModule
         /// </summary>
         private void Unregister()
         {
-            if (veInVD.VE.Protocol == VEProtocol.ZWIR)
+            if (viewModel is ZwirViewModel)
             {
                 ZwirDevice.SetInterface(veInVD.VE, "");
                 ZwirDevice.SetIPv6Address(veInVD.VE, "");
@@ -123,26 +123,15 @@ namespace VelviBex.AddModule
         }
 
         /// <summary>
-        /// Sent by the model when the device is finished. A new device goes to the system floor
-        /// (Ethernet gateways) or to the selected floor; a replaced one is already in the project.
+        /// Sent by the model when the device is finished. The window only closes: the device is
+        /// the one in the project, and a new one lands where the user drops it from the picker
+        /// (FloorViewModel.AddVectorElementAtPosition) or where the model itself puts it.
         /// </summary>
         public void MessageNotification(string message, object args)
         {
             if (message == "DragAndDropFinished")
             {
                 Mediator.Mediator.UnRegister(this);
-                IRegistrable registrable = viewModel.Model;
-                if (registrable.Action != AddModuleActions.replace && registrable.VeInVD != null)
-                {
-                    if (registrable.ToSystemFloor)
-                    {
-                        projectViewModel.HomeDrawingViewModel.AddToSystemFloor(registrable.VeInVD, false);
-                    }
-                    else
-                    {
-                        projectViewModel.HomeDrawingViewModel.SelectedFloorViewModel.AddVectorElementAtPosition(registrable.VeInVD, new Point());
-                    }
-                }
                 Close();
             }
         }

@@ -1383,6 +1383,7 @@ namespace VelviBex.Canvas
                         break;
                     case ContextMenuCommandType.IncludeZWIR:
                         AddRegisterElement(viewModel.Commands[type], iContextMenu);
+                        AddUnregisterElement(viewModel.Commands[type], iContextMenu);
                         AddShowInfo(viewModel.Commands[type], iContextMenu);
                         break;
                     case ContextMenuCommandType.IncludeEnOcean:

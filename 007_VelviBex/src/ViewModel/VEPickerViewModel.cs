@@ -28,6 +28,15 @@ namespace VelviBex.ViewModel
 
         public Dictionary<string, ReadOnlyCollection<OneVEInPickerViewModel>> AllProtocolsVEs { get; private set; }
 
+        /// <summary>
+        /// What the picker beside the canvas shows: the elements, then the modules the add-module
+        /// models take their devices from and the protocols they found (UpdateProtocolsVEs).
+        /// </summary>
+        public IEnumerable<KeyValuePair<string, ReadOnlyCollection<OneVEInPickerViewModel>>> PickerVEs
+        {
+            get { return VEs.Concat(AddModuleVEs).Concat(ProtocolsVEs); }
+        }
+
         #endregion
 
         /// <summary>
@@ -109,7 +118,7 @@ namespace VelviBex.ViewModel
         {
             CreateVEs();
             // A picker bound before the library was loaded shows the new lists only on this notice.
-            OnPropertyChanged("VEs");
+            OnPropertyChanged("PickerVEs");
             if (VEManagerReinitialized != null)
             {
                 this.VEManagerReinitialized(this, System.EventArgs.Empty);
@@ -142,6 +151,7 @@ namespace VelviBex.ViewModel
                 ProtocolsVEs.Add(EnumLocalization.GetLocalizedString(distinctStructuralCategory),
                     new ReadOnlyCollection<OneVEInPickerViewModel>(distinctVEProperties));
             }
+            OnPropertyChanged("PickerVEs");
         }
 
         #endregion

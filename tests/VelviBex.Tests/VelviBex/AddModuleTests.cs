@@ -10,6 +10,7 @@ namespace VelviBex.Tests.AddModule
     using global::VelviBex.AddModule.Model;
     using global::VelviBex.AddModule.View;
     using global::VelviBex.Model;
+    using global::WELLERO.Model;
     using Xunit;
 
     /// <summary>
@@ -112,6 +113,20 @@ namespace VelviBex.Tests.AddModule
 
             Assert.Equal((false, AddModule_Res.ErrorTimeoutDuringWaitingForPCBConfirmation, 0u), (enOceanStatus.Success, enOceanStatus.ErrorMessage, enOcean.SelectedDevice.ID));
             Assert.Equal((false, AddModule_Res.ErrorTimeoutDuringDataPreparation, (byte)7), (homerStatus.Success, homerStatus.ErrorMessage, homer.SelectedDevice.ClassId));
+        }
+
+        /// <summary>
+        /// AddModuleView opens the wizard of this protocol for the context menu's Register: ZwirModel
+        /// includes the ZWave elements (IncludeZWIR), HomerModel programs the RF ones (ProgramRFM),
+        /// EnOcean elements keep their own wizard.
+        /// </summary>
+        [Theory]
+        [InlineData(VEProtocol.ZWave, VEProtocol.ZWIR)]
+        [InlineData(VEProtocol.RF, VEProtocol.Homer)]
+        [InlineData(VEProtocol.EnOcean, VEProtocol.EnOcean)]
+        public void RegistrationOpensTheWizardWhoseModelSendsTheInclusion(VEProtocol element, VEProtocol wizard)
+        {
+            Assert.Equal(wizard, BaseAddModuleModel.WizardProtocol(element));
         }
 
         private class EnOceanInclusion : EnOceanModel

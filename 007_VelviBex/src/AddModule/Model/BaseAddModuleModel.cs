@@ -34,6 +34,24 @@ namespace VelviBex.AddModule.Model
         }
 
         /// <summary>
+        /// The protocol whose wizard registers an element of the given protocol. The context menu
+        /// offers ZWave elements IncludeZWIR, the inclusion ZwirModel sends, and RF elements
+        /// ProgramRFM, the RFM programming HomerModel sends; other protocols keep their own.
+        /// </summary>
+        public static VEProtocol WizardProtocol(VEProtocol protocol)
+        {
+            switch (protocol)
+            {
+                case VEProtocol.ZWave:
+                    return VEProtocol.ZWIR;
+                case VEProtocol.RF:
+                    return VEProtocol.Homer;
+                default:
+                    return protocol;
+            }
+        }
+
+        /// <summary>
         /// A "0x" or "0X" prefix selects hex, e.g. "0x1F" gives 31; anything else is parsed as
         /// decimal, e.g. "31" gives 31. Parse throws on empty, invalid or out-of-range text.
         /// </summary>

@@ -3,8 +3,8 @@ using WELLERO.Model;
 namespace VelviBex.AddModule.Model
 {
     /// <summary>
-    /// What the add-module window needs of a wizard model: the action it runs and, once it has
-    /// finished, the device it produced and where that device goes.
+    /// What a wizard model tells of its work: the action it runs and, once it has finished, the
+    /// device it produced and where that device belongs.
     /// </summary>
     public interface IRegistrable
     {
