@@ -202,6 +202,7 @@ namespace VelviBex.Canvas
                 oldViewModel.Events.VisualsFilterChanged -= new EventHandler<HomeDrawingViewModel.EventBroker.VisualsFilterChangedEventArgs>(vm_VisualsFilterChanged);
                 oldViewModel.Events.VisualsOpacityChangeRequest -= new EventHandler<HomeDrawingViewModel.EventBroker.VisualsOpacityChangeRequestArgs>(vm_VisualsOpacityChangeRequest);
                 oldViewModel.Events.ChooseMobileGridProperties -= new EventHandler<HomeDrawingViewModel.EventBroker.ChooseMobileGridPropertiesEventArgs>(vm_ChooseMobileGridProperties);
+                oldViewModel.Events.MouseMoveDuringCreatingConnection -= new EventHandler<HomeDrawingViewModel.EventBroker.MouseMoveDuringCreatingConnectionEventArgs>(vm_MouseMoveDuringCreatingConnection);
             }
 
             // Removing before adding keeps exactly one subscription even if the same view model is
@@ -310,6 +311,9 @@ namespace VelviBex.Canvas
             
             ViewModel.Events.ChooseMobileGridProperties -= new EventHandler<HomeDrawingViewModel.EventBroker.ChooseMobileGridPropertiesEventArgs>(vm_ChooseMobileGridProperties);
             ViewModel.Events.ChooseMobileGridProperties += new EventHandler<HomeDrawingViewModel.EventBroker.ChooseMobileGridPropertiesEventArgs>(vm_ChooseMobileGridProperties);
+
+            ViewModel.Events.MouseMoveDuringCreatingConnection -= new EventHandler<HomeDrawingViewModel.EventBroker.MouseMoveDuringCreatingConnectionEventArgs>(vm_MouseMoveDuringCreatingConnection);
+            ViewModel.Events.MouseMoveDuringCreatingConnection += new EventHandler<HomeDrawingViewModel.EventBroker.MouseMoveDuringCreatingConnectionEventArgs>(vm_MouseMoveDuringCreatingConnection);
 
             // Passing null forces a full resize, scroll and redraw for the new view model.
             vm_InvalidateSuggested(ViewModel, null);
@@ -530,6 +534,24 @@ namespace VelviBex.Canvas
             Point p = Mouse.GetPosition(Application.Current.MainWindow);
 
             e.MousePos = p;
+        }
+
+        /// <summary>
+        /// While a connection is drawn, a floor tab under the pointer (a main-window position)
+        /// selects that floor and carries the line onto it.
+        /// </summary>
+        private void vm_MouseMoveDuringCreatingConnection(object sender, HomeDrawingViewModel.EventBroker.MouseMoveDuringCreatingConnectionEventArgs e)
+        {
+            HitTestResult hit = VisualTreeHelper.HitTest(Application.Current.MainWindow, e.MousePos);
+            DependencyObject tab = hit == null ? null : hit.VisualHit;
+            while (tab != null && !(tab is TabItem))
+                tab = VisualTreeHelper.GetParent(tab);
+            FloorViewModel floor = tab == null ? null : ((TabItem)tab).DataContext as FloorViewModel;
+            if (floor == null || floor == ViewModel.SelectedFloorViewModel)
+                return;
+
+            ViewModel.SelectedFloorViewModel = floor;
+            ViewModel.FloorChangedDuringConnectionCreation(floor.FloorViewModelNumber);
         }
 
         /// <summary>

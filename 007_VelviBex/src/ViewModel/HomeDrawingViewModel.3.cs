@@ -164,14 +164,14 @@ namespace VelviBex.ViewModel
                 foreach (MemCellsConnection memCellsConnection in currentlyEdited.InputToOutputConnections)
                 {
                     connection = memCellsConnection;
-                    connection.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
+                    connection.VisualRepresentationState = VisualRepresentationState.Moved;
                     args.AddVisualRepresentation(connection);
                     UpdateCellsOnDifferentFloors(dictOfMovedCellsToCorrespondingCells, currentlyEdited, connection, false);
                 }
                 foreach (MemCellsConnection memCellsConnection in currentlyEdited.OutputToInputConnections)
                 {
                     connection = memCellsConnection;
-                    connection.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
+                    connection.VisualRepresentationState = VisualRepresentationState.Moved;
                     args.AddVisualRepresentation(connection);
                     // The output-to-input connections of the moved element are looked up in the
                     // input-to-output lists of other descriptors (inputs = true). This is the same
@@ -195,7 +195,7 @@ namespace VelviBex.ViewModel
             var args = new EventBroker.SuggestedInvalidateEventArgs();
             foreach (var specialVe in vectorElement.AllAttachedSpecialVEProperties)
             {
-                specialVe.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
+                specialVe.VisualRepresentationState = VisualRepresentationState.Moved;
                 args.AddVisualRepresentation(specialVe);
             }
             // Changes may be null or empty when no special displays are attached; in that case no

@@ -170,7 +170,7 @@ namespace VelviBex.View.Dialogs {
                 //copiamos la informacion de la ram a memcellsdata
                 for (int i = 0; i < EditorParams.VE.VE.RAMCells.Count; i++) {
                     MEMCellData memCellData = null;
-                    if (EditorParams.VE.VE.RAMCells[i].MemCellValueEditor != MemCellValueEditorTypes.TextBlock) {
+                    if (EditorParams.VE.VE.RAMCells[i].MemCellValueEditor != MemCellValueEditorTypes.None) {
                         // Single() throws if no MEMCellData, or more than one, carries this id, so
                         // every non-Information RAM cell needs exactly one match in MemCells.
                         memCellData = EditorParams.MemCells

@@ -85,7 +85,7 @@ namespace VelviBex.ViewModel.Tools
                         foreach (MemCellsConnection cons in cd.InputToOutputConnections)
                         {
                             MemCellsConnection mc = cons;
-                            mc.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
+                            mc.VisualRepresentationState = VisualRepresentationState.Moved;
                             ea.AddVisualRepresentation(mc);
                             // Input-to-output cells are matched against OutputToInputConnections
                             // on other descriptors, and the reverse in the next loop.
@@ -95,7 +95,7 @@ namespace VelviBex.ViewModel.Tools
                         foreach (MemCellsConnection cons in cd.OutputToInputConnections)
                         {
                             MemCellsConnection mc = cons;
-                            mc.VisualRepresentationState = VisualRepresentationState.AddedToCurrentFloor;
+                            mc.VisualRepresentationState = VisualRepresentationState.Moved;
                             ea.AddVisualRepresentation(mc);
                             UpdateCellsOnDifferentFloors(vm, cellsToUpdate, cd, mc, true);
                         }
