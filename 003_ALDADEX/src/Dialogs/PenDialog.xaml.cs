@@ -29,6 +29,7 @@ namespace ALDADEX.Dialogs
             // Parsed with the invariant culture it was written in, so the item text round-trips to
             // the same number.
             Thickness = Double.Parse(comboBoxLineThickness.SelectedValue.ToString(), CultureInfo.InvariantCulture);
+            this.OKButton.IsEnabled = true;
         }
 
         private void okButtonClicked(object sender, RoutedEventArgs e)
@@ -86,10 +87,6 @@ namespace ALDADEX.Dialogs
 				// starting one.
 				this.SelectedColor = cPicker.SelectedColor;
 				
-                // Comes after the picker is set, so a change event raised by that assignment
-                // cannot leave OK enabled.
-                OKButton.IsEnabled = false;
-
                 iDashStyle = fStartingPen.DashStyle;
 				// Only the start cap is read; OK applies this one cap to both ends.
 				iPenLineCap = fStartingPen.StartLineCap;
@@ -121,6 +118,10 @@ namespace ALDADEX.Dialogs
                     iThickness = 64;
                 
                 comboBoxLineThickness.SelectedIndex = iThickness - 1;
+
+                // Comes after the controls are set, so change events raised by those assignments
+                // cannot leave OK enabled.
+                OKButton.IsEnabled = false;
 			}
 		}
 
@@ -160,6 +161,7 @@ namespace ALDADEX.Dialogs
                     iPenLineCap = PenLineCap.Triangle;
                     break;
             }
+            this.OKButton.IsEnabled = true;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

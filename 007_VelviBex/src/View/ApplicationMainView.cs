@@ -669,6 +669,7 @@ namespace VelviBex.View
             connectionImage.BeginInit();
             connectionImage.UriSource = iconUri;
             connectionImage.EndInit();
+            connectionLed.Source = connectionImage;
         }
 
         /// <summary>

@@ -41,6 +41,8 @@ namespace VelviBex.ProjectManagement.View
       pcbProjectRunner = new PcbProjectRunner(a);
       InitializeComponent();
       Ribbon.SetColorScheme(this, RibbonColorScheme.Silver);
+      cancel.Content = ResourceReader.GetLocalizedString("cancelButton", ResourceReader.Type.LoadProject);
+      repeat.Content = ResourceReader.GetLocalizedString("repeatButton", ResourceReader.Type.LoadProject);
 
       this.Loaded += new RoutedEventHandler(RunProject_Loaded);
     }

@@ -179,9 +179,9 @@ namespace VelviBex.ProjectManagement.ViewModel
             }
         }
 
-        private void timer_tick(Object state)
+        private void timer_tick(Object sender, System.Timers.ElapsedEventArgs e)
         {
-            SaveProject();
+            Application.Current.Dispatcher.Invoke(new Action(SaveProject));
         }
 
         //various file manipulations 
@@ -191,6 +191,7 @@ namespace VelviBex.ProjectManagement.ViewModel
             this.applicationMainViewModel = applicationMainViewModel;
             currentProject = ProjectModel.DefaultPcbSolution;
             autosaveTimer = new System.Timers.Timer(5 * 60 /*min*/ * 1000 /*ms*/);
+            autosaveTimer.Elapsed += new System.Timers.ElapsedEventHandler(timer_tick);
         }
 
         private static ProjectLoader instance;
