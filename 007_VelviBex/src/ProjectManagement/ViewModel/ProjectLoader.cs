@@ -179,9 +179,9 @@ namespace VelviBex.ProjectManagement.ViewModel
             }
         }
 
-        private void timer_tick(Object sender, System.Timers.ElapsedEventArgs e)
+        private void timer_tick(Object state)
         {
-            Application.Current.Dispatcher.Invoke(new Action(SaveProject));
+            SaveProject();
         }
 
         //various file manipulations 
@@ -191,7 +191,8 @@ namespace VelviBex.ProjectManagement.ViewModel
             this.applicationMainViewModel = applicationMainViewModel;
             currentProject = ProjectModel.DefaultPcbSolution;
             autosaveTimer = new System.Timers.Timer(5 * 60 /*min*/ * 1000 /*ms*/);
-            autosaveTimer.Elapsed += new System.Timers.ElapsedEventHandler(timer_tick);
+            // SaveProject reads the view models and sets the window title, so each tick saves on the UI thread.
+            autosaveTimer.Elapsed += (sender, e) => Application.Current.Dispatcher.Invoke(new Action(() => timer_tick(null)));
         }
 
         private static ProjectLoader instance;
