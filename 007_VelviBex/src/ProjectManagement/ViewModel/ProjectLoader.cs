@@ -191,6 +191,8 @@ namespace VelviBex.ProjectManagement.ViewModel
             this.applicationMainViewModel = applicationMainViewModel;
             currentProject = ProjectModel.DefaultPcbSolution;
             autosaveTimer = new System.Timers.Timer(5 * 60 /*min*/ * 1000 /*ms*/);
+            // SaveProject reads the view models and sets the window title, so each tick saves on the UI thread.
+            autosaveTimer.Elapsed += (sender, e) => Application.Current.Dispatcher.Invoke(new Action(() => timer_tick(null)));
         }
 
         private static ProjectLoader instance;
