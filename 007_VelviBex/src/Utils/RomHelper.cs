@@ -43,7 +43,7 @@ namespace VelviBex.Utils
         }
 
         /// <summary>
-        /// A device that is taught in to its network (EnOcean, Z-Wave, ZWIR, RF or an RF module),
+        /// A device that is taught in to its network (EnOcean, ZWIR, RF or an RF module),
         /// and not the gateway itself.
         /// </summary>
         public static bool VEIsRegistrable(IRomObject obj)
@@ -53,7 +53,7 @@ namespace VelviBex.Utils
             string protocol = ve.StandardROMObjectProperties.Protocol;
             return VEIsRFM(ve)
                 || protocol == VEProtocol.EnOcean.ToString()
-                || protocol == VEProtocol.ZWave.ToString()
+                || protocol == VEProtocol.ZWIR.ToString()
                 || protocol == VEProtocol.RF.ToString();
         }
 

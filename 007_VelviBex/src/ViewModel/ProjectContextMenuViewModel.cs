@@ -79,13 +79,13 @@ namespace VelviBex.ViewModel
                         ProcessVEDescription(ve);
 
                         // Registration commands are offered only for registrable elements, and the
-                        // protocol string picks exactly one of EnOcean, ZWave or RFID; any other
+                        // protocol string picks exactly one of EnOcean, ZWIR or RFID; any other
                         // protocol gets no registration entry.
                         if(RomHelper.VEIsRegistrable(ve) && ve.StandardROMObjectProperties.Protocol ==VEProtocol.EnOcean.ToString())
                         {
                             ProcessIncludeEnOcean(ve);
                         }
-                        if (RomHelper.VEIsRegistrable(ve) && ve.StandardROMObjectProperties.Protocol == VEProtocol.ZWave.ToString())
+                        if (RomHelper.VEIsRegistrable(ve) && ve.StandardROMObjectProperties.Protocol == VEProtocol.ZWIR.ToString())
             {
               ProcessIncludeZWIR(ve);
             }
@@ -640,7 +640,7 @@ namespace VelviBex.ViewModel
     }
 
     /// <summary>
-    /// Z-Wave is the only protocol offered unregistration; both register and unregister depend on
+    /// ZWIR is the only protocol offered unregistration; both register and unregister depend on
     /// an open ConToPcb connection.
     /// </summary>
     private void ProcessIncludeZWIR(VEInVDProperties ve)

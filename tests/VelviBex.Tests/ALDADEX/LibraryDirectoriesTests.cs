@@ -1,6 +1,7 @@
 namespace VelviBex.Tests.ALDADEX
 {
     using System;
+    using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
     using System.Linq;
@@ -8,6 +9,9 @@ namespace VelviBex.Tests.ALDADEX
     using global::HEL;
     using global::Utils.IO;
     using global::Utils.Localisation;
+    using global::VelviBex.AddModule.DataObjects;
+    using global::WELLERO.Helpers;
+    using global::WELLERO.Model;
     using Xunit;
 
     /// <summary>
@@ -54,6 +58,36 @@ namespace VelviBex.Tests.ALDADEX
             Assert.NotEmpty(ids);
             Assert.All(ids, id => Assert.True(XmlStringProvider.HasPhraseForId(id), id));
             Assert.Equal("NOP", new XmlLocalString { Id = "NOP.Name", DefaultPhrase = "x" }.Phrase);
+        }
+
+        /// <summary>
+        /// The context menus' paths each find a shipped element: EnOcean with its ID and RORG cells,
+        /// an RF unit whose class the Homer wizard casts to a byte, a ZWIR module and gateway in
+        /// ZwirDevice's class ranges, a Homer element (the mobile grid's protocol) with a RAM cell
+        /// and a user ROM cell that have an editor and may be displayed; the elements the wizards
+        /// look up stand in AddModuleVEs' categories, and every cell holds a full value under the
+        /// Id of its position, as GetROMCell and the connector read it.
+        /// </summary>
+        [Fact]
+        public void ShippedElementsReachEveryRegistrationAndCellPath()
+        {
+            var elements = LibraryDirectories.VectorElementsFlatListForResourcesOnly.Select(d => { using (Stream s = d.GetStream()) return XElement.Load(s); }).ToList();
+            XElement Single(string protocol, string filter) => elements.Single(e => e.Element("Protocol").Value == protocol && (filter == null || e.Element("FilterCategory").Value == filter));
+            IEnumerable<XElement> Cells(XElement e, string list) => e.Element(list).Elements("MEMCellData");
+            bool Editable(XElement c) => (string)c.Element("MemCellValueEditor") is string editor && editor != "None" && (bool?)c.Element("IsDisplayable") == true;
+
+            foreach (XElement cell in elements.SelectMany(e => Cells(e, "ROMCells").Select((c, i) => (c, i)).Concat(Cells(e, "RAMCells").Select((c, i) => (c, i)))).Select(x => { Assert.Equal(x.i, (int)x.c.Element("Id")); return x.c; }))
+                Assert.Equal(MemCellHelper.CalcMemCellSizeInBytes(Enum.Parse<MEMCellSize>(cell.Element("CellSize").Value)), Convert.FromBase64String(cell.Element("Value").Value).Length);
+
+            XElement enOcean = Single("EnOcean", null), homer = Single("Homer", null), zwirModule = Single("ZWIR", "Others"), zwirGateway = Single("ZWIR", "Drivers");
+            Assert.Equal(new[] { "DWord", "Byte" }, Cells(enOcean, "ROMCells").Skip(10).Take(2).Select(c => c.Element("CellSize").Value));
+            Assert.InRange((int)Single("RF", "RFUnits").Element("Class"), 1, 255);
+            Assert.Equal(ZwirDevice.ZwirType.Module, ZwirDevice.WhichType((int)zwirModule.Element("Class")));
+            Assert.True(Cells(zwirModule, "ROMCells").Count() > 17);
+            Assert.Equal(ZwirDevice.ZwirType.GatewayUSB, ZwirDevice.WhichType((int)zwirGateway.Element("Class")));
+            Assert.Contains(Cells(homer, "RAMCells"), Editable);
+            Assert.Contains(Cells(homer, "ROMCells").Skip(9), Editable);
+            Assert.All(new[] { enOcean, homer, zwirModule, zwirGateway }, e => Assert.Contains(e.Element("StructuralCategory").Value, new[] { "PLC", "Firewall", "Displays", "Controller", "CSV", "Repeater" }));
         }
     }
 }

@@ -114,12 +114,11 @@ namespace VelviBex.Tests.AddModule
         }
 
         /// <summary>
-        /// AddModuleView opens the wizard of this protocol for the context menu's Register: ZwirModel
-        /// includes the ZWave elements (IncludeZWIR), HomerModel programs the RF ones (ProgramRFM),
-        /// EnOcean elements keep their own wizard.
+        /// AddModuleView opens the wizard of this protocol for the context menu's Register: HomerModel
+        /// programs the RF elements (ProgramRFM), ZWIR (IncludeZWIR) and EnOcean elements keep their own.
         /// </summary>
         [Theory]
-        [InlineData(VEProtocol.ZWave, VEProtocol.ZWIR)]
+        [InlineData(VEProtocol.ZWIR, VEProtocol.ZWIR)]
         [InlineData(VEProtocol.RF, VEProtocol.Homer)]
         [InlineData(VEProtocol.EnOcean, VEProtocol.EnOcean)]
         public void RegistrationOpensTheWizardWhoseModelSendsTheInclusion(VEProtocol element, VEProtocol wizard)

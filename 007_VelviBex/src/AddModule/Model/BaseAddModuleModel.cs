@@ -35,15 +35,13 @@ namespace VelviBex.AddModule.Model
 
         /// <summary>
         /// The protocol whose wizard registers an element of the given protocol. The context menu
-        /// offers ZWave elements IncludeZWIR, the inclusion ZwirModel sends, and RF elements
-        /// ProgramRFM, the RFM programming HomerModel sends; other protocols keep their own.
+        /// offers RF elements ProgramRFM, the RFM programming HomerModel sends; other protocols
+        /// (ZWIR's IncludeZWIR among them) keep their own.
         /// </summary>
         public static VEProtocol WizardProtocol(VEProtocol protocol)
         {
             switch (protocol)
             {
-                case VEProtocol.ZWave:
-                    return VEProtocol.ZWIR;
                 case VEProtocol.RF:
                     return VEProtocol.Homer;
                 default:
