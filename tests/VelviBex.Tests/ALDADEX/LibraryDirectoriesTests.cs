@@ -76,8 +76,12 @@ namespace VelviBex.Tests.ALDADEX
             IEnumerable<XElement> Cells(XElement e, string list) => e.Element(list).Elements("MEMCellData");
             bool Editable(XElement c) => (string)c.Element("MemCellValueEditor") is string editor && editor != "None" && (bool?)c.Element("IsDisplayable") == true;
 
-            foreach (XElement cell in elements.SelectMany(e => Cells(e, "ROMCells").Select((c, i) => (c, i)).Concat(Cells(e, "RAMCells").Select((c, i) => (c, i)))).Select(x => { Assert.Equal(x.i, (int)x.c.Element("Id")); return x.c; }))
-                Assert.Equal(MemCellHelper.CalcMemCellSizeInBytes(Enum.Parse<MEMCellSize>(cell.Element("CellSize").Value)), Convert.FromBase64String(cell.Element("Value").Value).Length);
+            foreach (XElement list in elements.SelectMany(e => new[] { e.Element("ROMCells"), e.Element("RAMCells") }))
+                foreach (var (cell, position) in list.Elements("MEMCellData").Select((c, i) => (c, i)))
+                {
+                    Assert.Equal(position, (int)cell.Element("Id"));
+                    Assert.Equal(MemCellHelper.CalcMemCellSizeInBytes(Enum.Parse<MEMCellSize>(cell.Element("CellSize").Value)), Convert.FromBase64String(cell.Element("Value").Value).Length);
+                }
 
             XElement enOcean = Single("EnOcean", null), homer = Single("Homer", null), zwirModule = Single("ZWIR", "Others"), zwirGateway = Single("ZWIR", "Drivers");
             Assert.Equal(new[] { "DWord", "Byte" }, Cells(enOcean, "ROMCells").Skip(10).Take(2).Select(c => c.Element("CellSize").Value));
