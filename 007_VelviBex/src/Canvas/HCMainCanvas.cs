@@ -497,7 +497,10 @@ namespace VelviBex.Canvas
                         // from scratch and reinserted at their z-order position.
                         case VisualRepresentationState.Refresh:
                             ProcessDeletedIVisualRepresentation(floorVisuals, change);
-                            ProcessAddedToCurrentFloor(floorVisuals, change);
+                            if (change is VelviBex.Model.MemCellsConnection)
+                                ProcessAddedToCurrentFloorForMemCellsConnection(change);
+                            else
+                                ProcessAddedToCurrentFloor(floorVisuals, change);
                             break;
                     }
 
@@ -542,8 +545,12 @@ namespace VelviBex.Canvas
         /// </summary>
         private void vm_MouseMoveDuringCreatingConnection(object sender, HomeDrawingViewModel.EventBroker.MouseMoveDuringCreatingConnectionEventArgs e)
         {
-            HitTestResult hit = VisualTreeHelper.HitTest(Application.Current.MainWindow, e.MousePos);
-            DependencyObject tab = hit == null ? null : hit.VisualHit;
+            // Hidden elements (the remote-control view over the project view) are skipped.
+            DependencyObject tab = null;
+            VisualTreeHelper.HitTest(Application.Current.MainWindow,
+                d => d is UIElement && !((UIElement)d).IsVisible ? HitTestFilterBehavior.ContinueSkipSelfAndChildren : HitTestFilterBehavior.Continue,
+                r => { tab = r.VisualHit; return HitTestResultBehavior.Stop; },
+                new PointHitTestParameters(e.MousePos));
             while (tab != null && !(tab is TabItem))
                 tab = VisualTreeHelper.GetParent(tab);
             FloorViewModel floor = tab == null ? null : ((TabItem)tab).DataContext as FloorViewModel;

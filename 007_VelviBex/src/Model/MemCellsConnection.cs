@@ -129,13 +129,11 @@ namespace VelviBex.Model
         }
 
         /// <summary>
-        /// Each visual's Tag is the object id of the floor it is drawn on. A hidden connection
-        /// gives no visuals.
+        /// Each visual's Tag is the object id of the floor it is drawn on.
         /// </summary>
         public IList<DisplayOnlyVisual> CreateVisuals(double scale)
         {
             List<DisplayOnlyVisual> result = new List<DisplayOnlyVisual>(4);
-            if (!Visible) return result;
 
             Point? sourcePoint = GetVSECenter(SourceId, SourceVSEName);
             Point? targetPoint = GetVSECenter(TargetId, TargetVSEName);

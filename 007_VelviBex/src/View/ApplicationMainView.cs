@@ -581,15 +581,15 @@ namespace VelviBex.View
         }
 
         /// <summary>
-        /// A process named HelpViewer.vshost is looked for first; plain HelpViewer processes are
-        /// killed only if none is found.
+        /// A process named WiHomeViewer.vshost is looked for first; plain WiHomeViewer processes
+        /// are killed only if none is found.
         /// </summary>
         private void RibbonWindow_Closing(object sender, CancelEventArgs e)
         {
-            var helpProcesses = Process.GetProcessesByName("HelpViewer.vshost");
+            var helpProcesses = Process.GetProcessesByName("WiHomeViewer.vshost");
             if (helpProcesses.Length == 0)
             {
-                helpProcesses = Process.GetProcessesByName("HelpViewer");
+                helpProcesses = Process.GetProcessesByName("WiHomeViewer");
             }
 
             foreach (var process in helpProcesses)

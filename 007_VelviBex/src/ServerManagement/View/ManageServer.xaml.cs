@@ -331,9 +331,9 @@ namespace VelviBex.ServerManagement.View
         {
             if (ValidateGeoPosition())
             {
-                // The N/S Tag string ("1" or "-1") signs only the degrees, and the minutes stay
-                // positive. For example, S 33° 52' becomes Coordinate(-33, 52, 0).
-                return new Coordinate(checked(Convert.ToInt32(latitude1.Text) * Convert.ToInt32((latitude0.SelectedItem as ComboBoxItem).Tag)), Convert.ToInt32(latitude2.Text), 0);
+                // The N/S Tag string ("1" or "-1") is the Multiplier, so the sign holds at 0
+                // degrees. For example, S 33° 52' becomes Coordinate(33, 52, 0) with Multiplier -1.
+                return new Coordinate(Convert.ToInt32(latitude1.Text), Convert.ToInt32(latitude2.Text), 0) { Multiplier = Convert.ToInt32((latitude0.SelectedItem as ComboBoxItem).Tag) };
             }
             // An invalid entry yields a default Coordinate rather than an exception.
             return new Coordinate();
@@ -343,7 +343,7 @@ namespace VelviBex.ServerManagement.View
         {
             if (ValidateGeoPosition())
             {
-                return new Coordinate(checked(Convert.ToInt32(longitude1.Text) * Convert.ToInt32((longitude0.SelectedItem as ComboBoxItem).Tag)), Convert.ToInt32(longitude2.Text), 0);
+                return new Coordinate(Convert.ToInt32(longitude1.Text), Convert.ToInt32(longitude2.Text), 0) { Multiplier = Convert.ToInt32((longitude0.SelectedItem as ComboBoxItem).Tag) };
             }
             return new Coordinate();
         }

@@ -296,7 +296,8 @@ namespace VelviBex.View.Dialogs {
             var binding = new System.Windows.Data.Binding("Value") {
                 Converter = template.Converter,
                 NotifyOnValidationError = true,
-                ValidatesOnExceptions = true
+                ValidatesOnExceptions = true,
+                UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
             };
             switch (memCellData.MemCellValueEditor) {
                 case MemCellValueEditorTypes.Text:
