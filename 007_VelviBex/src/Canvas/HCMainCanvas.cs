@@ -497,11 +497,7 @@ namespace VelviBex.Canvas
                         // from scratch and reinserted at their z-order position.
                         case VisualRepresentationState.Refresh:
                             ProcessDeletedIVisualRepresentation(floorVisuals, change);
-                            if (change is VelviBex.Model.MemCellsConnection)
-                                ProcessAddedToCurrentFloorForMemCellsConnection(change);
-                            else
-                                ProcessAddedToCurrentFloor(floorVisuals, change);
-                            break;
+                            goto case VisualRepresentationState.AddedToCurrentFloor;
                     }
 
                     // The state is reset after processing so the same change is not applied again
