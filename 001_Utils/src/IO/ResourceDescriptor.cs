@@ -270,7 +270,7 @@ namespace Utils.IO
                     string path = string.IsNullOrEmpty(RootResourcePrefix) ? Path : System.IO.Path.Combine(RootResourcePrefix, Path);
                     // Keys in the .g set are lowercase with forward slashes, so the path is
                     // changed to that form before the lookup.
-                    var stream = (UnmanagedMemoryStream)resourceSet.GetObject(path.Replace("\\", "/").ToLower(), true);
+                    var stream = (UnmanagedMemoryStream)resourceSet.GetObject(path.Replace("\\", "/").ToLowerInvariant(), true);
                     if (stream != null)
                         return stream;
 
