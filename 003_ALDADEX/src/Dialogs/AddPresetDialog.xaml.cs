@@ -46,6 +46,11 @@ namespace ALDADEX.Dialogs
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
+            if (string.IsNullOrEmpty(textBlockNewPresetName.Text))
+            {
+                this.Close();
+                return;
+            }
             // SelectedValue is one of the enum name strings from ItemsSource.
             ComposePreset cp1 = (ComposePreset) Enum.Parse(typeof(ComposePreset),comboBoxExisitingPresets.SelectedValue.ToString());
             Preset p = iHedXML.GetSpecifiedPreset(cp1);
