@@ -34,12 +34,12 @@ namespace ALDADEX.Dialogs
         }
 
         /// <summary>
-        /// Closing is cancelled while the name is empty. The title-bar close cannot dismiss the
+        /// Closing is cancelled while the name is empty or already used. The title-bar close cannot dismiss the
         /// dialog without a name.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (SharedPropertyName.Length == 0)
+            if (SharedPropertyName.Length == 0 || File.Exists(Path.Combine(iSaveDirPath, SharedPropertyName + ".xml")))
             {
                 e.Cancel = true;
             }
