@@ -202,10 +202,9 @@ namespace HomerVersioning
                 return true;
             }
 
-            // The build is reached even when the given minor is lower than ours, and it only
-            // counts when both builds are 256 or more. For example, 300 against 260 is newer, but
-            // 5 against 3 returns false.
-            if (build >= VersionThreshold && Build >= VersionThreshold && build > Build)
+            // The build only counts when the minors are equal. For example, with the same major
+            // and minor, build 5 against 3 is newer.
+            if (minor == Minor && build > Build)
             {
                 return true;
             }

@@ -22,7 +22,7 @@ namespace VelviBex.Tests
             Assert.True(HomerVersioning.Version.IsNewer(HomerVersioning.Version.Major + 1, 0, 0));
             Assert.False(HomerVersioning.Version.IsNewer(HomerVersioning.Version.Major - 1, 99, 0));
             Assert.True(HomerVersioning.Version.IsNewer(HomerVersioning.Version.Major, HomerVersioning.Version.Minor + 1, 0));
-            Assert.False(HomerVersioning.Version.IsNewer(HomerVersioning.Version.Major, HomerVersioning.Version.Minor, HomerVersioning.Version.Build + 1));
+            Assert.True(HomerVersioning.Version.IsNewer(HomerVersioning.Version.Major, HomerVersioning.Version.Minor, HomerVersioning.Version.Build + 1));
         }
     }
 }
