@@ -42,7 +42,7 @@ namespace WELLERO.Model
             VEDescriptionDisplayVEProperties = null;
 
             MemCellInVEPropertiesList.Clear();
-            StandardROMObjectProperties.Clear();
+            fStandardROMObjectProperties.Clear();
 
             TranslateX = 0;
             TranslateY = 0;
