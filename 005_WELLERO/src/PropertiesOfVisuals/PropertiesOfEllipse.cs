@@ -108,10 +108,10 @@ namespace WELLERO.PropertiesOfVisuals
 		#endregion overrides
 
 		/// <summary>
-		/// Pen and brush are both cloned, so a null Brush throws here.
+		/// Pen and brush are both cloned; a null Brush stays null in the copy.
 		/// </summary>
 		public PropertiesOfEllipse CloneAsPropertiesOfEllipse()
-		{  PropertiesOfEllipse pm = new PropertiesOfEllipse( this.Pen.CloneCurrentValue(), this.Brush.CloneCurrentValue(), this.Left, this.Top, this.Right, this.Bottom, 
+		{  PropertiesOfEllipse pm = new PropertiesOfEllipse( this.Pen.CloneCurrentValue(), this.Brush == null ? null : this.Brush.CloneCurrentValue(), this.Left, this.Top, this.Right, this.Bottom, 
 				this.ShapeName, this.GroupName, this.Visible, this.ID );
 			pm.Scale = this.Scale;
 			pm.TranslateVector = this.TranslateVector;
