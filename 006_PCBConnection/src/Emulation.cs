@@ -14,7 +14,7 @@ namespace PCBConnection
 		private bool iOpened;
 		private readonly object iSyncRoot = new object();
 
-		private Thread iExecutorThread;
+		private volatile Thread iExecutorThread;
 
         private List<RecordData> RecordQueue
         {
@@ -234,7 +234,7 @@ namespace PCBConnection
 
         private void ExecutorRun()
         {
-            while (this.iOpened)
+            while (this.iOpened && this.iExecutorThread == Thread.CurrentThread)
             {
                 // Timing has 100 ms resolution: a 250 ms delay fires on the third tick, at about
                 // 300 ms, and a zero delay fires on the first tick.
@@ -242,6 +242,8 @@ namespace PCBConnection
 
                 lock (this.iSyncRoot)
                 {
+                    if (this.iExecutorThread != Thread.CurrentThread)
+                        break;
                     List<int> toRemoveLst = new List<int>();
 
                     for (int x = 0; x < ExecutorQueue.Count; x++)
