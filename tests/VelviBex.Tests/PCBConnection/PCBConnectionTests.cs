@@ -56,6 +56,13 @@ namespace VelviBex.Tests.PCBConnection
         });
 
         [Fact]
+        public void XPortSearchWithItsPortTakenReportsTheSocketError()
+        {
+            using var taken = new UdpClient(43282);
+            Assert.Throws<SocketException>(() => XPortUtils.AutoLocateXPortDevices());
+        }
+
+        [Fact]
         public void EmulatorAnswersTheRecordedCommandOnly()
         {
             var (f, got) = Open(Emulator());
