@@ -114,7 +114,7 @@ namespace VelviBex.AddModule.Model
                         ProtocolData settingData = DeserializeProtocolDataFromString(settingsData[i]);
                         // Entries are matched by name only, so a known name with a new id keeps
                         // the stored id.
-                        if (settingData.name == data.name)
+                        if (settingData != null && settingData.name == data.name)
                         {
                             isNew = false;
                             break;
