@@ -598,6 +598,7 @@ namespace VelviBex.AddModule.ViewModel
             if (selectedDevice is ZwirModule)
             {
                 addModuleView.tab.SelectedIndex = (int)AddDevicePage.updateModuleMulticast;
+                addModuleView.ZwirModulePasswordGrid.Visibility = Visibility.Visible;
             }
             else if (selectedDevice is ZwirGateway)
             {
