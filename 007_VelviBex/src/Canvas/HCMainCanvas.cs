@@ -724,6 +724,7 @@ namespace VelviBex.Canvas
                     iXSnapGuideline.Guideline.Properties.EndPoint = new Point(e.X.Value, ActualHeight);
                     iXSnapGuideline.Guideline.Properties.Freeze();
                     iXSnapGuideline.Guideline.RefreshDrawing(false);
+                    iXSnapGuideline.Coord = e.X.Value;
                 }
             }
 
@@ -744,6 +745,7 @@ namespace VelviBex.Canvas
                     iYSnapGuideline.Guideline.Properties.EndPoint = new Point(ActualWidth, e.Y.Value);
                     iYSnapGuideline.Guideline.Properties.Freeze();
                     iYSnapGuideline.Guideline.RefreshDrawing(false);
+                    iYSnapGuideline.Coord = e.Y.Value;
                 }
             }
 
@@ -1019,8 +1021,9 @@ namespace VelviBex.Canvas
             }
             else
             {
-                // Cancel always leaves the room without a name.
-                e.Room.Name = null;
+                // Cancel leaves an unnamed room without a name and keeps an existing name.
+                if (!oldNameValid)
+                    e.Room.Name = null;
             }
         }
 
