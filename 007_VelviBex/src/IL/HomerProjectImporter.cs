@@ -356,7 +356,7 @@ namespace VelviBex.IL
             RemovedVectorElements = new List<RemovedVectorElements>();
             foreach (var theElement in projectDTO.RomElementDTOs.Values)
             {
-                // Elements of class 837 are counted toward the non-VE ID maximum and are never
+                // Elements of class 837 are counted toward the VE ID maximum and are never
                 // checked for removal.
                 if (theElement is HomerVectorElementDTO && theElement.StandardRomObjectPropertiesDTO.Class != 837)
                 {
@@ -399,7 +399,12 @@ namespace VelviBex.IL
                 }
                 else
                 {
-                    if (lastNoVEId < theElement.StandardRomObjectPropertiesDTO.ObjectId)
+                    if (theElement is HomerVectorElementDTO)
+                    {
+                        if (lastVEId < theElement.StandardRomObjectPropertiesDTO.ObjectId)
+                            lastVEId = theElement.StandardRomObjectPropertiesDTO.ObjectId;
+                    }
+                    else if (lastNoVEId < theElement.StandardRomObjectPropertiesDTO.ObjectId)
                         lastNoVEId = theElement.StandardRomObjectPropertiesDTO.ObjectId;
                 }
             }
@@ -440,6 +445,11 @@ namespace VelviBex.IL
                             HomerVectorElementDTO targetElement = (HomerVectorElementDTO)projectDTO.RomElementDTOs[element.Connections[i].TargetObjectId];
                             if (IsElementInListToBeRemoved(theElement))
                             {
+                                if (IsElementInListToBeRemoved(targetElement))
+                                {
+                                    element.Connections.RemoveAt(i);
+                                    continue;
+                                }
                                 ConnectionDTO connection = element.Connections[i];
                                 //create an input NOP
                                 lastVEId++;
