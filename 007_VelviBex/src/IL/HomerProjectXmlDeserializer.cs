@@ -19,12 +19,12 @@ namespace VelviBex.IL {
 
 		#region Public Methods
 		public HomerProjectDTO DeserializeHomerProject(XDocument xDoc) {
-            // The cache key is the root's Value, which is the concatenated text of every
-            // descendant. It ignores element names and attributes, so two documents whose text
-            // runs match return the same cached DTO instance. The DTO is shared rather than
+            // The cache key is the document's full markup, so element names, attributes and
+            // letter case all take part in the match. The DTO is shared rather than
             // copied, so a caller that edits it changes what later calls get.
-            if (memCache.ContainsKey(xDoc.Root.Value.ToLower()))
-                return memCache[xDoc.Root.Value.ToLower()];
+            string cacheKey = xDoc.ToString();
+            if (memCache.ContainsKey(cacheKey))
+                return memCache[cacheKey];
 
 			HomerProjectDTO projectDTO = new HomerProjectDTO();
 
@@ -53,7 +53,7 @@ namespace VelviBex.IL {
 
             // Stores the result only after a full pass. If any parse fails partway through,
             // nothing is cached and the next call reads the document again.
-            memCache[xDoc.Root.Value.ToLower()] = projectDTO;
+            memCache[cacheKey] = projectDTO;
 			return projectDTO;
 		}
 

@@ -112,6 +112,14 @@ namespace VelviBex.Tests.VelviBex
 
             UserSettingDTO setting = Assert.Single(read.UserSettingsDto.UserSettings);
             Assert.Equal((300, "Lamp", "40"), (setting.ObjectId, setting.VectorElementName, setting.Settings[0].CellValue));
+
+            // Another project whose text joins to the same characters is read as itself.
+            lamp = (HomerVectorElementDTO)saved.RomElementDTOs[300];
+            lamp.StandardRomObjectPropertiesDTO.PosY = 12;
+            new HomerProjectXmlDeserializer().DeserializeHomerProject(new HomerProjectXmlSerializer().SerializeHomerProject(saved));
+            (lamp.StandardRomObjectPropertiesDTO.PosX, lamp.StandardRomObjectPropertiesDTO.PosY) = (-401, 2);
+            read = new HomerProjectXmlDeserializer().DeserializeHomerProject(new HomerProjectXmlSerializer().SerializeHomerProject(saved));
+            Assert.Equal((short)-401, read.RomElementDTOs[300].StandardRomObjectPropertiesDTO.PosX);
         }
 
         [Fact]
