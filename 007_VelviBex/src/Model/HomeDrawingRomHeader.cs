@@ -802,6 +802,7 @@ namespace VelviBex.Model
             { "Street", new KeyValuePair<int, int>(2, 20)},
             { "PostCode", new KeyValuePair<int, int>(0, 8)},
             { "City", new KeyValuePair<int, int>(2, 20)},
+            { "Country", new KeyValuePair<int, int>(0, 0)},
             { "Longitude", new KeyValuePair<int, int>(2, 0)},
             { "Latitude", new KeyValuePair<int, int>(2, 0)},
             { "DayEndTime", new KeyValuePair<int, int>(2, 0)},
