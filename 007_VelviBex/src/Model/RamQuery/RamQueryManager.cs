@@ -210,12 +210,13 @@ namespace VelviBex.Model.RamQuery
                 RamQueryExecutor = quick;
                 RamQueryExecutor.RamReceived += RamQueryExecutor_RamReceived;
                 RamQueryExecutor.Start();
-                // Turned back on because StopRamQuerying cleared both flags; progress is set even
-                // if suspended, then the suspension is applied again.
+                // Turned back on because StopRamQuerying cleared both flags; progress is set only
+                // if not suspended, otherwise the suspension is applied again.
                 RamQueryingEnabled = true;
-                RamQueryingInProgress = true;
                 if (suspended)
                     RamQueryExecutor.Suspend();
+                else
+                    RamQueryingInProgress = true;
             } 
         }
     }
