@@ -373,11 +373,15 @@ namespace VelviBex.ProjectManagement.Model
         }
 
         /// <summary>
-        /// The project number is taken from the file name the same way as the friendly name.
+        /// The project number is taken from the file name like the friendly name, without the
+        /// project file extension.
         /// </summary>
         public static string GetProjectNo(string filePath)
         {
-            return GetFriendlyName(filePath);
+            string no = GetFriendlyName(filePath);
+            if (no.EndsWith(ProjectFileExtension))
+                no = no.Substring(0, no.Length - ProjectFileExtension.Length);
+            return no;
         }
 
         public static string GetFriendlyName(string filePath)
