@@ -134,9 +134,9 @@ namespace VelviBex.ProjectManagement.View
                     indexOfDot = tb.Text.IndexOf(".");
                     if (indexOfDot > 0) tb.Text = tb.Text.Remove(indexOfDot);
 
-                    // The address is written back only when all four octets are non-zero, so a
+                    // The address is written back only when all four octets are filled in, so a
                     // partly filled address never replaces the stored one.
-                    if (viewModel.IP_A != 0 & viewModel.IP_B != 0 & viewModel.IP_C != 0 & viewModel.IP_D != 0)
+                    if (textBoxIPA.Text.Length > 0 & textBoxIPB.Text.Length > 0 & textBoxIPC.Text.Length > 0 & textBoxIPD.Text.Length > 0)
                     {
                         projectModel.PcbModel.ConnectionData.IP = viewModel.IP;
                     }
