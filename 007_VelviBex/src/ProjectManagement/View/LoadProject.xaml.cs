@@ -181,6 +181,7 @@ namespace VelviBex.ProjectManagement.View
 
         void LoadProject_Loaded(object sender, RoutedEventArgs e)
         {
+            shutdownApp = ProjectLoader.Instance.ProjectLoaded != true;
             lastProject.Visibility = Visibility.Collapsed;
             lastCheckbox.Visibility = Visibility.Collapsed;
             lastLabel.Visibility = Visibility.Collapsed;
@@ -448,8 +449,8 @@ namespace VelviBex.ProjectManagement.View
             }
             catch (NotImplementedException) { }
 
-            // shutdownApp defaults to true, so closing the window directly ends the application.
-            // Only CloseOnly keeps the application running.
+            // shutdownApp is true when no project was loaded as the window opened, so closing the
+            // window directly then ends the application. CloseOnly keeps the application running.
             if (shutdownApp)
             {
                 try
@@ -457,8 +458,6 @@ namespace VelviBex.ProjectManagement.View
                     VelviBex.ProjectManagement.ViewModel.ProjectLoader.Instance.StopUPnPSearch();
                 }
                 catch (NotImplementedException){}
-                // This is reached even when the window closes through the X button after a project
-                // was already loaded, because that path never clears shutdownApp.
                 Application.Current.Shutdown();
             }
         }
@@ -537,6 +536,7 @@ namespace VelviBex.ProjectManagement.View
                 case ProjectModel.EStatus.loadFromPath:
                     SwitchView(LoadProject.DialogMode.loadingDisc);
                     StartLoading();
+                    loadingFrom = LoadingFrom.manage;
                     HandleLoad();
                     break;
                 case ProjectModel.EStatus.save:
@@ -1180,12 +1180,11 @@ namespace VelviBex.ProjectManagement.View
                         if (status.Success == true)
                         {
                             VelviBex.ProjectManagement.ViewModel.ProjectLoader.Instance.LoadProject(pcbProjectModel);
-                            // This case loads pcbProjectModel but checks projectModel for an
-                            // error.
-                            if (projectModel.Status == ProjectModel.EStatus.error)
+                            // This case loads pcbProjectModel and checks it for an error.
+                            if (pcbProjectModel.Status == ProjectModel.EStatus.error)
                             {
                                 status.Success = false;
-                                status.Message = projectModel.ErrorMessage;
+                                status.Message = pcbProjectModel.ErrorMessage;
                             }
                             else
                             {
