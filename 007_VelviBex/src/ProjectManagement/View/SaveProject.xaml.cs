@@ -38,10 +38,18 @@ namespace VelviBex.ProjectManagement.View
 
 
         private ProjectModel projectModel;
+        private System.Action restoreModel;
 
         public SaveProject(DialogMode m, ProjectModel pm)
         {
             projectModel = pm;
+            var originalName = pm.Name;
+            var originalRestoreTemp = pm.RestoreTemp;
+            restoreModel = () =>
+            {
+                projectModel.Name = originalName;
+                projectModel.RestoreTemp = originalRestoreTemp;
+            };
             InitializeComponent();
             Ribbon.SetColorScheme(this, RibbonColorScheme.Office2007Silver);
             // Runs before Loaded, so the button visibility is set before the window is first
@@ -95,6 +103,7 @@ namespace VelviBex.ProjectManagement.View
 
         private void cancel_Click(object sender, RoutedEventArgs e)
         {
+            restoreModel();
             DialogResult = false;
             this.Close();
         }
