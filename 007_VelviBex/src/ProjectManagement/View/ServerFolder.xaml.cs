@@ -60,6 +60,7 @@ namespace VelviBex.ProjectManagement.View
             doNotSave.Foreground = System.Windows.Media.Brushes.White;
             warningText.Foreground = System.Windows.Media.Brushes.White;
             okButton.Content = ServerFolder_Res.notOkButton;
+            okButton.IsEnabled = true;
         }
 
         private void create_Checked(object sender, RoutedEventArgs e)
@@ -69,6 +70,7 @@ namespace VelviBex.ProjectManagement.View
             doNotSave.Foreground = System.Windows.Media.Brushes.Gray;
             warningText.Foreground = System.Windows.Media.Brushes.Gray;
             okButton.Content = ServerFolder_Res.okButton;
+            folderName_TextChanged(folderName, null);
         }
 
         private void cancelButton_Click(object sender, RoutedEventArgs e)
