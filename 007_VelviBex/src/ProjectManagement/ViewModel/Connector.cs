@@ -144,6 +144,11 @@ namespace VelviBex.ProjectManagement.ViewModel
             System.Threading.Thread.Sleep(100);
             byte[] infoBytes;
             bool ret = conPcbIns.WaitForEvent(RecCommandsEvents.MainInfo, TimeSpan.FromSeconds(10), out infoBytes);
+            if (!ret)
+            {
+                conPcbIns.Close();
+                throw new TimeoutException(ProjectManagement_Res.OpeningConnectionSuccededButPCBIsNotResponding);
+            }
 
             byte[] bytes = new byte[infoBytes[0]];
             Array.Copy(infoBytes, 1, bytes, 0, infoBytes[0]);
