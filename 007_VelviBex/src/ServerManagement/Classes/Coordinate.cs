@@ -51,8 +51,8 @@ namespace VelviBex.ServerManagement.Classes
         /// <param name="seconds">segundo da coordenada</param>
         public Coordinate(Int32 degrees, Int32 minutes, Int32 seconds)
         {
-            // The Degree setter sets the sign back to positive, and Minute may call it again on
-            // overflow, so Multiplier must be assigned after both.
+            // The Degree setter keeps the sign unless given a negative value, and Minute may call it
+            // again on overflow, so Multiplier must be assigned after both.
             Degree = Math.Abs(degrees);
             Minute = Math.Abs(minutes);
             Second = Math.Abs(seconds);
@@ -76,7 +76,7 @@ namespace VelviBex.ServerManagement.Classes
             {
                 // Example: -200 is stored as 180. The stored degree is never negative.
                 degree = Math.Abs(value) > 180 ? 180 : Math.Abs(value);
-                multiplier = (degree < 0) ? -1 : 1;
+                multiplier = (value < 0) ? -1 : multiplier;
             }
         }
 
