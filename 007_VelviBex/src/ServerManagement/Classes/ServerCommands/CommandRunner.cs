@@ -150,9 +150,8 @@ namespace VelviBex.ServerManagement.Classes.ServerCommands
       try
       {
         command.Run();            // RUN THE COMMAND
-        // Success starts false and is only ever set to false, so it stays false even after every
-        // step succeeds.
-        Success = Success;
+        // Each completed step marks the run successful; a later failure sets it back to false.
+        Success = true;
         // Raising the next step's priority here only schedules it; it cannot run before this step
         // returns, so the finished event below fires first.
         ScheduleNextOperation();
