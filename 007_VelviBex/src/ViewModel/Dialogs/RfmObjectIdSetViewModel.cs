@@ -140,8 +140,10 @@ namespace VelviBex.ViewModel.Dialogs
 
         void SetIdCommand_Executed()
         {
-            this.IDGenerator.RequestReservationForId(this.SelectedIdToSet);
             int oldId = this.VE.StandardROMObjectProperties.ObjectId;
+            if (oldId == this.SelectedIdToSet)
+                return;
+            this.IDGenerator.RequestReservationForId(this.SelectedIdToSet);
             this.VE.StandardROMObjectProperties.ObjectId = this.SelectedIdToSet;
             if (RomHelper.VEIsRFM(this.VE))
             {
