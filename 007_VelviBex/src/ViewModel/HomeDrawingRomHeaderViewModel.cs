@@ -458,6 +458,14 @@ namespace VelviBex.ViewModel
 		}
 
 		/// <summary>
+		/// Keeps a negative sign of the current value when degrees alone cannot carry it.
+		/// </summary>
+		private static float WithSignOf(float current, float result)
+		{
+			return current < 0 ? -Math.Abs(result) : result;
+		}
+
+		/// <summary>
 		/// The whole-degree part, truncated toward zero. Each setter rebuilds the full value from
 		/// the new part and the current getters of the other two parts.
 		/// </summary>
@@ -484,16 +492,16 @@ namespace VelviBex.ViewModel
 			{
 				var longitude = Math.Abs(HomeDrawingRomHeaderClone.Longitude - (int)HomeDrawingRomHeaderClone.Longitude);
 				longitude *= 60;
-				return (int)longitude;
+				return (int)Math.Round(longitude * 60) / 60;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Longitude = FormLongitudeOrLatitude(LongitudeDegrees, value, LongitudeSeconds);
+				HomeDrawingRomHeaderClone.Longitude = WithSignOf(HomeDrawingRomHeaderClone.Longitude, FormLongitudeOrLatitude(LongitudeDegrees, value, LongitudeSeconds));
 			}
 		}
 		/// <summary>
 		/// Seconds are what is left after whole minutes. Example: 30.75 minutes leaves 0.75, and
-		/// 0.75 * 60 = 45. Truncation means fractions of a second are dropped.
+		/// 0.75 * 60 = 45. Fractions of a second are rounded to the nearest second.
 		/// </summary>
 		public decimal LongitudeSeconds
 		{
@@ -501,13 +509,13 @@ namespace VelviBex.ViewModel
 			{
 				var longitude = Math.Abs(HomeDrawingRomHeaderClone.Longitude - (int)HomeDrawingRomHeaderClone.Longitude);
 				longitude *= 60;
-				var remainingSeconds = (longitude - (int)longitude) * 60;
+				var remainingSeconds = (int)Math.Round(longitude * 60) % 60;
 
 				return (int)remainingSeconds;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Longitude = FormLongitudeOrLatitude(LongitudeDegrees, LongitudeMinutes, value);
+				HomeDrawingRomHeaderClone.Longitude = WithSignOf(HomeDrawingRomHeaderClone.Longitude, FormLongitudeOrLatitude(LongitudeDegrees, LongitudeMinutes, value));
 			}
 		}
 
@@ -536,11 +544,11 @@ namespace VelviBex.ViewModel
 			{
 				var latitude = Math.Abs(HomeDrawingRomHeaderClone.Latitude - (int)HomeDrawingRomHeaderClone.Latitude);
 				latitude *= 60;
-				return (int)latitude;
+				return (int)Math.Round(latitude * 60) / 60;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Latitude = FormLongitudeOrLatitude(LatitudeDegrees, value, LatitudeSeconds);
+				HomeDrawingRomHeaderClone.Latitude = WithSignOf(HomeDrawingRomHeaderClone.Latitude, FormLongitudeOrLatitude(LatitudeDegrees, value, LatitudeSeconds));
 			}
 		}
 		/// <summary>
@@ -552,13 +560,13 @@ namespace VelviBex.ViewModel
 			{
 				var latitude = Math.Abs(HomeDrawingRomHeaderClone.Latitude - (int)HomeDrawingRomHeaderClone.Latitude);
 				latitude *= 60;
-				var remainingSeconds = (latitude - (int)latitude) * 60;
+				var remainingSeconds = (int)Math.Round(latitude * 60) % 60;
 
 				return (int)remainingSeconds;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Latitude = FormLongitudeOrLatitude(LatitudeDegrees, LatitudeMinutes, value);
+				HomeDrawingRomHeaderClone.Latitude = WithSignOf(HomeDrawingRomHeaderClone.Latitude, FormLongitudeOrLatitude(LatitudeDegrees, LatitudeMinutes, value));
 			}
 		}
 		/// <summary>
