@@ -516,7 +516,7 @@ namespace VelviBex.ViewModel
                             return true;
                         break;
                     case ZwirType.Muticast:
-                        if (!string.IsNullOrWhiteSpace(ip6Address))
+                        if (GatewayData != null && !string.IsNullOrWhiteSpace(ip6Address))
                             return true;
                         break;
                 }
