@@ -146,6 +146,9 @@ namespace VelviBex.ViewModel.Tools
 		/// </summary>
 		private void ProcessDelete(HomeDrawingViewModel vm, System.Windows.Point mousePos)
 		{
+			 if (vm.SelectedFloorViewModel == null)
+				 return;
+
 			 VDProperties.SelectorHelper helper = vm.SelectedFloorViewModel.FloorModel.VectorDrawing.SelectVisualUnderPoint(mousePos);
 			 if (helper != null)
 			 {
