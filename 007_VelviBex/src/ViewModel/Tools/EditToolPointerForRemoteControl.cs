@@ -164,7 +164,7 @@ namespace VelviBex.ViewModel.Tools
 				if (iClickableClickedOnce == false)
 				{
 					iClickableClickedOnce = true;
-					ThreadPool.QueueUserWorkItem(ClickableWaitForSecondClick);
+					ThreadPool.QueueUserWorkItem(ClickableWaitForSecondClick, iFirstClickTime);
 				}
 				else
 				{
@@ -184,9 +184,10 @@ namespace VelviBex.ViewModel.Tools
 			Thread.Sleep(DoubleClickDelay);
 			lock (iSyncLock)
 			{
-				// Clears the pending press so a later release without a new press is not treated
-				// as a click.
-				iFirstClickTime = 0;
+				// Clears the press that started this wait, unless a new press has begun, so a later
+				// release without a new press is not treated as a click.
+				if (iFirstClickTime == (int)data)
+					iFirstClickTime = 0;
 				if (iClickableClickedOnce == false)
 				{
 					// the second click has arrived and already handled the event -> consume this call
