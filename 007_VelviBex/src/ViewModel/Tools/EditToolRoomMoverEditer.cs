@@ -75,9 +75,9 @@ namespace VelviBex.ViewModel.Tools
                     IsInUse = true;
                     iNameTranslationX = 0.0;
                     iNameTranslationY = 0.0;
-                    // checked makes the subtraction throw if the tick counter's difference
-                    // overflows int. A second press within 250 ms switches to rename mode.
-                    if (checked(Environment.TickCount - iLastClickMS) < NameDoubleClickDelay)
+                    // The tick difference wraps with the counter, and a negative difference counts
+                    // as too long. A second press within 250 ms switches to rename mode.
+                    if (unchecked((uint)(Environment.TickCount - iLastClickMS)) < NameDoubleClickDelay)
                     {
                         iSelectMode = SelectionMode.NameEdit;
                         iRoomModified = true;
