@@ -61,8 +61,11 @@ namespace WiHomeViewer {
 
         private bool IsUrlOfKnownPanel(string url) {
             foreach (string kp in knownPanels) {
-                if (url.StartsWith("http://" + kp))
-                    return true;
+                if (url.StartsWith("http://" + kp)) {
+                    string rest = url.Substring(("http://" + kp).Length);
+                    if (rest.Length == 0 || "/?#:".IndexOf(rest[0]) != -1)
+                        return true;
+                }
             }
 
             return false;
