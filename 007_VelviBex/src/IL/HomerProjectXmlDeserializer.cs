@@ -43,7 +43,7 @@ namespace VelviBex.IL {
 				DeserializeElement(el, projectDTO);
 			}
 
-            // Runs only after the element loop on line 34, so the RomElementDTOs filter in
+            // Runs only after the element loop above, so the RomElementDTOs filter in
             // DeserializeMobileDisplayProperties can see every other project element. These nodes
             // are also children of ProjectElements, and DeserializeElement has no branch for them,
             // so the first pass skips them.
@@ -263,7 +263,7 @@ namespace VelviBex.IL {
                 string userPhoneNumber = numberEl.Value;
                 if (userPhoneNumber != null) {
                     // Normalizes before checking length. For example, "+49 (30) 1234" becomes
-                    // "0049(30)1234", which fails the digit-only test on line 234 and is stored as
+                    // "0049(30)1234", which fails the digit-only test below and is stored as
                     // "". Only a leading plus sign is meaningful, but every "+" becomes "00".
                     userPhoneNumber = userPhoneNumber.Replace("+", "00").Replace(" ", "").Replace("-", "").Replace(".", "");
                     // Truncation runs before the digit check, so the check applies to the first 19
@@ -280,7 +280,7 @@ namespace VelviBex.IL {
         private void DeserializeNotes(XDocument xDoc, HomerRomHeaderDTO headerDTO) {
             var notesEl = xDoc.Root.XPathSelectElements("./Header/Notes/Note");
             // XPathSelectElements never returns null, so this check always passes. A Note without
-            // Date or Text throws a NullReferenceException on .Value before line 248 is reached.
+            // Date or Text throws a NullReferenceException on .Value before the null check is reached.
             if (notesEl != null) {
                 foreach (XElement noteEl in notesEl) {
                     string date = noteEl.XPathSelectElement("./Date").Value;
@@ -404,7 +404,7 @@ namespace VelviBex.IL {
             standardRomHeader.Preset = byte.Parse(el.XPathSelectElement("./StandardRomObjectProperties/Preset").Value);
             standardRomHeader.Tag = byte.Parse(el.XPathSelectElement("./StandardRomObjectProperties/Tag").Value);
 		    // For these classes the ParentObjectId element overrides the ParentId read just above.
-		    // In this layout the element is required; line 385 handles the newer layout where it
+		    // In this layout the element is required; DeserializeStandardRomHeader handles the newer layout where it
 		    // may be missing.
 		    if (standardRomHeader.Class == 259 || standardRomHeader.Class == 260 || standardRomHeader.Class == 258)
                 standardRomHeader.ParentId = int.Parse(el.XPathSelectElement("./ParentObjectId").Value);
