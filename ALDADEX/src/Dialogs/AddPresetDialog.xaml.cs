@@ -17,7 +17,7 @@ namespace ALDADEX.Dialogs
 			this.InitializeComponent();
             // The new preset takes the enum name of the first null slot among 48. If all are
             // filled, the name stays empty.
-            for (int i = 0; i < 48; i++)
+            for (int i = 0; i < VEProperties.PresetCount; i++)
             {
                 if (iHedXML.Presets[i] == null)
                 {

@@ -94,7 +94,7 @@ namespace ALDADEX.HED
             fRAMCells = new ObservableCollection<MEMCellData>();
             fRAMCells.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(fRAMCells_CollectionChanged);
             fBindings = new ObservableCollection<Setter>();
-            Presets = new Preset[48];
+            Presets = new Preset[VEProperties.PresetCount];
         }
 
         public HEDComposeSerializationHelper(MultiVectorSubElementCanvas mvseCanvas)
@@ -118,7 +118,7 @@ namespace ALDADEX.HED
             Class = 0;
 
             // A fresh table with all 48 slots empty.
-            Presets = new Preset[48];
+            Presets = new Preset[VEProperties.PresetCount];
         }
 
         #endregion
@@ -447,8 +447,8 @@ namespace ALDADEX.HED
         /// </summary>
         public IEnumerable<Preset> ActivePresets {
             get {
-                List<Preset> activePresets = new List<Preset>(48);
-                for (int presetIndex = 0; presetIndex < 48; presetIndex++) {
+                List<Preset> activePresets = new List<Preset>(VEProperties.PresetCount);
+                for (int presetIndex = 0; presetIndex < VEProperties.PresetCount; presetIndex++) {
                     if (Presets[presetIndex] != null) activePresets.Add(Presets[presetIndex]);
                 }
 
@@ -517,7 +517,7 @@ namespace ALDADEX.HED
 
 	        // Null slots are copied as null, so the result has the same set of active presets as
 	        // tmp.
-	        for (int i = 0;i<48;i++) {
+	        for (int i = 0;i<VEProperties.PresetCount;i++) {
 		        if (tmp.Presets[i] == null) Presets[i] = null;
 		        else Presets[i] = (Preset)tmp.Presets[i].Clone();
 	        }
