@@ -511,7 +511,7 @@ namespace VelviBex.ViewModel
 				longitude *= 60;
 				var remainingSeconds = (int)Math.Round(longitude * 60) % 60;
 
-				return (int)remainingSeconds;
+				return remainingSeconds;
 			}
 			set
 			{
@@ -562,7 +562,7 @@ namespace VelviBex.ViewModel
 				latitude *= 60;
 				var remainingSeconds = (int)Math.Round(latitude * 60) % 60;
 
-				return (int)remainingSeconds;
+				return remainingSeconds;
 			}
 			set
 			{
