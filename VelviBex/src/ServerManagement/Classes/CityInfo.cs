@@ -128,23 +128,32 @@ namespace VelviBex.ServerManagement.Classes
         /// </summary>
         public static CityCollection LoadFromXml()
         {
+            return LoadFromXmlBesideProgram("cities.xml", SingleCityCollection);
+        }
+
+        /// <summary>
+        /// Deserializes fileName beside the program; with no file, or a file that cannot be read,
+        /// the fallback's list is returned. The time zones are read the same way.
+        /// </summary>
+        internal static T LoadFromXmlBesideProgram<T>(string fileName, Func<T> fallback)
+        {
             try
             {
                 // The file is looked up beside the executing assembly, not in the working
                 // directory.
                 string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar +
-                                            "cities.xml";
+                                            fileName;
                 // With no file, or with any failure while reading or deserializing, control falls
                 // through to the one-city default, so callers always get a collection.
                 if (File.Exists(filePath))
                 {
                     using (TextReader reader = new StreamReader(filePath))
                     {
-                        XmlSerializer serializer = new XmlSerializer(typeof(CityCollection));
+                        XmlSerializer serializer = new XmlSerializer(typeof(T));
 
                         // Returned as deserialized; an empty or missing City array in the file is
                         // passed on unchanged.
-                        return (CityCollection)serializer.Deserialize(reader);
+                        return (T)serializer.Deserialize(reader);
                     }
                 }
             }
@@ -154,7 +163,7 @@ namespace VelviBex.ServerManagement.Classes
             }
 
             // Reached both when the file is absent and when loading threw.
-            return SingleCityCollection();
+            return fallback();
         }
 
         /// <summary>

@@ -1,9 +1,7 @@
 namespace VelviBex.ServerManagement.Classes
 {
     using System;
-    using System.IO;
     using System.Linq;
-    using System.Reflection;
     using System.Xml.Serialization;
 
     /// <summary>
@@ -57,30 +55,13 @@ namespace VelviBex.ServerManagement.Classes
         /// </summary>
         public static TimeZonesCollection LoadFromXml()
         {
-            try
-            {
-                string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar +
-                                            "timezones.xml";
-                if (File.Exists(filePath))
+            return CityInfo.LoadFromXmlBesideProgram("timezones.xml", () => new TimeZonesCollection
                 {
-                    using (TextReader reader = new StreamReader(filePath))
+                    TimeZone = new HCTimeZone[]
                     {
-                        XmlSerializer serializer = new XmlSerializer(typeof(TimeZonesCollection));
-                        return (TimeZonesCollection)serializer.Deserialize(reader);
+                        new HCTimeZone() { Name = "(UTC+01:00) Warszawa", TZ = "Europe/Warsaw", Default = true }
                     }
-                }
-            }
-            catch (Exception)
-            {
-
-            }
-
-            TimeZonesCollection collection = new TimeZonesCollection();
-            collection.TimeZone = new HCTimeZone[]
-                {
-                    new HCTimeZone() { Name = "(UTC+01:00) Warszawa", TZ = "Europe/Warsaw", Default = true }
-                };
-            return collection;
+                });
         }
 
         /// <summary>
