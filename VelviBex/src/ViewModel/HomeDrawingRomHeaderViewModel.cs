@@ -444,25 +444,27 @@ namespace VelviBex.ViewModel
 		}
 
 		/// <summary>
-		/// Joins degrees, minutes and seconds into decimal degrees, with the sign taken from the
-		/// degrees only. Example: -12, 30, 45 gives 12 + (30 + 45/60)/60 = 12.5125, returned as
-		/// -12.5125. Minutes and seconds are used as magnitudes.
+		/// Joins degrees, minutes and seconds into decimal degrees, with the sign given apart, since
+		/// degrees between -1 and 0 truncate to 0 and cannot carry it. Example: true, 12, 30, 45
+		/// gives 12 + (30 + 45/60)/60 = 12.5125, returned as -12.5125. Degrees, minutes and seconds
+		/// are used as magnitudes.
 		/// </summary>
-		private float FormLongitudeOrLatitude(decimal deg, decimal min, decimal sec)
+		private float FormLongitudeOrLatitude(bool isNegative, decimal deg, decimal min, decimal sec)
 		{
-			bool isNegative = deg < 0;
-
 			var result = (float)(Math.Abs(deg) + (min + sec / 60) / 60);
 
 			return isNegative ? -result : result;
 		}
 
 		/// <summary>
-		/// Keeps a negative sign of the current value when degrees alone cannot carry it.
+		/// The fraction of a degree in whole seconds, rounded and without sign: 12.5125 gives 1845,
+		/// that is 30 minutes and 45 seconds.
 		/// </summary>
-		private static float WithSignOf(float current, float result)
+		private static int RoundedFractionSeconds(float value)
 		{
-			return current < 0 ? -Math.Abs(result) : result;
+			var fraction = Math.Abs(value - (int)value);
+			fraction *= 60;
+			return (int)Math.Round(fraction * 60);
 		}
 
 		/// <summary>
@@ -479,7 +481,7 @@ namespace VelviBex.ViewModel
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Longitude = FormLongitudeOrLatitude(value, LongitudeMinutes, LongitudeSeconds);
+				HomeDrawingRomHeaderClone.Longitude = FormLongitudeOrLatitude(value < 0, value, LongitudeMinutes, LongitudeSeconds);
 			}
 		}
 		/// <summary>
@@ -490,13 +492,11 @@ namespace VelviBex.ViewModel
 		{
 			get
 			{
-				var longitude = Math.Abs(HomeDrawingRomHeaderClone.Longitude - (int)HomeDrawingRomHeaderClone.Longitude);
-				longitude *= 60;
-				return (int)Math.Round(longitude * 60) / 60;
+				return RoundedFractionSeconds(HomeDrawingRomHeaderClone.Longitude) / 60;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Longitude = WithSignOf(HomeDrawingRomHeaderClone.Longitude, FormLongitudeOrLatitude(LongitudeDegrees, value, LongitudeSeconds));
+				HomeDrawingRomHeaderClone.Longitude = FormLongitudeOrLatitude(HomeDrawingRomHeaderClone.Longitude < 0, LongitudeDegrees, value, LongitudeSeconds);
 			}
 		}
 		/// <summary>
@@ -507,15 +507,11 @@ namespace VelviBex.ViewModel
 		{
 			get
 			{
-				var longitude = Math.Abs(HomeDrawingRomHeaderClone.Longitude - (int)HomeDrawingRomHeaderClone.Longitude);
-				longitude *= 60;
-				var remainingSeconds = (int)Math.Round(longitude * 60) % 60;
-
-				return remainingSeconds;
+				return RoundedFractionSeconds(HomeDrawingRomHeaderClone.Longitude) % 60;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Longitude = WithSignOf(HomeDrawingRomHeaderClone.Longitude, FormLongitudeOrLatitude(LongitudeDegrees, LongitudeMinutes, value));
+				HomeDrawingRomHeaderClone.Longitude = FormLongitudeOrLatitude(HomeDrawingRomHeaderClone.Longitude < 0, LongitudeDegrees, LongitudeMinutes, value);
 			}
 		}
 
@@ -532,7 +528,7 @@ namespace VelviBex.ViewModel
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Latitude = FormLongitudeOrLatitude(value, LatitudeMinutes, LatitudeSeconds);
+				HomeDrawingRomHeaderClone.Latitude = FormLongitudeOrLatitude(value < 0, value, LatitudeMinutes, LatitudeSeconds);
 			}
 		}
 		/// <summary>
@@ -542,13 +538,11 @@ namespace VelviBex.ViewModel
 		{
 			get
 			{
-				var latitude = Math.Abs(HomeDrawingRomHeaderClone.Latitude - (int)HomeDrawingRomHeaderClone.Latitude);
-				latitude *= 60;
-				return (int)Math.Round(latitude * 60) / 60;
+				return RoundedFractionSeconds(HomeDrawingRomHeaderClone.Latitude) / 60;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Latitude = WithSignOf(HomeDrawingRomHeaderClone.Latitude, FormLongitudeOrLatitude(LatitudeDegrees, value, LatitudeSeconds));
+				HomeDrawingRomHeaderClone.Latitude = FormLongitudeOrLatitude(HomeDrawingRomHeaderClone.Latitude < 0, LatitudeDegrees, value, LatitudeSeconds);
 			}
 		}
 		/// <summary>
@@ -558,15 +552,11 @@ namespace VelviBex.ViewModel
 		{
 			get
 			{
-				var latitude = Math.Abs(HomeDrawingRomHeaderClone.Latitude - (int)HomeDrawingRomHeaderClone.Latitude);
-				latitude *= 60;
-				var remainingSeconds = (int)Math.Round(latitude * 60) % 60;
-
-				return remainingSeconds;
+				return RoundedFractionSeconds(HomeDrawingRomHeaderClone.Latitude) % 60;
 			}
 			set
 			{
-				HomeDrawingRomHeaderClone.Latitude = WithSignOf(HomeDrawingRomHeaderClone.Latitude, FormLongitudeOrLatitude(LatitudeDegrees, LatitudeMinutes, value));
+				HomeDrawingRomHeaderClone.Latitude = FormLongitudeOrLatitude(HomeDrawingRomHeaderClone.Latitude < 0, LatitudeDegrees, LatitudeMinutes, value);
 			}
 		}
 		/// <summary>
