@@ -171,7 +171,7 @@ namespace VelviBex.ViewModel.Tools
 				 }
 			 }
 
-			 if (vm.SelectedFloorViewModel == null || vm.SelectedFloorViewModel.SelectedVE == null)
+			 if (vm.SelectedFloorViewModel.SelectedVE == null)
 				 return;
 
 			 // Currently only visual elements can be deleted
