@@ -51,21 +51,25 @@ namespace VelviBex.View.Dialogs
             ShowChoice();
         }
 
+        /// <summary>
+        /// Shows one of the wizard's pages and collapses the others.
+        /// </summary>
+        private void ShowOnly(UIElement page)
+        {
+            foreach (UIElement p in new UIElement[] { panelChoice, gridConnectByTCPIP, panelAutoLocateMain, gridConnectingStatus, panelConnectionOpeningFailed })
+                p.Visibility = p == page ? Visibility.Visible : Visibility.Collapsed;
+        }
+
         private void ShowChoice()
         {
-            panelChoice.Visibility = Visibility.Visible;
-            gridConnectByTCPIP.Visibility = Visibility.Collapsed;
-            panelAutoLocateMain.Visibility = Visibility.Collapsed;
-            gridConnectingStatus.Visibility = Visibility.Collapsed;
-            panelConnectionOpeningFailed.Visibility = Visibility.Collapsed;
+            ShowOnly(panelChoice);
             btnDisconnect.IsEnabled = ConToPcb.Singleton.IsOpened;
             btnExitBack.Content = ConnectionWizardDialog_Res.btnExitBack_Exit_Content;
         }
 
         private void ShowPanel(UIElement panel)
         {
-            panelChoice.Visibility = Visibility.Collapsed;
-            panel.Visibility = Visibility.Visible;
+            ShowOnly(panel);
             btnExitBack.Content = ConnectionWizardDialog_Res.Back;
         }
 
@@ -153,11 +157,7 @@ namespace VelviBex.View.Dialogs
         /// </summary>
         private void Connect(Action open, Action<ConnectionStatus> authenticate)
         {
-            panelChoice.Visibility = Visibility.Collapsed;
-            gridConnectByTCPIP.Visibility = Visibility.Collapsed;
-            panelAutoLocateMain.Visibility = Visibility.Collapsed;
-            panelConnectionOpeningFailed.Visibility = Visibility.Collapsed;
-            gridConnectingStatus.Visibility = Visibility.Visible;
+            ShowOnly(gridConnectingStatus);
             btnExitBack.IsEnabled = false;
             iWorking = true;
 
