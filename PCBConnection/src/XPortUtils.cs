@@ -79,26 +79,16 @@ namespace PCBConnection
 
 		private static void LocateThread()
 		{
-			// Both clients bind fixed local ports; a second concurrent run or another program on
-			// these ports makes the constructor throw, and that exception is passed to the main thread.
-			try
-			{
-				UdpSender43282 = new UdpClient(43282);
-				UdpSender28672 = new UdpClient(28672);
-			}
-			catch (SocketException se)
-			{
-				SocketExceptionThrownByAutoLocateThread = se;
-				CloseUdpSockets();
-
-				return;
-			}
-
 			// create a request data buffer with command=1 ; sequence number=0
 			byte[] request = { 1, 1, 0, 0, 0, 0xFF, 0, 0 };
 
 			try
 			{
+				// Both clients bind fixed local ports; a second concurrent run or another program on
+				// these ports makes the constructor throw, and that exception is passed to the main thread.
+				UdpSender43282 = new UdpClient(43282);
+				UdpSender28672 = new UdpClient(28672);
+
 				// send a request datagram
 				UdpSender43282.Send(request, request.Length, new IPEndPoint(IPAddress.Parse("255.255.255.255"), 43282));
 			}
