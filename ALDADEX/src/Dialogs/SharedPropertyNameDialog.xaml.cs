@@ -34,12 +34,20 @@ namespace ALDADEX.Dialogs
         }
 
         /// <summary>
+        /// Typing "Steel" checks for Steel.xml in iSaveDirPath.
+        /// </summary>
+        private bool NameAlreadyUsed
+        {
+            get { return File.Exists(Path.Combine(iSaveDirPath, SharedPropertyName + ".xml")); }
+        }
+
+        /// <summary>
         /// Closing is cancelled while the name is empty or already used. The title-bar close cannot dismiss the
         /// dialog without a name.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (SharedPropertyName.Length == 0 || File.Exists(Path.Combine(iSaveDirPath, SharedPropertyName + ".xml")))
+            if (SharedPropertyName.Length == 0 || NameAlreadyUsed)
             {
                 e.Cancel = true;
             }
@@ -47,11 +55,8 @@ namespace ALDADEX.Dialogs
 
         private void txtBoxSharedPropertyName_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            // Typing "Steel" checks for Steel.xml in iSaveDirPath. The check runs on every
-            // keystroke.
-            string filename = SharedPropertyName + ".xml";
-
-            if (File.Exists(Path.Combine(iSaveDirPath, filename)))
+            // The check runs on every keystroke.
+            if (NameAlreadyUsed)
             {
                 this.tbError.Visibility = System.Windows.Visibility.Visible;
                 this.btnOk.IsEnabled = false;
