@@ -102,7 +102,6 @@ namespace WELLERO.Model
         {
             base.Clear();
             MemCell = null;
-            Graphics = null;
         }
     }
 }

@@ -79,6 +79,7 @@ namespace WELLERO.Model
         public virtual void Clear()
         {
             StandardROMObjectProperties.Clear();
+            Graphics = null;
         }
         public abstract IRomObject FinishCreation(IRomObject parent);
         public abstract IList<DisplayOnlyVisual> CreateVisuals(double scale);

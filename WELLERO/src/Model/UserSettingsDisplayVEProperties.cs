@@ -41,11 +41,5 @@ namespace WELLERO.Model
         {
             get { return GraphicsRect; }
         }
-
-        public override void Clear()
-        {
-            base.Clear();
-            Graphics = null;
-        }
     }
 }

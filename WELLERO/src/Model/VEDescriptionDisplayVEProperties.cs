@@ -48,11 +48,5 @@ namespace WELLERO.Model
         {
             get { return GraphicsAndTextRect(DescriptionText ?? "", TextFontSize); }
         }
-
-        public override void Clear()
-        {
-            base.Clear();
-            Graphics = null;
-        }
     }
 }
