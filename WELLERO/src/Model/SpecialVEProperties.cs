@@ -152,12 +152,11 @@ namespace WELLERO.Model
         }
 
         /// <summary>
-        /// One text line of the given height, starting right of the picture; its width allows one
-        /// height per character.
+        /// One text line of the given height, starting right of the picture's rectangle; its width
+        /// allows one height per character.
         /// </summary>
-        protected Rect TextRect(string text, double height)
+        protected static Rect TextRect(Rect graphics, string text, double height)
         {
-            Rect graphics = GraphicsRect;
             return new Rect(graphics.Right + height / 2, graphics.Top, Math.Max(1, text.Length) * height, height);
         }
 
@@ -167,7 +166,7 @@ namespace WELLERO.Model
         protected Rect GraphicsAndTextRect(string text, double height)
         {
             Rect rect = GraphicsRect;
-            rect.Union(TextRect(text, height));
+            rect.Union(TextRect(rect, text, height));
             return rect;
         }
 
@@ -180,7 +179,7 @@ namespace WELLERO.Model
                 ? Graphics.CreateVisualsAt(scale, StandardROMObjectProperties.PosX, StandardROMObjectProperties.PosY, DisplayZOrderPriority)
                 : new List<DisplayOnlyVisual>();
 
-            Rect rect = TextRect(text, height);
+            Rect rect = TextRect(GraphicsRect, text, height);
             PropertiesOfText textProperties = new PropertiesOfText(new Pen(Brushes.Black, 5), rect.Left, rect.Top, rect.Right, rect.Bottom,
                 text, height, "Arial", FontStyles.Normal, FontWeights.Normal, FontStretches.Normal, 0) { Scale = scale };
             DisplayOnlyVisual visual = textProperties.CreateVisual<DisplayOnlyVisual>();
