@@ -29,19 +29,27 @@ namespace HEL
             get { return Path.Combine(LibraryRootDir, "Resources"); }
         }
 
+        /// <summary>
+        /// LibraryRootDir beside the program.
+        /// </summary>
+        private static string LibraryRootFullDir
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, LibraryRootDir); }
+        }
+
         private static string LibraryElementsDir
         {
-            get { return Path.Combine(AppContext.BaseDirectory, LibraryRootDir, "Elements"); }
+            get { return Path.Combine(LibraryRootFullDir, "Elements"); }
         }
 
         public static string LibrarySharedPropertiesBrushesDir
         {
-            get { return Path.Combine(AppContext.BaseDirectory, LibraryRootDir, "SharedProperties", "Brushes"); }
+            get { return Path.Combine(LibraryRootFullDir, "SharedProperties", "Brushes"); }
         }
 
         public static string LibrarySharedPropertiesPensDir
         {
-            get { return Path.Combine(AppContext.BaseDirectory, LibraryRootDir, "SharedProperties", "Pens"); }
+            get { return Path.Combine(LibraryRootFullDir, "SharedProperties", "Pens"); }
         }
 
         /// <summary>
@@ -58,10 +66,11 @@ namespace HEL
                 if (!Directory.Exists(LibraryElementsDir))
                     return list;
 
+                string root = LibraryRootFullDir;
                 List<string> files = XmlFilesProvider.GetXmlFiles(LibraryElementsDir);
                 foreach (string file in files)
                 {
-                    string relativePath = Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, LibraryRootDir), file);
+                    string relativePath = Path.GetRelativePath(root, file);
                     list.Add(new ResourceDescriptor(relativePath, ResourceLookupType.INSTALLATION_ROOT_REL, LibraryRootDir));
                 }
                 return list;
