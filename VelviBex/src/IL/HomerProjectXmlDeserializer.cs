@@ -103,7 +103,7 @@ namespace VelviBex.IL {
         }
 		#endregion
         #region DeserializeUserSettings
-        private void DeserializeUserSettings(XDocument xDoc, HomerProjectDTO projectDTO) {
+        internal void DeserializeUserSettings(XDocument xDoc, HomerProjectDTO projectDTO) {
             UserSettingsDTO userSettingsDTO = new UserSettingsDTO();
             // "//" searches the entire document, not only under Header, so UserSetting elements at
             // any depth are collected.

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using System.Xml.XPath;
 
 namespace VelviBex.IL
 {
@@ -39,24 +38,10 @@ namespace VelviBex.IL
     {
         public UserSettingsDTO DeserializeUserSettings(XDocument xDoc)
         {
-            UserSettingsDTO result = new UserSettingsDTO();
-            foreach (XElement settingEl in xDoc.Root.XPathSelectElements("//UserSetting"))
-            {
-                UserSettingDTO setting = new UserSettingDTO();
-                setting.ObjectId = int.Parse(settingEl.Attribute("ObjectId").Value);
-                setting.VectorElementName = settingEl.Attribute("VectorElementName").Value;
-                foreach (XElement memCellEl in settingEl.Elements("MemCell"))
-                {
-                    setting.Settings.Add(new MemCellDTO()
-                    {
-                        CellName = memCellEl.Element("Name").Value,
-                        CellValue = memCellEl.Element("Value").Value
-                    });
-                }
-                if (setting.Settings.Count > 0)
-                    result.UserSettings.Add(setting);
-            }
-            return result;
+            // The project reader's user-settings part reads the same layout.
+            HomerProjectDTO project = new HomerProjectDTO();
+            new HomerProjectXmlDeserializer().DeserializeUserSettings(xDoc, project);
+            return project.UserSettingsDto;
         }
     }
 }
