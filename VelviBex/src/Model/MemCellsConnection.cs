@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using Utils.Extensions;
 using VelviBex.Utils;
 using WELLERO.Model;
 using WELLERO.Visuals.DisplayOnly;
@@ -150,9 +151,9 @@ namespace VelviBex.Model
             {
                 Rect sourceRect = SourceStepsIconRect;
                 Rect targetRect = TargetStepsIconRect;
-                result.Add(CreateLine(pen, sourcePoint.Value, Center(sourceRect), scale, sourceFloorId));
+                result.Add(CreateLine(pen, sourcePoint.Value, sourceRect.GetCenterPoint(), scale, sourceFloorId));
                 result.Add(CreateStepsIcon(pen, sourceRect, scale, sourceFloorId));
-                result.Add(CreateLine(pen, Center(targetRect), targetPoint.Value, scale, targetFloorId));
+                result.Add(CreateLine(pen, targetRect.GetCenterPoint(), targetPoint.Value, scale, targetFloorId));
                 result.Add(CreateStepsIcon(pen, targetRect, scale, targetFloorId));
             }
             return result;
@@ -190,18 +191,13 @@ namespace VelviBex.Model
             return icon;
         }
 
-        private static Point Center(Rect rect)
-        {
-            return new Point(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
-        }
-
         private Point? GetVSECenter(int objectId, string vseName)
         {
             VEInVDProperties ve = fCorrelations.TryToGetObjectWithId(objectId) as VEInVDProperties;
             if (ve == null) return null;
             VSEInVEProperties vse = ve.VE.GetVSEByName(vseName);
             if (vse == null) return null;
-            return Center(vse.FixedBoundingRect);
+            return vse.FixedBoundingRect.GetCenterPoint();
         }
 
         private Rect DefaultStepsIconRect(int objectId, string vseName)
