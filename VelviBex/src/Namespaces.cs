@@ -1,6 +1,5 @@
 // Namespaces that the files name in a using directive but that hold nothing the code uses:
-// declaring them lets those directives compile without changing the files. A namespace that gets
-// real types later (in any project) stays as it is here, with them added.
+// declaring them lets those directives compile without changing the files.
 namespace ALDADEX.Communication { }
 namespace ALDADEX.Communication.Messages { }
 namespace ALDADEX.ConsoleHome.RamBlocks { }
@@ -50,10 +49,8 @@ namespace VelviBex.Model.Undo { }
 namespace VelviBex.Model.Undo.ObjectDescriptors { }
 namespace VelviBex.Model.XMLParsing.DevicesInfoXMLParsing.BasicUnit { }
 namespace VelviBex.Model.Xml { }
-namespace VelviBex.ProjectManagement.Model.UPnP { }
 namespace VelviBex.ProjectManagement.ViewModel.Languages { }
 namespace VelviBex.Resources.ContextMenus { }
-namespace VelviBex.Resources.Localization.UI.Dialog { }
 namespace VelviBex.UIHelpers { }
 namespace VelviBex.UserControls { }
 namespace VelviBex.Utils.ConnectionHelpers { }
