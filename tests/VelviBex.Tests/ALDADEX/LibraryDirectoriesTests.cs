@@ -20,6 +20,13 @@ namespace VelviBex.Tests.ALDADEX
     /// </summary>
     public class LibraryDirectoriesTests
     {
+        /// <summary>One element definition file, read through its descriptor.</summary>
+        internal static XElement LoadElement(ResourceDescriptor descriptor)
+        {
+            using (Stream stream = descriptor.GetStream())
+                return XElement.Load(stream);
+        }
+
         [Fact]
         public void ListsTheShippedElementsWhoseSubElementFilesExist()
         {
@@ -28,11 +35,9 @@ namespace VelviBex.Tests.ALDADEX
             Assert.Contains(list, d => d.Path == "Elements\\NOP.xml");
             foreach (ResourceDescriptor descriptor in list)
             {
-                XDocument element;
-                using (Stream stream = descriptor.GetStream())
-                    element = XDocument.Load(stream);
-                Assert.Equal("VectorElement", element.Root.Name.LocalName);
-                foreach (XElement vse in element.Root.Descendants("VisualsInVSELibRelativePath"))
+                XElement element = LoadElement(descriptor);
+                Assert.Equal("VectorElement", element.Name.LocalName);
+                foreach (XElement vse in element.Descendants("VisualsInVSELibRelativePath"))
                     descriptor.RootClone(vse.Value).GetStream().Dispose();
             }
         }
@@ -71,7 +76,7 @@ namespace VelviBex.Tests.ALDADEX
         [Fact]
         public void ShippedElementsReachEveryRegistrationAndCellPath()
         {
-            var elements = LibraryDirectories.VectorElementsFlatListForResourcesOnly.Select(d => { using (Stream s = d.GetStream()) return XElement.Load(s); }).ToList();
+            var elements = LibraryDirectories.VectorElementsFlatListForResourcesOnly.Select(LoadElement).ToList();
             XElement Single(string protocol, string filter) => elements.Single(e => e.Element("Protocol").Value == protocol && (filter == null || e.Element("FilterCategory").Value == filter));
             IEnumerable<XElement> Cells(XElement e, string list) => e.Element(list).Elements("MEMCellData");
             bool Editable(XElement c) => (string)c.Element("MemCellValueEditor") is string editor && editor != "None" && (bool?)c.Element("IsDisplayable") == true;

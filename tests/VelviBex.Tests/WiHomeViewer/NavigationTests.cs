@@ -35,9 +35,7 @@ namespace VelviBex.Tests.WiHomeViewer
         {
             foreach (ResourceDescriptor descriptor in LibraryDirectories.VectorElementsFlatListForResourcesOnly)
             {
-                XElement element;
-                using (Stream stream = descriptor.GetStream())
-                    element = XElement.Load(stream);
+                XElement element = ALDADEX.LibraryDirectoriesTests.LoadElement(descriptor);
                 string protocol = MemCellHelper.GetProtocolValue(element.Element("Protocol").Value).ToString();
                 string vClass = element.Element("Class").Value;
                 string elementName = Path.Combine(protocol, Path.Combine(protocol + "." + vClass, vClass + ".html"));
