@@ -429,8 +429,7 @@ namespace VelviBex.IL {
 			if (Before2Version) {
 				DeserializeStandardRomHeaderBefore2(el, standardRomHeader);
 			} else {
-                // Class 261 overrides the stored protocol with Wcan, whatever Protocol text was
-                // saved.
+                // Class 261 overrides the stored protocol with Wcan, whatever protocol was saved.
                 standardRomHeader.Protocol = WELLERO.Helpers.MemCellHelper.ParseProtocol(el.XPathSelectElement("./StandardRomObjectProperties/Protocol").Value);
                 standardRomHeader.Class = int.Parse(el.XPathSelectElement("./StandardRomObjectProperties/Class").Value);
                 if (standardRomHeader.Class == 261)

@@ -768,6 +768,10 @@ namespace WELLERO.Helpers
                         }
 
                     }
+                    else
+                    {
+                        throw new NotImplementedException("Not supported Protocol type " + protocolName);
+                    }
                 return ret;
             }
         }

@@ -34,6 +34,12 @@ namespace WELLERO.Model
 
         private static XmlSerializer fXmlSerializer;
 
+        /// <summary>
+        /// Lets the binary library files build only the element model (this assembly and Utils)
+        /// and the points of its shapes.
+        /// </summary>
+        internal static readonly KnownTypesBinder LibraryBinder = new KnownTypesBinder(new[] { typeof(Point) }, typeof(VEProperties).Assembly, typeof(XmlLocalString).Assembly);
+
         private bool fAreInputVSEsVisible = true;
         private bool fAreOutputVSEsVisible = true;
         private bool fAreVSEsOnUserView;
@@ -531,7 +537,7 @@ namespace WELLERO.Model
                 }
                 else
                 {
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter() { Binder = LibraryBinder };
                     ve = (VEProperties)formatter.Deserialize(stream);
                     foreach (VSEInVEProperties vse in ve.VectorSubElements)
                         vse.IsBinarySerialized = true;

@@ -79,6 +79,11 @@ namespace WELLERO.Model
                 Alignment = Alignment,
                 fVSE = fVSE != null ? fVSE.CloneAsVSEProperties() : null, //harmless for fVSE to be null
                 RootResourceDescriptor = RootResourceDescriptor.RootClone(RootResourceDescriptor.Path),
+                IsBinarySerialized = IsBinarySerialized,
+                ID = ID,
+                IsOnUserView = IsOnUserView,
+                AreInputsVisible = AreInputsVisible,
+                AreOutputsVisible = AreOutputsVisible,
             };
         }
 
@@ -126,7 +131,7 @@ namespace WELLERO.Model
                     {
                         if (IsBinarySerialized)
                         {
-                            IFormatter formatter = new BinaryFormatter();
+                            IFormatter formatter = new BinaryFormatter() { Binder = VEProperties.LibraryBinder };
                             fVSE = (VSEProperties)formatter.Deserialize(stream);
                         }
                         else

@@ -5,6 +5,8 @@ namespace VelviBex.Tests.Projects
     using System.Linq;
     using System.Reflection;
     using System.Runtime.CompilerServices;
+    using System.Runtime.Serialization;
+    using System.Runtime.Serialization.Formatters.Binary;
     using System.Xml.Linq;
     using global::VelviBex.IL;
     using global::VelviBex.ProjectManagement.Model;
@@ -99,6 +101,27 @@ namespace VelviBex.Tests.Projects
             Assert.True(ProjectLoader.Instance.DirectoryExist(again));
             Assert.Equal("My_Home", again.FolderName);
             Assert.False(ProjectLoader.Instance.DirectoryExist(new ProjectModel(new PcbConnectionData() { GUIDString = "guid-2" })));
+
+            // A status file that holds other objects builds none of them while it is read.
+            string other = Path.Combine(ProjectLoader.Instance.WorkingFolder, "Other" + ProjectModel.SolutionExtenstion);
+            Directory.CreateDirectory(other);
+            using (FileStream file = File.Create(Path.Combine(other, "status.bin")))
+                new BinaryFormatter().Serialize(file, new object[] { new OtherObject() });
+            OtherObject.Built = false;
+            Assert.False(ProjectLoader.Instance.DirectoryExist(new ProjectModel(new PcbConnectionData() { GUIDString = "guid-2" })));
+            Assert.False(OtherObject.Built);
+        }
+
+        [Serializable]
+        private class OtherObject
+        {
+            public static bool Built;
+
+            [OnDeserialized]
+            private void OnDeserialized(StreamingContext context)
+            {
+                Built = true;
+            }
         }
     }
 }

@@ -58,6 +58,7 @@ namespace VelviBex.Tests
             Assert.Equal(VEProtocol.Homer, MemCellHelper.ParseProtocol("Homer"));
             Assert.Equal(VEProtocol.Main, MemCellHelper.ParseProtocol(null));
             Assert.Throws<NotImplementedException>(() => MemCellHelper.ParseProtocol("99"));
+            Assert.Throws<NotImplementedException>(() => MemCellHelper.ParseProtocol("Homr"));
             Assert.Throws<NotImplementedException>(() => MemCellHelper.GetProtocol(2));
         }
 

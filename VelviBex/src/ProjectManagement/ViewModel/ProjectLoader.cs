@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using Utils.IO;
 using VelviBex.IL;
 using VelviBex.Model;
 using VelviBex.Model.ILMappers;
@@ -848,8 +849,8 @@ namespace VelviBex.ProjectManagement.ViewModel
                 statusFileStream.Close();
                 // check compatime
                 bool previousVersion = PreviousVersion(memStream);
-                // deserialize
-                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                // deserialize: the file holds a PcbConnectionData and nothing else is built from it
+                BinaryFormatter binaryFormatter = new BinaryFormatter() { Binder = new KnownTypesBinder(new[] { typeof(PcbConnectionData) }) };
                 if (!previousVersion)
                 {
                     memStream.Seek(0, SeekOrigin.Begin);

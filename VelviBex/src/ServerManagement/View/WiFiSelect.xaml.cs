@@ -176,7 +176,7 @@ namespace VelviBex.ServerManagement.View
 
         private string BashEscape(string source)
         {
-            return source;
+            return "'" + source.Replace("'", "'\\''") + "'";
         }
 
         private void ConnectWifi(NetworkInfo wifi, string password, bool reuseLast)

@@ -141,12 +141,19 @@ namespace VelviBex.ViewModel.Dialogs
         }
 
         /// <summary>
-        /// User settings are taken before the remote view is cleared and reloaded, because the
-        /// reload replaces its state; they are then stored inside the compressed project.
+        /// User settings are taken before remote control is disabled and the remote view is cleared
+        /// and reloaded, because the merge needs it enabled and the reload replaces its state; they
+        /// are then stored inside the compressed project.
         /// </summary>
         public void PrepareData(Action<double> PrepareProcessProgress)
         {
             UserSettingsDTO userSettingsIL = ApplicationMainViewModel.GetUserSettingsDTO();
+
+            // Polling and remote commands are stopped before the remote view is cleared and
+            // reloaded; SynchronizeRomVectorToRemoteControl and StartRamQuerying re-enable them
+            // after writing.
+            ApplicationMainViewModel.RemoteControlViewModel.StopRamQuerying();
+            ApplicationMainViewModel.RemoteControlViewModel.IsRemoteControlEnabled = false;
 
             ApplicationMainViewModel.RemoteControlViewModel.Clear();
             HomerProjectDTO homerProjectIL = PrepareHomerDTO(PrepareProcessProgress);
@@ -160,11 +167,6 @@ namespace VelviBex.ViewModel.Dialogs
             RomVector = GetRomVector(correlations, homerProjectIL);
             RamVectorMaskTable = GetRamVectorMaskTable(correlations);
             CompressedIL = CompressIL(userSettingsIL, homerProjectIL);
-
-            // Polling is stopped only after the tables are built;
-            // SynchronizeRomVectorToRemoteControl and StartRamQuerying re-enable it after writing.
-            ApplicationMainViewModel.RemoteControlViewModel.StopRamQuerying();
-            ApplicationMainViewModel.RemoteControlViewModel.IsRemoteControlEnabled = false;
         }
 
         private HomerProjectDTO PrepareHomerDTO(Action<double> PrepareProcessProgress)
