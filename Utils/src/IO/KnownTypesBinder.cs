@@ -34,7 +34,7 @@ namespace Utils.IO
         {
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 return Array.TrueForAll(type.GetGenericArguments(), IsKnown);
-            return type.IsPrimitive || type == typeof(string) || Array.IndexOf(fKnownTypes, type) >= 0 || Array.IndexOf(fKnownAssemblies, type.Assembly) >= 0;
+            return Array.IndexOf(fKnownTypes, type) >= 0 || Array.IndexOf(fKnownAssemblies, type.Assembly) >= 0;
         }
     }
 }

@@ -149,12 +149,10 @@ namespace VelviBex.ViewModel.Dialogs
         {
             UserSettingsDTO userSettingsIL = ApplicationMainViewModel.GetUserSettingsDTO();
 
-            // Polling and remote commands are stopped before the remote view is cleared and
+            // Remote commands are disabled, and Clear stops polling, before the remote view is
             // reloaded; SynchronizeRomVectorToRemoteControl and StartRamQuerying re-enable them
             // after writing.
-            ApplicationMainViewModel.RemoteControlViewModel.StopRamQuerying();
             ApplicationMainViewModel.RemoteControlViewModel.IsRemoteControlEnabled = false;
-
             ApplicationMainViewModel.RemoteControlViewModel.Clear();
             HomerProjectDTO homerProjectIL = PrepareHomerDTO(PrepareProcessProgress);
 
